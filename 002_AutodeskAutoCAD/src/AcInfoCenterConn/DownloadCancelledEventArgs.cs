@@ -1,0 +1,5 @@
+namespace Autodesk.AutoCAD.AcInfoCenterConn
+{
+    internal delegate void DownloadCancelledEventHandler(object sender);
+
+}

@@ -1,0 +1,7 @@
+namespace Autodesk.AutoCAD.Ribbon
+{
+    public class RibbonDataBoundDropDown : Autodesk.Windows.RibbonSplitButton
+    {
+
+    }
+}

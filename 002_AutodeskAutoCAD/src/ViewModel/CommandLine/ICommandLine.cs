@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Interop;
+using System.Windows.Media;
+using Autodesk.AutoCAD.Windows.Data;
+
+namespace Autodesk.AutoCAD.ViewModel.CommandLine
+{
+    /// <summary>
+    /// The view model of the command line.
+    /// </summary>
+    public interface ICommandLine : INotifyPropertyChanged
+    {
+        /// <summary>
+        /// Processes a window message.
+        /// </summary>
+        bool ProcessMessages(ref MSG msg, ref bool handled);
+
+        ICommand Cut { get; }
+
+        ICommand Copy { get; }
+
+        ICommand CopyHistory { get; }
+
+        ICommand Paste { get; }
+
+        ICommand PasteToCommandLine { get; }
+
+        ICommand LinesOfPromptHistory { get; }
+
+        ICommand Options { get; }
+
+        ICommand InputSearchOptions { get; }
+
+        void DoCopy();
+
+        void DoPaste();
+
+        void DoCut();
+
+        bool AutoAppend { get; }
+
+        bool DisplaySysvar { get; set; }
+
+        ICommand SetInputDelayTime { get; }
+
+        void UpdateSelectionForMenu(string history);
+
+        void UpdateContextMenu();
+
+        void CloseCommandLine();
+
+        IList<ICommand> RecentCommands { get; }
+
+        bool HintViewerVisible { get; set; }
+
+        bool NeedRefreshHints { get; set; }
+
+        IList<CommandHistory> TempPromptCollection { get; }
+
+        IList<CommandHistory> HistoryCollection { get; }
+
+        bool IsExpandedHistoryOpen { get; set; }
+
+        void ClearTempPrompt(bool tillNextCommand);
+
+        ImageSource CurrentCommandIcon { get; }
+
+        string CurrentCommand { get; }
+
+        bool IsPromptingForInput { get; }
+
+        string PromptPrefix { get; }
+
+        string PromptPostfix { get; }
+
+        IList<IPromptKeyword> PromptKeywords { get; }
+
+        string InputText { get; }
+
+        TextSelectionRange SelectionRange { get; }
+
+        void Select(int begin, int end);
+
+        bool IsOEMReadOnly { get; }
+
+        bool IsDocked { get; set; }
+
+        bool IsFloating { get; set; }
+
+        bool IsLocked { get; }
+
+        bool AreKeytipsActive { get; }
+
+        bool IsMDI { get; }
+
+        bool IsDroppableExtension(string extesion);
+
+        void DropOpenFile(string filePath);
+
+        ToolTip ConvertToToolTip(string content);
+
+        void PasteString(string stringToPaste);
+
+        void ExecuteKeyword(string keyword);
+
+        bool ImprovePerformance { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Autodesk.AutoCAD.ViewModel.DocumentSwitch
+{
+    internal class LayoutActivatedEventArgs : EventArgs
+    {
+        public WindowData WindowData { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.ObjectModel;
+
+namespace Autodesk.AutoCAD.Windows
+{
+    internal class ColorComboItemCollection : ObservableCollection<object>
+    {
+        public ColorComboItemCollection()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Autodesk.AutoCAD.Windows
+{
+    internal interface IRibbonComboBoxTextChange
+    {
+        void OnTextChanged(string text);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Autodesk.AutoCAD.Internal.Forms
+{
+    public interface IInPlaceEditUpdater
+    {
+        bool IpeIsValidText(InPlaceEditControl edit, string text);
+        void IpeUpdateText(InPlaceEditControl edit, string text);
+    }
+}
