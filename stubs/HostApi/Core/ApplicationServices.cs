@@ -1,0 +1,85 @@
+// Stand-in for the CAD host's application services (Autodesk.AutoCAD.ApplicationServices): the
+// application, its documents and system variables, as plain objects that keep what is set on them.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    public static partial class Application
+    {
+        static readonly DocumentCollection documentManager_ = new DocumentCollection();
+        internal static readonly Dictionary<string, object> SystemVariables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+        public static DocumentCollection DocumentManager => documentManager_;
+
+        public static object GetSystemVariable(string name)
+        {
+            object value;
+            return SystemVariables.TryGetValue(name, out value) ? value : null;
+        }
+
+        public static void SetSystemVariable(string name, object value)
+        {
+            SystemVariables[name] = value;
+        }
+    }
+
+    public partial class DocumentCollection : IEnumerable
+    {
+        readonly List<Document> documents_ = new List<Document>();
+
+        public Document MdiActiveDocument { get; set; }
+        public int Count => documents_.Count;
+
+        public Document Add(string templateFileName)
+        {
+            var doc = new Document(new Database(), "Drawing" + (documents_.Count + 1) + ".dwg");
+            documents_.Add(doc);
+            MdiActiveDocument = doc;
+            return doc;
+        }
+
+        public IEnumerator GetEnumerator() => documents_.GetEnumerator();
+    }
+
+    public partial class Document
+    {
+        internal readonly Queue<string> PendingInput = new Queue<string>();
+
+        internal Document(Database database, string name)
+        {
+            Database = database;
+            Name = name;
+            Editor = new Editor(this);
+        }
+
+        public Database Database { get; }
+        public Editor Editor { get; }
+        public string Name { get; }
+
+        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
+        {
+            PendingInput.Enqueue(command);
+        }
+    }
+}
+
+namespace Autodesk.AutoCAD.EditorInput
+{
+    using Autodesk.AutoCAD.ApplicationServices;
+
+    public partial class Editor
+    {
+        internal Editor(Document document) { Document = document; }
+
+        public Document Document { get; }
+
+        public void WriteMessage(string message, params object[] parameter)
+        {
+            Console.Write(parameter.Length == 0 ? message : string.Format(message, parameter));
+        }
+    }
+}
