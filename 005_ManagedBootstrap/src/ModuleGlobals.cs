@@ -51,7 +51,7 @@ internal partial class ModuleGlobals
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void* _getFiberPtrId();
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern void _amsg_exit(int p0);
@@ -60,102 +60,102 @@ internal partial class ModuleGlobals
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern void __security_init_cookie();
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("kernel32.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern void Sleep(uint p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern void ThrowModuleLoadException(string p0, System.Exception p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern void ThrowModuleLoadException(string p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern void TerminateModuleLoad();
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern void ThrowNestedModuleLoadException(System.Exception p0, System.Exception p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern void RegisterModuleUninitializer(System.EventHandler p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern void _cexit();
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcp120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe std.NativeString* ConstructString(std.NativeString* p0, std.NativeString* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcp120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void DestroyString(std.NativeString* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcp120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe sbyte* StringCStr(std.NativeString* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void* @new(ulong p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void delete(void* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void DeleteScalar(void* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcp120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe std.exception* ConstructException(std.exception* p0, std.exception* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcp120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void DestroyException(std.exception* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern void terminate();
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void* _encode_pointer(void* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void* _decode_pointer(void* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void* _encoded_null();
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
@@ -184,232 +184,232 @@ internal partial class ModuleGlobals
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe std.NativeString* LoadStringResource(std.NativeString* p0, int p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcp120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe std.NativeString* ConstructString(std.NativeString* p0, sbyte* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe CStr* ConstructCStr(CStr* p0, CStr* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void DestroyCStr(CStr* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void DeleteObject(void* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void DeleteBuffer(void* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("kernel32.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int DisableThreadLibraryCalls(HINSTANCE__* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void zfree(void** p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern int _purecall();
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe std.NativeString* LoadStringResource(std.NativeString* p0, int p1, HINSTANCE__* p2);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe BaseInterface* InterfaceServerGetInterface(InterfaceServer* p0, Interface_ID* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe BaseInterface* BaseInterfaceServerGetInterface(BaseInterfaceServer* p0, Interface_ID* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int BaseInterfaceServerNumInterfaces(BaseInterfaceServer* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe BaseInterface* BaseInterfaceServerGetInterfaceAt(BaseInterfaceServer* p0, int p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcp120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe sbyte* ExceptionWhat(std.exception* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe ActionItem* ConstructActionItem(ActionItem* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void DestroyActionItem(ActionItem* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void ActionItemReset(ActionItem* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe MacroEntry* ActionItemGetMacroScript(ActionItem* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int ActionItemIsEnabled(ActionItem* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void ActionItemDeleteThis(ActionItem* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe IMenu* ActionItemGetDynamicMenu(ActionItem* p0, HWND__* p1, IPoint2* p2);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int ActionItemIsDynamicMenu(ActionItem* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe CStr* ConstructCStr(CStr* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe sbyte* CStrData(CStr* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe CStr* AssignCStr(CStr* p0, sbyte* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe CStr* AssignCStr(CStr* p0, char* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void CUIFrameMgrRecalcLayout(CUIFrameMgr* p0, int p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe CUIFrameMgr* GetCUIFrameMgr();
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void* AllocateMemory(ulong p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe ActionTable* ConstructActionTable(ActionTable* p0, uint p1, uint p2, CStr* p3);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void DestroyActionTable(ActionTable* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe ActionCallback* ActionTableGetCallback(ActionTable* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void ActionTableSetCallback(ActionTable* p0, ActionCallback* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void ActionTableDeleteThis(ActionTable* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int ActionTableGetButtonText(ActionTable* p0, int p1, CStr* p2);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int ActionTableGetMenuText(ActionTable* p0, int p1, CStr* p2);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int ActionTableGetDescriptionText(ActionTable* p0, int p1, CStr* p2);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int ActionTableIsChecked(ActionTable* p0, int p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int ActionTableIsItemVisible(ActionTable* p0, int p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int ActionTableIsEnabled(ActionTable* p0, int p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void ActionTableGetPersistentId(ActionTable* p0, int p1, CStr* p2);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int ActionTableGetIdFromPersistent(ActionTable* p0, CStr* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe MaxIcon* ActionTableGetIcon(ActionTable* p0, int p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe Interface* GetCOREInterface();
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe ActionCallback* ConstructActionCallback(ActionCallback* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void ActionCallbackSetTable(ActionCallback* p0, ActionTable* p1);
@@ -661,180 +661,180 @@ internal partial class ModuleGlobals
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void DestroyVectorBase(std.VectorBase* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void ActionItemSetTable(ActionItem* p0, ActionTable* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe sbyte* ClassDescGetResourceString(ClassDesc* p0, long p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe FPInterface* ClassDescGetInterface(ClassDesc* p0, sbyte* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe FPInterface* ClassDescGetInterface(ClassDesc* p0, Interface_ID* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void ClassDescAddInterface(ClassDesc* p0, FPInterface* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe CStr* ConstructCStr(CStr* p0, sbyte* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe sbyte* CStrConstData(CStr* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void* __RTDynamicCast(void* p0, int p1, void* p2, void* p3, int p4);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int ActionTableCount(ActionTable* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe ActionItem* ActionTableGetAction(ActionTable* p0, int p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void ActionTableAppendOperation(ActionTable* p0, ActionItem* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcp120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [return: MarshalAs(UnmanagedType.U1)]
     public static extern unsafe bool StringLess(std.NativeString* p0, std.NativeString* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcp120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe std.exception* ConstructException(std.exception* p0, sbyte** p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcp120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe std.exception* ConstructException(std.exception* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("msvcr120.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int memmove_s(void* p0, ulong p1, void* p2, ulong p3);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe IPathConfigMgr* GetPathConfigManager();
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe MaxSDK.Util.Path* ConstructPath(MaxSDK.Util.Path* p0, sbyte* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void DestroyPath(MaxSDK.Util.Path* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe sbyte* PathGetString(MaxSDK.Util.Path* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe ulong GupControl(GUP* p0, uint p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void GupStop(GUP* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe GUP* ConstructGup(GUP* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void DestroyGup(GUP* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe HINSTANCE__* GupHInstance(GUP* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe HWND__* GupMaxWindow(GUP* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe DllDir* GupDllDir(GUP* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe Interface* GupInterface(GUP* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe BitmapManager* GupBitmapManager(GUP* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int GupEnumTree(GUP* p0, ITreeEnumProc* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [return: MarshalAs(UnmanagedType.U1)]
     public static extern unsafe bool GupExecuteStringScript(GUP* p0, sbyte* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [return: MarshalAs(UnmanagedType.U1)]
     public static extern unsafe bool GupExecuteFileScript(GUP* p0, sbyte* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe IOResult GupSave(GUP* p0, ISave* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe IOResult GupLoad(GUP* p0, ILoad* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("user32.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int IsWindowVisible(HWND__* p0);
@@ -868,57 +868,57 @@ internal partial class ModuleGlobals
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void ToolBarHandlerPtrReset(MaxSDK.ToolBarHandlerPtr* p0, ManagedBootstrap.ManagedToolBarMsgHandler* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("user32.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int DestroyWindow(HWND__* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("user32.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int GetWindowRect(HWND__* p0, tagRECT* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe ICUIFrame* GetICUIFrame(HWND__* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe HWND__* CreateCUIFrameWindow(HWND__* p0, sbyte* p1, int p2, int p3, int p4, int p5);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe sbyte* CStrPointer(CStr* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe CStr* AssignCStr(CStr* p0, CStr* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("user32.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int GetWindowInfo(HWND__* p0, tagWINDOWINFO* p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void CUIFrameMgrFloatWindow(CUIFrameMgr* p0, HWND__* p1, tagRECT* p2, int p3);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void CUIFrameMgrRefresh(CUIFrameMgr* p0, int p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe NativeInterfaceTwelve* GetCOREInterface12();
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("user32.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int MoveWindow(HWND__* p0, int p1, int p2, int p3, int p4, int p5);
@@ -1013,17 +1013,17 @@ internal partial class ModuleGlobals
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void* CuiFrameMsgHandlerScalarDelete(CUIFrameMsgHandler* p0, uint p1);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("hostcore.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void ReleaseICUIFrame(ICUIFrame* p0);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("user32.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe long SendMessageA(HWND__* p0, uint p1, ulong p2, long p3);
 
-    [DllImport("", EntryPoint="", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("user32.dll", SetLastError=true, CallingConvention=CallingConvention.Cdecl)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int InvalidateRect(HWND__* p0, tagRECT* p1, int p2);

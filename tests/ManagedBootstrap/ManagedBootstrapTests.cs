@@ -1,0 +1,150 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
+using MaxSDK;
+using Xunit;
+
+namespace Tests.ManagedBootstrap
+{
+    // The module's entry points (ModuleGlobals, internal) are reached by reflection, as the start does;
+    // the plug-in assembly is SamplePlugin, built from tests/ManagedBootstrap/SamplePlugin.
+    public class ManagedBootstrapTests : IDisposable
+    {
+        static readonly Assembly module_ = Assembly.Load("ManagedBootstrap");
+        static readonly Type globals_ = module_.GetType("ModuleGlobals", true);
+        readonly string folder_;
+        readonly IntPtr desc_;
+
+        public ManagedBootstrapTests()
+        {
+            // A plug-in folder: the sample plug-in and a .dll that is not a .NET assembly.
+            folder_ = Path.Combine(Path.GetTempPath(), "mbtest-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder_);
+            string built = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "SamplePlugin", "SamplePlugin.dll");
+            File.Copy(built, Path.Combine(folder_, "SamplePlugin.dll"));
+            File.WriteAllBytes(Path.Combine(folder_, "native.dll"), new byte[] { 0x4D, 0x5A, 0x90, 0, 3, 0, 0, 0 });
+            HostPaths.ManagedAssembliesDirectory = folder_;
+            // A class descriptor of the plug-in with no action items yet, as the native side makes one.
+            desc_ = Marshal.AllocHGlobal(8);
+            Marshal.WriteInt64(desc_, 0L);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder_, true);
+        }
+
+        static unsafe object Call(string name, params object[] args)
+        {
+            MethodInfo method = globals_.GetMethod(name, BindingFlags.Static | BindingFlags.NonPublic);
+            ParameterInfo[] parameters = method.GetParameters();
+            object[] values = new object[args.Length];
+            for (int i = 0; i < args.Length; i++)
+                values[i] = parameters[i].ParameterType.IsPointer && Type.GetType("Mono.Runtime") == null ? Pointer.Box(((IntPtr)args[i]).ToPointer(), parameters[i].ParameterType) : args[i];
+            try
+            {
+                object result = method.Invoke(null, values);
+                return result is Pointer ? new IntPtr(Pointer.Unbox(result)) : result;
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        string[] ItemNames()
+        {
+            int count = (int)Call("GetActionItemCount", desc_);
+            string[] names = new string[count];
+            for (int i = 0; i < count; i++)
+                names[i] = (string)Call("GetActionItemName", (IntPtr)Call("GetActionItem", desc_, i));
+            return names;
+        }
+
+        IntPtr Item(string name)
+        {
+            int count = (int)Call("GetActionItemCount", desc_);
+            for (int i = 0; i < count; i++)
+            {
+                IntPtr item = (IntPtr)Call("GetActionItem", desc_, i);
+                if ((string)Call("GetActionItemName", item) == name)
+                    return item;
+            }
+            throw new InvalidOperationException(name + " not registered");
+        }
+
+        // M1: the loader finds the action and the dockable content and skips the file that is not an assembly.
+        [Fact]
+        public void LoadingTheFolderRegistersOneEntryPerCuiClass()
+        {
+            Call("LoadCuiEntries", desc_);
+            string[] names = ItemNames();
+            Array.Sort(names);
+            Assert.Equal(new[] { "SamplePlugin.CountAction", "SamplePlugin.NotesPanel" }, names);
+        }
+
+        // A folder that does not exist gives no entries.
+        [Fact]
+        public void AMissingFolderGivesNoEntries()
+        {
+            HostPaths.ManagedAssembliesDirectory = Path.Combine(folder_, "missing");
+            Call("LoadCuiEntries", desc_);
+            Assert.Empty(ItemNames());
+        }
+
+        // M2: running the action through its item runs the plug-in's Execute; the state is read from the action.
+        [Fact]
+        public void RunningAnActionItemRunsTheActionAndItsStateFollows()
+        {
+            Call("LoadCuiEntries", desc_);
+            IntPtr item = Item("SamplePlugin.CountAction");
+            Assert.Equal(0, Call("IsActionItemChecked", item));
+            Assert.Equal(1, Call("ExecuteActionItem", item));
+            Assert.Equal(1, Call("IsActionItemEnabled", item));
+            Assert.Equal(1, Call("IsActionItemChecked", item));
+            Assert.Equal(1, Call("IsActionItemVisible", item));
+            Call("ExecuteActionItem", item);
+            Assert.Equal(0, Call("IsActionItemChecked", item));
+        }
+
+        // M4: the answers to the host, and the start-up notification loading the entries once.
+        [Fact]
+        public void EntryPointsAnswerTheHostAndLoadTheEntriesOnce()
+        {
+            Assert.Equal(1, Call("IsPublicClass", desc_));
+            Assert.Equal(4320u, Call("GetSuperClassId", desc_));
+            IntPtr plugin = (IntPtr)Call("CreatePluginInstance", desc_, 0);
+            Assert.NotEqual(IntPtr.Zero, plugin);
+            Assert.Equal(plugin, Call("CreatePluginInstance", desc_, 0));
+            Assert.Equal(0u, Call("PluginStart", plugin));
+            Assert.Equal(IntPtr.Zero, Call("GetActionTable", desc_, 0));
+            Call("StartupNotifyCallback", desc_, IntPtr.Zero);
+            Assert.Equal(2, ItemNames().Length);
+            Assert.Equal(0, Call("EnsureCuiEntriesLoaded", desc_));
+            Assert.Equal(2, ItemNames().Length);
+        }
+
+        // M5: the short hash is the first two bytes of the SHA-1 of the UTF-8 text, little-endian; it is an item's id.
+        [Fact]
+        public void ComputeHashShortTakesTheLowTwoBytesOfTheSha1()
+        {
+            Assert.Equal((ushort)39337, Call("ComputeHashShort", "abc"));
+            byte[] sha = SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes("Über"));
+            Assert.Equal((ushort)(sha[0] | sha[1] << 8), Call("ComputeHashShort", "Über"));
+            Call("LoadCuiEntries", desc_);
+            Assert.Equal((int)(ushort)Call("ComputeHashShort", "SamplePlugin.CountAction"), Call("GetActionItemId", Item("SamplePlugin.CountAction")));
+        }
+
+        // M6: making the loader clears the cached en-US culture data; the culture still reads right after.
+        [Fact]
+        public void TheLoaderRefreshesTheEnUsCultureData()
+        {
+            Activator.CreateInstance(module_.GetType("ManagedBootstrap.ManagedBootstrapLoader", true));
+            Assert.Equal(".", CultureInfo.GetCultureInfo("en-US").NumberFormat.CurrencyDecimalSeparator);
+        }
+    }
+}
