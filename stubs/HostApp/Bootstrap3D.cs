@@ -36,6 +36,7 @@ namespace HostApp
             IntPtr plugin = (IntPtr)Call("CreatePluginInstance", desc, 0);
             Console.WriteLine("PluginStart: " + Call("PluginStart", plugin));
             Call("StartupNotifyCallback", desc, IntPtr.Zero);
+            Console.WriteLine("Start-up notification sent");
             IntPtr table = (IntPtr)Call("GetActionTable", desc, 0);
             Console.WriteLine("GetActionTable(0): " + (table == IntPtr.Zero ? "none" : table.ToString()));
 
