@@ -619,7 +619,7 @@ namespace Autodesk.AutoCAD.LayerManager
                     }
                     if (!mgr_.Modal)
                     {
-                        Autodesk.AutoCAD.Internal.CommandPiper cp = new Autodesk.AutoCAD.Internal.CommandPiper(lmc_.LayerMgrCtrlId, false);
+                        CommandPiper cp = new CommandPiper(lmc_.LayerMgrCtrlId, false);
                         cp.LayerFilterRename(e.Label, f.Name);
                         cp.Send();
                     }

@@ -346,7 +346,7 @@ namespace Autodesk.AutoCAD.LayerManager
 
                             if (!mgr_.Modal)
                             {
-                                Autodesk.AutoCAD.Internal.CommandPiper cmds = new Autodesk.AutoCAD.Internal.CommandPiper(lmc_.LayerMgrCtrlId, false);
+                                CommandPiper cmds = new CommandPiper(lmc_.LayerMgrCtrlId, false);
                                 cmds.LayerCurrent((string)layer.Name);
                                 cmds.Send();
 
@@ -1340,7 +1340,7 @@ namespace Autodesk.AutoCAD.LayerManager
 
                         // Now set the new on value for all selected layers ... if there's already a command pending we'll see it here
 
-                        Autodesk.AutoCAD.Internal.CommandPiper cmds = mgr_.LayerMgrCtrl.CreateCommandPiperMgd();
+                        CommandPiper cmds = mgr_.LayerMgrCtrl.CreateCommandPiperMgd();
 
                         if (string.Compare(col.DataPropertyName, "IsOn") == 0)
                         {
@@ -1384,7 +1384,7 @@ namespace Autodesk.AutoCAD.LayerManager
                         else if (string.Compare(col.DataPropertyName, "ViewportVisibilityDefault") == 0)
                             cmds.VplayerViewportVisibilityDefault((bool)val, false, items);
                         else if (string.Compare(col.DataPropertyName, "ViewportVisibilityCurrent") == 0)
-                            cmds.VplayerFrozen((bool)val, Autodesk.AutoCAD.Internal.CommandPiper.VPType.kAllVP, items, ids);
+                            cmds.VplayerFrozen((bool)val, CommandPiper.VPType.kAllVP, items, ids);
                         else if (string.Compare(col.DataPropertyName, "ViewportColor") == 0)
                             cmds.VplayerColor((Autodesk.AutoCAD.Colors.Color)val, false, items);
                         else if (string.Compare(col.DataPropertyName, "ViewportLinetypeName") == 0)

@@ -127,7 +127,7 @@ namespace Autodesk.AutoCAD.LayerManager
         }
         if (mgr_ != null)
         {
-          mgr_.Dispose();
+          ((IDisposable)mgr_).Dispose();
         }
         UnwireApplicationIdleEvents();
       }
@@ -348,7 +348,7 @@ namespace Autodesk.AutoCAD.LayerManager
     {
       if ( mgr_ != null )
       {
-        mgr_.Dispose();
+        ((IDisposable)mgr_).Dispose();
       }
       Database database = Application.DocumentManager.MdiActiveDocument.Database;
       mgr_ = new LayerViewManager( database, imageList1_, bModal_, this );

@@ -106,8 +106,8 @@ namespace Autodesk.AutoCAD.LayerManager
     {
       if (mgr_.CurrentLayer != null)
       {
-        string name = mgr_.CurrentLayer.Name;
-        string description = mgr_.CurrentLayer.Description;
+        string name = mgr_.CurrentLayer.Name as string;
+        string description = mgr_.CurrentLayer.Description as string;
         // CurrentLayerPanel is using tool tip to disable the client window so it is required to replace & with &&
         // in order to prevent the & chars from being interpreted as a hot-keys signal.
         name = name.Replace("&", "&&");
@@ -310,6 +310,8 @@ namespace Autodesk.AutoCAD.LayerManager
         }
       }
     }
+
+    private EventHandler<EventArgs> aa;
 
     public event EventHandler<EventArgs> LayerSettingsApplied
     {
@@ -739,7 +741,7 @@ namespace Autodesk.AutoCAD.LayerManager
       }
       if (!bModal_)
       {
-        Autodesk.AutoCAD.Internal.CommandPiper piper = this.CreateCommandPiperMgd();
+        CommandPiper piper = this.CreateCommandPiperMgd();
         piper.LayerFilterDelete(arr);
         piper.Send();
       }

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Collections;
 using System.Collections.Generic;
-using Autodesk.AutoCAD.LayerFilterBridge;
 
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -590,7 +589,7 @@ namespace Autodesk.AutoCAD.LayerManager
     )
     {
       EnableIfListNotEmpty(e);
-      if (((Autodesk.AutoCAD.LayerFilterBridge.LayerFilter)mgr_.CurrentFilterProxy.RealFilter as LayerGroup) == null ||
+      if ((mgr_.CurrentFilterProxy.RealFilter as LayerGroup) == null ||
            mgr_.InvertFilter == true)
       {
         e.Enabled = false;

@@ -18,12 +18,6 @@ namespace Autodesk.AutoCAD.LayerManager
     private static int nextLayerMgrCtrlId_ = 1;
     private static int MinTreeViewWidth = 100;
 
-    private enum DisplayFilter
-    {
-      Unreconciled,
-      ViewportOverrides
-    }
-
     [Flags]
     public enum Flavor
     {
@@ -116,6 +110,8 @@ namespace Autodesk.AutoCAD.LayerManager
         set { bUpdateLayerManager_ = value; }
       }
     }
+    private EventHandler<DbObjectUpdatedEventArgs> ab;
+
     public event EventHandler<DbObjectUpdatedEventArgs>
       DbObjectUpdated
     {
@@ -429,6 +425,8 @@ namespace Autodesk.AutoCAD.LayerManager
     {
       gridLayers_.RestoreSelection();
     }
+
+    private LayerDescriptionMissingHandler ac;
 
     public event LayerDescriptionMissingHandler LayerDescriptionMissing
     {

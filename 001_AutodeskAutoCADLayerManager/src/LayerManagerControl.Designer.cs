@@ -238,14 +238,14 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_MENUITEM_LISTCTX_SHOWFILTERTREE.Index = 6;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_SHOWFILTERTREE, "ID_MENUITEM_LISTCTX_SHOWFILTERTREE");
-      this.ID_MENUITEM_LISTCTX_SHOWFILTERTREE.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_SHOWFILTERTREE_Update);
+      this.ID_MENUITEM_LISTCTX_SHOWFILTERTREE.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_SHOWFILTERTREE_Update);
       this.ID_MENUITEM_LISTCTX_SHOWFILTERTREE.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_SHOWFILTERTREE_Click);
       // 
       // ID_MENUITEM_LISTCTX_DISPLAYFILTERSINLAYERLIST
       // 
       this.ID_MENUITEM_LISTCTX_DISPLAYFILTERSINLAYERLIST.Index = 7;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_DISPLAYFILTERSINLAYERLIST, "ID_MENUITEM_LISTCTX_DISPLAYFILTERSINLAYERLIST");
-      this.ID_MENUITEM_LISTCTX_DISPLAYFILTERSINLAYERLIST.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_DISPLAYFILTERSINLAYERLIST_Update);
+      this.ID_MENUITEM_LISTCTX_DISPLAYFILTERSINLAYERLIST.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_DISPLAYFILTERSINLAYERLIST_Update);
       this.ID_MENUITEM_LISTCTX_DISPLAYFILTERSINLAYERLIST.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_DISPLAYFILTERSINLAYERLIST_Click);
       // 
       // menuItem2
@@ -257,28 +257,28 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_MENUITEM_LISTCTX_MAKECURRENT.Index = 9;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_MAKECURRENT, "ID_MENUITEM_LISTCTX_MAKECURRENT");
-      this.ID_MENUITEM_LISTCTX_MAKECURRENT.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_MAKECURRENT_Update);
+      this.ID_MENUITEM_LISTCTX_MAKECURRENT.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_MAKECURRENT_Update);
       this.ID_MENUITEM_LISTCTX_MAKECURRENT.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_MAKECURRENT_Click);
       // 
       // ID_MENUITEM_LISTCTX_NEWLAYER
       // 
       this.ID_MENUITEM_LISTCTX_NEWLAYER.Index = 10;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_NEWLAYER, "ID_MENUITEM_LISTCTX_NEWLAYER");
-      this.ID_MENUITEM_LISTCTX_NEWLAYER.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_NEWLAYER_Update);
+      this.ID_MENUITEM_LISTCTX_NEWLAYER.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_NEWLAYER_Update);
       this.ID_MENUITEM_LISTCTX_NEWLAYER.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_NEWLAYER_Click);
       // 
       // ID_MENUITEM_LISTCTX_RENAMELAYER
       // 
       this.ID_MENUITEM_LISTCTX_RENAMELAYER.Index = 11;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_RENAMELAYER, "ID_MENUITEM_LISTCTX_RENAMELAYER");
-      this.ID_MENUITEM_LISTCTX_RENAMELAYER.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_RENAMELAYER_Update);
+      this.ID_MENUITEM_LISTCTX_RENAMELAYER.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_RENAMELAYER_Update);
       this.ID_MENUITEM_LISTCTX_RENAMELAYER.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_RENAMELAYER_Click);
       // 
       // ID_MENUITEM_LISTCTX_DELETELAYER
       // 
       this.ID_MENUITEM_LISTCTX_DELETELAYER.Index = 12;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_DELETELAYER, "ID_MENUITEM_LISTCTX_DELETELAYER");
-      this.ID_MENUITEM_LISTCTX_DELETELAYER.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_DELETELAYER_Update);
+      this.ID_MENUITEM_LISTCTX_DELETELAYER.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_DELETELAYER_Update);
       this.ID_MENUITEM_LISTCTX_DELETELAYER.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_DELETELAYER_Click);
       // 
       // ID_MENUITEM_LISTCTX_RECONCILELAYER
@@ -291,14 +291,14 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_MENUITEM_LISTCTX_CHANGEDESCRIPTION.Index = 14;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_CHANGEDESCRIPTION, "ID_MENUITEM_LISTCTX_CHANGEDESCRIPTION");
-      this.ID_MENUITEM_LISTCTX_CHANGEDESCRIPTION.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_CHANGEDESCRIPTION_Update);
+      this.ID_MENUITEM_LISTCTX_CHANGEDESCRIPTION.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_CHANGEDESCRIPTION_Update);
       this.ID_MENUITEM_LISTCTX_CHANGEDESCRIPTION.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_CHANGEDESCRIPTION_Click);
       // 
       // ID_MENUITEM_LISTCTX_REMOVEFROMGROUPFILTER
       // 
       this.ID_MENUITEM_LISTCTX_REMOVEFROMGROUPFILTER.Index = 15;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_REMOVEFROMGROUPFILTER, "ID_MENUITEM_LISTCTX_REMOVEFROMGROUPFILTER");
-      this.ID_MENUITEM_LISTCTX_REMOVEFROMGROUPFILTER.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_REMOVEFROMGROUPFILTER_Update);
+      this.ID_MENUITEM_LISTCTX_REMOVEFROMGROUPFILTER.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_REMOVEFROMGROUPFILTER_Update);
       this.ID_MENUITEM_LISTCTX_REMOVEFROMGROUPFILTER.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_REMOVEFROMGROUPFILTER_Click);
       // 
       // ID_MENUITEM_LISTCTX_RESETVPOVERRIDES
@@ -389,7 +389,7 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_MENUITEM_LISTCTX_NEWLAYERFROZENINALLVP.Index = 18;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_NEWLAYERFROZENINALLVP, "ID_MENUITEM_LISTCTX_NEWLAYERFROZENINALLVP");
-      this.ID_MENUITEM_LISTCTX_NEWLAYERFROZENINALLVP.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_NEWLAYER_Update);
+      this.ID_MENUITEM_LISTCTX_NEWLAYERFROZENINALLVP.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_NEWLAYER_Update);
       this.ID_MENUITEM_LISTCTX_NEWLAYERFROZENINALLVP.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_NEWLAYERFROZENINALLVP_Click);
       // 
       // ID_MENUITEM_LISTCTX_VPFREEZELAYER
@@ -405,21 +405,21 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVPBUTCURRENT.Index = 0;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVPBUTCURRENT, "ID_MENUITEM_LISTCTX_FREEZELAYERINALLVPBUTCURRENT");
-      this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVPBUTCURRENT.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVPBUTCURRENT_Update);
+      this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVPBUTCURRENT.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVPBUTCURRENT_Update);
       this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVPBUTCURRENT.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVPBUTCURRENT_Click);
       // 
       // ID_MENUITEM_LISTCTX_FREEZELAYERINALLVP
       // 
       this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVP.Index = 1;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVP, "ID_MENUITEM_LISTCTX_FREEZELAYERINALLVP");
-      this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVP.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVP_Update);
+      this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVP.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVP_Update);
       this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVP.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_FREEZELAYERINALLVP_Click);
       // 
       // ID_MENUITEM_LISTCTX_THAWLAYERINALLVP
       // 
       this.ID_MENUITEM_LISTCTX_THAWLAYERINALLVP.Index = 20;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_THAWLAYERINALLVP, "ID_MENUITEM_LISTCTX_THAWLAYERINALLVP");
-      this.ID_MENUITEM_LISTCTX_THAWLAYERINALLVP.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_THAWLAYERINALLVP_Update);
+      this.ID_MENUITEM_LISTCTX_THAWLAYERINALLVP.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_THAWLAYERINALLVP_Update);
       this.ID_MENUITEM_LISTCTX_THAWLAYERINALLVP.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_THAWLAYERINALLVP_Click);
       // 
       // menuItem3
@@ -431,14 +431,14 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_MENUITEM_LISTCTX_ISOLATELAYERS.Index = 22;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_ISOLATELAYERS, "ID_MENUITEM_LISTCTX_ISOLATELAYERS");
-      this.ID_MENUITEM_LISTCTX_ISOLATELAYERS.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_ISOLATELAYERS_Update);
+      this.ID_MENUITEM_LISTCTX_ISOLATELAYERS.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_ISOLATELAYERS_Update);
       this.ID_MENUITEM_LISTCTX_ISOLATELAYERS.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_ISOLATELAYERS_Click);
       // 
       // ID_MENUITEM_LISTCTX_MERGELAYERS
       // 
       this.ID_MENUITEM_LISTCTX_MERGELAYERS.Index = 23;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_MERGELAYERS, "ID_MENUITEM_LISTCTX_MERGELAYERS");
-      this.ID_MENUITEM_LISTCTX_MERGELAYERS.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_MERGELAYERS_Update);
+      this.ID_MENUITEM_LISTCTX_MERGELAYERS.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_MERGELAYERS_Update);
       this.ID_MENUITEM_LISTCTX_MERGELAYERS.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_MERGELAYERS_Click);
       // 
       // menuItem24
@@ -450,28 +450,28 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_MENUITEM_LISTCTX_SELECTALL.Index = 25;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_SELECTALL, "ID_MENUITEM_LISTCTX_SELECTALL");
-      this.ID_MENUITEM_LISTCTX_SELECTALL.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_SELECTALL_Update);
+      this.ID_MENUITEM_LISTCTX_SELECTALL.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_SELECTALL_Update);
       this.ID_MENUITEM_LISTCTX_SELECTALL.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_SELECTALL_Click);
       // 
       // ID_MENUITEM_LISTCTX_CLEARALL
       // 
       this.ID_MENUITEM_LISTCTX_CLEARALL.Index = 26;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_CLEARALL, "ID_MENUITEM_LISTCTX_CLEARALL");
-      this.ID_MENUITEM_LISTCTX_CLEARALL.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_CLEARALL_Update);
+      this.ID_MENUITEM_LISTCTX_CLEARALL.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_CLEARALL_Update);
       this.ID_MENUITEM_LISTCTX_CLEARALL.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_CLEARALL_Click);
       // 
       // ID_MENUITEM_LISTCTX_SELECTALLBUTCURRENT
       // 
       this.ID_MENUITEM_LISTCTX_SELECTALLBUTCURRENT.Index = 27;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_SELECTALLBUTCURRENT, "ID_MENUITEM_LISTCTX_SELECTALLBUTCURRENT");
-      this.ID_MENUITEM_LISTCTX_SELECTALLBUTCURRENT.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_SELECTALLBUTCURRENT_Update);
+      this.ID_MENUITEM_LISTCTX_SELECTALLBUTCURRENT.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_SELECTALLBUTCURRENT_Update);
       this.ID_MENUITEM_LISTCTX_SELECTALLBUTCURRENT.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_SELECTALLBUTCURRENT_Click);
       // 
       // ID_MENUITEM_LISTCTX_INVERTSELECTION
       // 
       this.ID_MENUITEM_LISTCTX_INVERTSELECTION.Index = 28;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_INVERTSELECTION, "ID_MENUITEM_LISTCTX_INVERTSELECTION");
-      this.ID_MENUITEM_LISTCTX_INVERTSELECTION.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_INVERTSELECTION_Update);
+      this.ID_MENUITEM_LISTCTX_INVERTSELECTION.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_INVERTSELECTION_Update);
       this.ID_MENUITEM_LISTCTX_INVERTSELECTION.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_INVERTSELECTION_Click);
       // 
       // menuItem8
@@ -483,14 +483,14 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_MENUITEM_LISTCTX_INVERTLAYERFILTER.Index = 30;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_INVERTLAYERFILTER, "ID_MENUITEM_LISTCTX_INVERTLAYERFILTER");
-      this.ID_MENUITEM_LISTCTX_INVERTLAYERFILTER.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_INVERTLAYERFILTER_Update);
+      this.ID_MENUITEM_LISTCTX_INVERTLAYERFILTER.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_INVERTLAYERFILTER_Update);
       this.ID_MENUITEM_LISTCTX_INVERTLAYERFILTER.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_INVERTLAYERFILTER_Click);
       // 
       // ID_MENUITEM_LISTCTX_LAYERFILTERS
       // 
       this.ID_MENUITEM_LISTCTX_LAYERFILTERS.Index = 31;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_LAYERFILTERS, "ID_MENUITEM_LISTCTX_LAYERFILTERS");
-      this.ID_MENUITEM_LISTCTX_LAYERFILTERS.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_LAYERFILTERS_Update);
+      this.ID_MENUITEM_LISTCTX_LAYERFILTERS.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_LAYERFILTERS_Update);
       // 
       // menuItem1
       // 
@@ -501,14 +501,14 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_MENUITEM_LISTCTX_SAVELAYERSTATES.Index = 33;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_SAVELAYERSTATES, "ID_MENUITEM_LISTCTX_SAVELAYERSTATES");
-      this.ID_MENUITEM_LISTCTX_SAVELAYERSTATES.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_SAVELAYERSTATES_Update);
+      this.ID_MENUITEM_LISTCTX_SAVELAYERSTATES.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_SAVELAYERSTATES_Update);
       this.ID_MENUITEM_LISTCTX_SAVELAYERSTATES.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_SAVELAYERSTATES_Click);
       // 
       // ID_MENUITEM_LISTCTX_RESTORELAYERSTATE
       // 
       this.ID_MENUITEM_LISTCTX_RESTORELAYERSTATE.Index = 34;
       resources.ApplyResources(this.ID_MENUITEM_LISTCTX_RESTORELAYERSTATE, "ID_MENUITEM_LISTCTX_RESTORELAYERSTATE");
-      this.ID_MENUITEM_LISTCTX_RESTORELAYERSTATE.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_LISTCTX_RESTORELAYERSTATE_Update);
+      this.ID_MENUITEM_LISTCTX_RESTORELAYERSTATE.Update += new UpdateUIHandler(this.ID_MENUITEM_LISTCTX_RESTORELAYERSTATE_Update);
       this.ID_MENUITEM_LISTCTX_RESTORELAYERSTATE.Click += new System.EventHandler(this.ID_MENUITEM_LISTCTX_LAYERSTATEMANAGER_Click);
       // 
       // cmTreeView_
@@ -540,7 +540,7 @@ namespace Autodesk.AutoCAD.LayerManager {
                               this.ID_MENUITEM_TREECTX_VISIBILITY_THAWED,
                               this.ID_MENUITEM_TREECTX_VISIBILITY_FROZEN});
       resources.ApplyResources(this.ID_MENUITEM_TREECTX_VISIBILITY, "ID_MENUITEM_TREECTX_VISIBILITY");
-      this.ID_MENUITEM_TREECTX_VISIBILITY.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_TREECTX_VISIBILITY_Update);
+      this.ID_MENUITEM_TREECTX_VISIBILITY.Update += new UpdateUIHandler(this.ID_MENUITEM_TREECTX_VISIBILITY_Update);
       // 
       // ID_MENUITEM_TREECTX_VISIBILITY_ON
       // 
@@ -574,7 +574,7 @@ namespace Autodesk.AutoCAD.LayerManager {
                               this.ID_MENUITEM_TREECTX_LOCK_LOCK,
                               this.ID_MENUITEM_TREECTX_LOCK_UNLOCK});
       resources.ApplyResources(this.ID_MENUITEM_TREECTX_LOCK, "ID_MENUITEM_TREECTX_LOCK");
-      this.ID_MENUITEM_TREECTX_LOCK.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_TREECTX_LOCK_Update);
+      this.ID_MENUITEM_TREECTX_LOCK.Update += new UpdateUIHandler(this.ID_MENUITEM_TREECTX_LOCK_Update);
       // 
       // ID_MENUITEM_TREECTX_LOCK_LOCK
       // 
@@ -596,7 +596,7 @@ namespace Autodesk.AutoCAD.LayerManager {
                               this.ID_MENUITEM_TREECTX_VIEWPORT_FREEZE,
                               this.ID_MENUITEM_TREECTX_VIEWPORT_THAW});
       resources.ApplyResources(this.ID_MENUITEM_TREECTX_VIEWPORT, "ID_MENUITEM_TREECTX_VIEWPORT");
-      this.ID_MENUITEM_TREECTX_VIEWPORT.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_TREECTX_VIEWPORT_Update);
+      this.ID_MENUITEM_TREECTX_VIEWPORT.Update += new UpdateUIHandler(this.ID_MENUITEM_TREECTX_VIEWPORT_Update);
       // 
       // ID_MENUITEM_TREECTX_VIEWPORT_FREEZE
       // 
@@ -618,7 +618,7 @@ namespace Autodesk.AutoCAD.LayerManager {
                               this.ID_MENUITEM_TREECTX_ISOLATEGROUP_ALLVIEWPORTS,
                               this.ID_MENUITEM_TREECTX_ISOLATEGROUP_ACTIVEVIEWPORTONLY});
       resources.ApplyResources(this.ID_MENUITEM_TREECTX_ISOLATEGROUP, "ID_MENUITEM_TREECTX_ISOLATEGROUP");
-      this.ID_MENUITEM_TREECTX_ISOLATEGROUP.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_TREECTX_ISOLATEGROUP_Update);
+      this.ID_MENUITEM_TREECTX_ISOLATEGROUP.Update += new UpdateUIHandler(this.ID_MENUITEM_TREECTX_ISOLATEGROUP_Update);
       // 
       // ID_MENUITEM_TREECTX_ISOLATEGROUP_ALLVIEWPORTS
       // 
@@ -630,7 +630,7 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_MENUITEM_TREECTX_ISOLATEGROUP_ACTIVEVIEWPORTONLY.Index = 1;
       resources.ApplyResources(this.ID_MENUITEM_TREECTX_ISOLATEGROUP_ACTIVEVIEWPORTONLY, "ID_MENUITEM_TREECTX_ISOLATEGROUP_ACTIVEVIEWPORTONLY");
-      this.ID_MENUITEM_TREECTX_ISOLATEGROUP_ACTIVEVIEWPORTONLY.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_TREECTX_ISOLATEGROUP_ACTIVEVIEWPORTONLY_Update);
+      this.ID_MENUITEM_TREECTX_ISOLATEGROUP_ACTIVEVIEWPORTONLY.Update += new UpdateUIHandler(this.ID_MENUITEM_TREECTX_ISOLATEGROUP_ACTIVEVIEWPORTONLY_Update);
       this.ID_MENUITEM_TREECTX_ISOLATEGROUP_ACTIVEVIEWPORTONLY.Click += new System.EventHandler(this.ID_MENUITEM_TREECTX_ISOLATEGROUP_ACTIVEVIEWPORTONLY_Click);
       // 
       // menuItem13
@@ -642,21 +642,21 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_MENUITEM_TREECTX_NEWFILTER.Index = 5;
       resources.ApplyResources(this.ID_MENUITEM_TREECTX_NEWFILTER, "ID_MENUITEM_TREECTX_NEWFILTER");
-      this.ID_MENUITEM_TREECTX_NEWFILTER.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_TREECTX_NEWFILTER_Update);
+      this.ID_MENUITEM_TREECTX_NEWFILTER.Update += new UpdateUIHandler(this.ID_MENUITEM_TREECTX_NEWFILTER_Update);
       this.ID_MENUITEM_TREECTX_NEWFILTER.Click += new System.EventHandler(this.ID_MENUITEM_TREECTX_NEWFILTER_Click);
       // 
       // ID_MENUITEM_TREECTX_NEWGROUP
       // 
       this.ID_MENUITEM_TREECTX_NEWGROUP.Index = 6;
       resources.ApplyResources(this.ID_MENUITEM_TREECTX_NEWGROUP, "ID_MENUITEM_TREECTX_NEWGROUP");
-      this.ID_MENUITEM_TREECTX_NEWGROUP.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_TREECTX_NEWGROUP_Update);
+      this.ID_MENUITEM_TREECTX_NEWGROUP.Update += new UpdateUIHandler(this.ID_MENUITEM_TREECTX_NEWGROUP_Update);
       this.ID_MENUITEM_TREECTX_NEWGROUP.Click += new System.EventHandler(this.ID_MENUITEM_TREECTX_NEWGROUP_Click);
       // 
       // ID_MENUITEM_TREECTX_CONVERTFILTERTOGROUP
       // 
       this.ID_MENUITEM_TREECTX_CONVERTFILTERTOGROUP.Index = 7;
       resources.ApplyResources(this.ID_MENUITEM_TREECTX_CONVERTFILTERTOGROUP, "ID_MENUITEM_TREECTX_CONVERTFILTERTOGROUP");
-      this.ID_MENUITEM_TREECTX_CONVERTFILTERTOGROUP.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_TREECTX_CONVERTFILTERTOGROUP_Update);
+      this.ID_MENUITEM_TREECTX_CONVERTFILTERTOGROUP.Update += new UpdateUIHandler(this.ID_MENUITEM_TREECTX_CONVERTFILTERTOGROUP_Update);
       this.ID_MENUITEM_TREECTX_CONVERTFILTERTOGROUP.Click += new System.EventHandler(this.ID_MENUITEM_TREECTX_CONVERTFILTERTOGROUP_Click);
       // 
       // menuItem11
@@ -668,14 +668,14 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_MENUITEM_TREECTX_RENAME.Index = 9;
       resources.ApplyResources(this.ID_MENUITEM_TREECTX_RENAME, "ID_MENUITEM_TREECTX_RENAME");
-      this.ID_MENUITEM_TREECTX_RENAME.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_TREECTX_RENAME_Update);
+      this.ID_MENUITEM_TREECTX_RENAME.Update += new UpdateUIHandler(this.ID_MENUITEM_TREECTX_RENAME_Update);
       this.ID_MENUITEM_TREECTX_RENAME.Click += new System.EventHandler(this.ID_MENUITEM_TREECTX_RENAME_Click);
       // 
       // ID_MENUITEM_TREECTX_DELETE
       // 
       this.ID_MENUITEM_TREECTX_DELETE.Index = 10;
       resources.ApplyResources(this.ID_MENUITEM_TREECTX_DELETE, "ID_MENUITEM_TREECTX_DELETE");
-      this.ID_MENUITEM_TREECTX_DELETE.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_TREECTX_DELETE_Update);
+      this.ID_MENUITEM_TREECTX_DELETE.Update += new UpdateUIHandler(this.ID_MENUITEM_TREECTX_DELETE_Update);
       this.ID_MENUITEM_TREECTX_DELETE.Click += new System.EventHandler(this.ID_MENUITEM_TREECTX_DELETE_Click);
       // 
       // menuItem12
@@ -687,7 +687,7 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_MENUITEM_TREECTX_PROPERTIES.Index = 12;
       resources.ApplyResources(this.ID_MENUITEM_TREECTX_PROPERTIES, "ID_MENUITEM_TREECTX_PROPERTIES");
-      this.ID_MENUITEM_TREECTX_PROPERTIES.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_TREECTX_PROPERTIES_Update);
+      this.ID_MENUITEM_TREECTX_PROPERTIES.Update += new UpdateUIHandler(this.ID_MENUITEM_TREECTX_PROPERTIES_Update);
       this.ID_MENUITEM_TREECTX_PROPERTIES.Click += new System.EventHandler(this.ID_MENUITEM_TREECTX_PROPERTIES_Click);
       // 
       // ID_MENUITEM_TREECTX_SELECTLAYERS
@@ -698,7 +698,7 @@ namespace Autodesk.AutoCAD.LayerManager {
                               this.ID_MENUITEM_TREECTX_SELECTLAYERS_ADD,
                               this.ID_MENUITEM_TREECTX_SELECTLAYERS_REPLACE});
       resources.ApplyResources(this.ID_MENUITEM_TREECTX_SELECTLAYERS, "ID_MENUITEM_TREECTX_SELECTLAYERS");
-      this.ID_MENUITEM_TREECTX_SELECTLAYERS.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_MENUITEM_TREECTX_SELECTLAYERS_Update);
+      this.ID_MENUITEM_TREECTX_SELECTLAYERS.Update += new UpdateUIHandler(this.ID_MENUITEM_TREECTX_SELECTLAYERS_Update);
       // 
       // ID_MENUITEM_TREECTX_SELECTLAYERS_ADD
       // 
@@ -750,7 +750,7 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_LISTHEADERCTX_STATUS.Index = 0;
       resources.ApplyResources(this.ID_LISTHEADERCTX_STATUS, "ID_LISTHEADERCTX_STATUS");
-      this.ID_LISTHEADERCTX_STATUS.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_STATUS_Update);
+      this.ID_LISTHEADERCTX_STATUS.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_STATUS_Update);
       this.ID_LISTHEADERCTX_STATUS.Click += new System.EventHandler(this.ID_LISTHEADERCTX_STATUS_Click);
       // 
       // ID_LISTHEADERCTX_NAME
@@ -763,119 +763,119 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_LISTHEADERCTX_ON.Index = 2;
       resources.ApplyResources(this.ID_LISTHEADERCTX_ON, "ID_LISTHEADERCTX_ON");
-      this.ID_LISTHEADERCTX_ON.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_ON_Update);
+      this.ID_LISTHEADERCTX_ON.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_ON_Update);
       this.ID_LISTHEADERCTX_ON.Click += new System.EventHandler(this.ID_LISTHEADERCTX_ON_Click);
       // 
       // ID_LISTHEADERCTX_FREEZE
       // 
       this.ID_LISTHEADERCTX_FREEZE.Index = 3;
       resources.ApplyResources(this.ID_LISTHEADERCTX_FREEZE, "ID_LISTHEADERCTX_FREEZE");
-      this.ID_LISTHEADERCTX_FREEZE.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_FREEZE_Update);
+      this.ID_LISTHEADERCTX_FREEZE.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_FREEZE_Update);
       this.ID_LISTHEADERCTX_FREEZE.Click += new System.EventHandler(this.ID_LISTHEADERCTX_FREEZE_Click);
       // 
       // ID_LISTHEADERCTX_LOCK
       // 
       this.ID_LISTHEADERCTX_LOCK.Index = 4;
       resources.ApplyResources(this.ID_LISTHEADERCTX_LOCK, "ID_LISTHEADERCTX_LOCK");
-      this.ID_LISTHEADERCTX_LOCK.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_LOCK_Update);
+      this.ID_LISTHEADERCTX_LOCK.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_LOCK_Update);
       this.ID_LISTHEADERCTX_LOCK.Click += new System.EventHandler(this.ID_LISTHEADERCTX_LOCK_Click);
       // 
       // ID_LISTHEADERCTX_COLOR
       // 
       this.ID_LISTHEADERCTX_COLOR.Index = 5;
       resources.ApplyResources(this.ID_LISTHEADERCTX_COLOR, "ID_LISTHEADERCTX_COLOR");
-      this.ID_LISTHEADERCTX_COLOR.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_COLOR_Update);
+      this.ID_LISTHEADERCTX_COLOR.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_COLOR_Update);
       this.ID_LISTHEADERCTX_COLOR.Click += new System.EventHandler(this.ID_LISTHEADERCTX_COLOR_Click);
       // 
       // ID_LISTHEADERCTX_LINETYPE
       // 
       this.ID_LISTHEADERCTX_LINETYPE.Index = 6;
       resources.ApplyResources(this.ID_LISTHEADERCTX_LINETYPE, "ID_LISTHEADERCTX_LINETYPE");
-      this.ID_LISTHEADERCTX_LINETYPE.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_LINETYPE_Update);
+      this.ID_LISTHEADERCTX_LINETYPE.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_LINETYPE_Update);
       this.ID_LISTHEADERCTX_LINETYPE.Click += new System.EventHandler(this.ID_LISTHEADERCTX_LINETYPE_Click);
       // 
       // ID_LISTHEADERCTX_LINEWEIGHT
       // 
       this.ID_LISTHEADERCTX_LINEWEIGHT.Index = 7;
       resources.ApplyResources(this.ID_LISTHEADERCTX_LINEWEIGHT, "ID_LISTHEADERCTX_LINEWEIGHT");
-      this.ID_LISTHEADERCTX_LINEWEIGHT.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_LINEWEIGHT_Update);
+      this.ID_LISTHEADERCTX_LINEWEIGHT.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_LINEWEIGHT_Update);
       this.ID_LISTHEADERCTX_LINEWEIGHT.Click += new System.EventHandler(this.ID_LISTHEADERCTX_LINEWEIGHT_Click);
       // 
       // ID_LISTHEADERCTX_TRANSPARENCY
       // 
       this.ID_LISTHEADERCTX_TRANSPARENCY.Index = 8;
       resources.ApplyResources(this.ID_LISTHEADERCTX_TRANSPARENCY, "ID_LISTHEADERCTX_TRANSPARENCY");
-      this.ID_LISTHEADERCTX_TRANSPARENCY.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_TRANSPARENCY_Update);
+      this.ID_LISTHEADERCTX_TRANSPARENCY.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_TRANSPARENCY_Update);
       this.ID_LISTHEADERCTX_TRANSPARENCY.Click += new System.EventHandler(this.ID_LISTHEADERCTX_TRANSPARENCY_Click);
       // 
       // ID_LISTHEADERCTX_PLOTSTYLE
       // 
       this.ID_LISTHEADERCTX_PLOTSTYLE.Index = 9;
       resources.ApplyResources(this.ID_LISTHEADERCTX_PLOTSTYLE, "ID_LISTHEADERCTX_PLOTSTYLE");
-      this.ID_LISTHEADERCTX_PLOTSTYLE.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_PLOTSTYLE_Update);
+      this.ID_LISTHEADERCTX_PLOTSTYLE.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_PLOTSTYLE_Update);
       this.ID_LISTHEADERCTX_PLOTSTYLE.Click += new System.EventHandler(this.ID_LISTHEADERCTX_PLOTSTYLE_Click);
       // 
       // ID_LISTHEADERCTX_PLOT
       // 
       this.ID_LISTHEADERCTX_PLOT.Index = 10;
       resources.ApplyResources(this.ID_LISTHEADERCTX_PLOT, "ID_LISTHEADERCTX_PLOT");
-      this.ID_LISTHEADERCTX_PLOT.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_PLOT_Update);
+      this.ID_LISTHEADERCTX_PLOT.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_PLOT_Update);
       this.ID_LISTHEADERCTX_PLOT.Click += new System.EventHandler(this.ID_LISTHEADERCTX_PLOT_Click);
       // 
       // ID_LISTHEADERCTX_NEWVPFREEZE
       // 
       this.ID_LISTHEADERCTX_NEWVPFREEZE.Index = 11;
       resources.ApplyResources(this.ID_LISTHEADERCTX_NEWVPFREEZE, "ID_LISTHEADERCTX_NEWVPFREEZE");
-      this.ID_LISTHEADERCTX_NEWVPFREEZE.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_NEWVPFREEZE_Update);
+      this.ID_LISTHEADERCTX_NEWVPFREEZE.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_NEWVPFREEZE_Update);
       this.ID_LISTHEADERCTX_NEWVPFREEZE.Click += new System.EventHandler(this.ID_LISTHEADERCTX_NEWVPFREEZE_Click);
       // 
       // ID_LISTHEADERCTX_CURRENTVPFREEZE
       // 
       this.ID_LISTHEADERCTX_CURRENTVPFREEZE.Index = 12;
       resources.ApplyResources(this.ID_LISTHEADERCTX_CURRENTVPFREEZE, "ID_LISTHEADERCTX_CURRENTVPFREEZE");
-      this.ID_LISTHEADERCTX_CURRENTVPFREEZE.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_CURRENTVPFREEZE_Update);
+      this.ID_LISTHEADERCTX_CURRENTVPFREEZE.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_CURRENTVPFREEZE_Update);
       this.ID_LISTHEADERCTX_CURRENTVPFREEZE.Click += new System.EventHandler(this.ID_LISTHEADERCTX_CURRENTVPFREEZE_Click);
       // 
       // ID_LISTHEADERCTX_VPCOLOR
       // 
       this.ID_LISTHEADERCTX_VPCOLOR.Index = 13;
       resources.ApplyResources(this.ID_LISTHEADERCTX_VPCOLOR, "ID_LISTHEADERCTX_VPCOLOR");
-      this.ID_LISTHEADERCTX_VPCOLOR.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_VPCOLOR_Update);
+      this.ID_LISTHEADERCTX_VPCOLOR.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_VPCOLOR_Update);
       this.ID_LISTHEADERCTX_VPCOLOR.Click += new System.EventHandler(this.ID_LISTHEADERCTX_VPCOLOR_Click);
       // 
       // ID_LISTHEADERCTX_VPLINETYPE
       // 
       this.ID_LISTHEADERCTX_VPLINETYPE.Index = 14;
       resources.ApplyResources(this.ID_LISTHEADERCTX_VPLINETYPE, "ID_LISTHEADERCTX_VPLINETYPE");
-      this.ID_LISTHEADERCTX_VPLINETYPE.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_VPLINETYPE_Update);
+      this.ID_LISTHEADERCTX_VPLINETYPE.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_VPLINETYPE_Update);
       this.ID_LISTHEADERCTX_VPLINETYPE.Click += new System.EventHandler(this.ID_LISTHEADERCTX_VPLINETYPE_Click);
       // 
       // ID_LISTHEADERCTX_VPLINEWEIGHT
       // 
       this.ID_LISTHEADERCTX_VPLINEWEIGHT.Index = 15;
       resources.ApplyResources(this.ID_LISTHEADERCTX_VPLINEWEIGHT, "ID_LISTHEADERCTX_VPLINEWEIGHT");
-      this.ID_LISTHEADERCTX_VPLINEWEIGHT.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_VPLINEWEIGHT_Update);
+      this.ID_LISTHEADERCTX_VPLINEWEIGHT.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_VPLINEWEIGHT_Update);
       this.ID_LISTHEADERCTX_VPLINEWEIGHT.Click += new System.EventHandler(this.ID_LISTHEADERCTX_VPLINEWEIGHT_Click);
       // 
       // ID_LISTHEADERCTX_VPTRANSPARENCY
       // 
       this.ID_LISTHEADERCTX_VPTRANSPARENCY.Index = 16;
       resources.ApplyResources(this.ID_LISTHEADERCTX_VPTRANSPARENCY, "ID_LISTHEADERCTX_VPTRANSPARENCY");
-      this.ID_LISTHEADERCTX_VPTRANSPARENCY.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_VPTRANSPARENCY_Update);
+      this.ID_LISTHEADERCTX_VPTRANSPARENCY.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_VPTRANSPARENCY_Update);
       this.ID_LISTHEADERCTX_VPTRANSPARENCY.Click += new System.EventHandler(this.ID_LISTHEADERCTX_VPTRANSPARENCY_Click);
       // 
       // ID_LISTHEADERCTX_VPPLOTSTYLE
       // 
       this.ID_LISTHEADERCTX_VPPLOTSTYLE.Index = 17;
       resources.ApplyResources(this.ID_LISTHEADERCTX_VPPLOTSTYLE, "ID_LISTHEADERCTX_VPPLOTSTYLE");
-      this.ID_LISTHEADERCTX_VPPLOTSTYLE.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_VPPLOTSTYLE_Update);
+      this.ID_LISTHEADERCTX_VPPLOTSTYLE.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_VPPLOTSTYLE_Update);
       this.ID_LISTHEADERCTX_VPPLOTSTYLE.Click += new System.EventHandler(this.ID_LISTHEADERCTX_VPPLOTSTYLE_Click);
       // 
       // ID_LISTHEADERCTX_DESCRIPTION
       // 
       this.ID_LISTHEADERCTX_DESCRIPTION.Index = 18;
       resources.ApplyResources(this.ID_LISTHEADERCTX_DESCRIPTION, "ID_LISTHEADERCTX_DESCRIPTION");
-      this.ID_LISTHEADERCTX_DESCRIPTION.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_DESCRIPTION_Update);
+      this.ID_LISTHEADERCTX_DESCRIPTION.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_DESCRIPTION_Update);
       this.ID_LISTHEADERCTX_DESCRIPTION.Click += new System.EventHandler(this.ID_LISTHEADERCTX_DESCRIPTION_Click);
       // 
       // menuItem21
@@ -922,7 +922,7 @@ namespace Autodesk.AutoCAD.LayerManager {
       // 
       this.ID_LISTHEADERCTX_FREEZECOLUMN.Index = 26;
       resources.ApplyResources(this.ID_LISTHEADERCTX_FREEZECOLUMN, "ID_LISTHEADERCTX_FREEZECOLUMN");
-      this.ID_LISTHEADERCTX_FREEZECOLUMN.Update += new Autodesk.AutoCAD.Windows.UpdateUIHandler(this.ID_LISTHEADERCTX_FREEZECOLUMN_Update);
+      this.ID_LISTHEADERCTX_FREEZECOLUMN.Update += new UpdateUIHandler(this.ID_LISTHEADERCTX_FREEZECOLUMN_Update);
       this.ID_LISTHEADERCTX_FREEZECOLUMN.Click += new System.EventHandler(this.ID_LISTHEADERCTX_FREEZECOLUMN_Click);
       // 
       // menuItem19
@@ -1017,7 +1017,7 @@ namespace Autodesk.AutoCAD.LayerManager {
       this.gridLayers_.Scroll += new System.Windows.Forms.ScrollEventHandler(this.gridLayers_Scroll);
       this.gridLayers_.GiveFeedback += new System.Windows.Forms.GiveFeedbackEventHandler(this.gridLayers_GiveFeedback);
       this.gridLayers_.QueryContinueDrag += new System.Windows.Forms.QueryContinueDragEventHandler(this.gridLayers_QueryContinueDrag);
-      this.gridLayers_.ContextMenuPopping += new Autodesk.AutoCAD.Windows.BaseGrid.ContextMenuPoppingHandler(this.gridLayers__ContextMenuPopping);
+      this.gridLayers_.ContextMenuPopping += new BaseGrid.ContextMenuPoppingHandler(this.gridLayers__ContextMenuPopping);
       // 
       // splitter_
       // 

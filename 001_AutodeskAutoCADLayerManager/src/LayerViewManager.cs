@@ -1186,7 +1186,7 @@ namespace Autodesk.AutoCAD.LayerManager
 		{
 			foreach (LayerRecord lr in allLayers_)
 			{
-				if (string.Compare(lr.Name, name, true) == 0)
+				if (string.Compare((string)lr.Name, name, true) == 0)
 					return lr;
 			}
 
@@ -1198,7 +1198,7 @@ namespace Autodesk.AutoCAD.LayerManager
 			for (int i = 0; i < allLayers_.Count; i++)
 			{
 				LayerRecord lr = (LayerRecord)allLayers_[i];
-				if (string.Compare(lr.Name, name, true) == 0)
+				if (string.Compare((string)lr.Name, name, true) == 0)
 				{
 					allLayers_.RemoveAt(i);
 					return;

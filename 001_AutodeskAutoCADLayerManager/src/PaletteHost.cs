@@ -233,7 +233,7 @@ namespace Autodesk.AutoCAD.LayerManager
     /// <summary>
     /// implemented by proxy to base class
     /// </summary>
-    bool ILayerManagerControlHost.KeepFocus { set { KeepFocus = value; } }
+    bool ILayerManagerControlHost.KeepFocus { get { return KeepFocus; } set { KeepFocus = value; } }
 
     private const string MODELESS_PREFS = "ModelessPrefs";
 

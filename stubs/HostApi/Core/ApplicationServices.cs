@@ -23,8 +23,13 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public static void SetSystemVariable(string name, object value)
         {
+            object old;
+            bool changed = !SystemVariables.TryGetValue(name, out old) || !Equals(old, value);
             SystemVariables[name] = value;
+            OnSystemVariableSet(name, changed);
         }
+
+        static partial void OnSystemVariableSet(string name, bool changed);
     }
 
     public partial class DocumentCollection : IEnumerable
@@ -39,10 +44,13 @@ namespace Autodesk.AutoCAD.ApplicationServices
             var doc = new Document(new Database(), "Drawing" + (documents_.Count + 1) + ".dwg");
             documents_.Add(doc);
             MdiActiveDocument = doc;
+            OnDocumentAdded(doc);
             return doc;
         }
 
         public IEnumerator GetEnumerator() => documents_.GetEnumerator();
+
+        partial void OnDocumentAdded(Document doc);
     }
 
     public partial class Document

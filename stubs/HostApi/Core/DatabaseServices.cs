@@ -262,6 +262,8 @@ namespace Autodesk.AutoCAD.Runtime
         WasErased = 84,
         DuplicateRecordName = 118,
         NotApplicable = 3,
+        NullObjectPointer = 7,
+        BufferTooSmall = 9,
     }
 
     public partial class Exception : System.Exception

@@ -1,0 +1,276 @@
+// Stand-in for the CAD host's window classes (Autodesk.AutoCAD.Windows and .Data): the palette set as a
+// WinForms form, the main window, the host's colour, linetype, lineweight, plot-style and transparency
+// dialogs, and the bindable data-item collections. Plain objects that keep what is set on them.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using Autodesk.AutoCAD.DatabaseServices;
+
+namespace Autodesk.AutoCAD.Windows
+{
+    [Flags]
+    public enum PaletteSetStyles
+    {
+        ShowPropertiesMenu = 2,
+        ShowAutoHideButton = 4,
+        ShowCloseButton = 8,
+        NameEditable = 16,
+        ShowTabForSingle = 64,
+        UsePaletteNameAsTitleForSingle = 128,
+        Snappable = 256,
+        NotifyOnCancel = 512,
+        PauseAutoRollupForChildModalDialog = 1024,
+        SingleRowDock = 4096,
+    }
+
+    [Flags]
+    public enum DockSides
+    {
+        None = 0,
+        Left = 4096,
+        Right = 8192,
+        Top = 16384,
+        Bottom = 32768,
+    }
+
+    public enum StateEventIndex
+    {
+        Show = 0,
+        Hide = 1,
+        ThemeChange = 2,
+    }
+
+    public enum ColorThemeEnum
+    {
+        Dark = 0,
+        Light = 1,
+    }
+
+    public delegate void PaletteSetStateEventHandler(object sender, PaletteSetStateEventArgs e);
+
+    public partial class PaletteSetStateEventArgs : EventArgs
+    {
+        public PaletteSetStateEventArgs(StateEventIndex newState) { NewState = newState; }
+        public StateEventIndex NewState { get; }
+    }
+
+    // A dockable palette: here a form that holds the palettes added to it and tells when it is shown or hidden.
+    public partial class PaletteSet : Form
+    {
+        readonly Dictionary<ColorThemeEnum, Icon> themedIcons_ = new Dictionary<ColorThemeEnum, Icon>();
+
+        public PaletteSet(string name, Guid toolId)
+        {
+            Name = name;
+            Text = name;
+            ToolId = toolId;
+        }
+
+        public event PaletteSetStateEventHandler StateChanged;
+
+        public Guid ToolId { get; }
+        public PaletteSetStyles Style { get; set; }
+        public new DockSides Dock { get; set; }
+        public bool RolledUp { get; set; }
+        public bool KeepFocus { get; set; }
+
+        public void Add(string name, Control control)
+        {
+            control.Dock = DockStyle.Fill;
+            control.Name = name;
+            Controls.Add(control);
+        }
+
+        public void SetThemedIcon(Icon icon, ColorThemeEnum theme)
+        {
+            themedIcons_[theme] = icon;
+            if (theme == ColorThemeEnum.Light && icon != null)
+                Icon = icon;
+        }
+
+        public Icon GetThemedIcon(ColorThemeEnum theme)
+        {
+            Icon icon;
+            return themedIcons_.TryGetValue(theme, out icon) ? icon : null;
+        }
+
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            OnStateChanged(Visible ? StateEventIndex.Show : StateEventIndex.Hide);
+        }
+
+        // The host raises ThemeChange when the user switches the colour theme.
+        public void OnStateChanged(StateEventIndex state)
+        {
+            StateChanged?.Invoke(this, new PaletteSetStateEventArgs(state));
+        }
+    }
+
+    // The host's main window.
+    public partial class Window
+    {
+        internal Window() { }
+
+        public IntPtr Handle => IntPtr.Zero;
+        public Point Location { get; set; }
+        public Size Size { get; set; }
+    }
+
+    public static partial class WindowExtension
+    {
+        public static Point GetLocation(this Window window) => window.Location;
+
+        public static Size GetSize(this Window window) => window.Size;
+    }
+
+    // The host's own modal dialogs. Whoever stands for the user answers through HostDialog.Answer, which
+    // may change the dialog's values; with no answer the dialog is cancelled.
+    public static partial class HostDialog
+    {
+        public static Func<object, DialogResult> Answer { get; set; }
+
+        internal static DialogResult Show(object dialog) => Answer != null ? Answer(dialog) : DialogResult.Cancel;
+    }
+
+    public partial class ColorDialog
+    {
+        [Flags]
+        public enum ColorTabs
+        {
+            ACITab = 1,
+            TrueColorTab = 2,
+            ColorBookTab = 4,
+        }
+
+        public bool IncludeByBlockByLayer { get; set; }
+        public ColorTabs DialogTabs { get; private set; }
+        public Autodesk.AutoCAD.Colors.Color Color { get; set; }
+
+        public void SetDialogTabs(ColorTabs value) { DialogTabs = value; }
+
+        public DialogResult ShowDialog() => HostDialog.Show(this);
+    }
+
+    public partial class LinetypeDialog
+    {
+        public bool IncludeByBlockByLayer { get; set; }
+        public ObjectId Linetype { get; set; }
+
+        public DialogResult ShowDialog() => HostDialog.Show(this);
+    }
+
+    public partial class LineWeightDialog
+    {
+        public bool IncludeByBlockByLayer { get; set; }
+        public LineWeight LineWeight { get; set; }
+
+        public DialogResult ShowDialog() => HostDialog.Show(this);
+    }
+
+    public partial class PlotStyleDialog
+    {
+        public bool IncludeByBlockByLayer { get; set; }
+        public string PlotStyle { get; set; }
+
+        public DialogResult ShowDialog() => HostDialog.Show(this);
+    }
+
+    public partial class LayerTransparencyDialog
+    {
+        public uint Percent { get; set; }
+
+        public DialogResult ShowDialog() => HostDialog.Show(this);
+    }
+}
+
+namespace Autodesk.AutoCAD.Windows.Data
+{
+    // An item of a bindable collection: a drawing object seen through its properties.
+    public partial interface IDataItem : ICustomTypeDescriptor, INotifyPropertyChanged
+    {
+        ObjectId ObjectId { get; }
+    }
+
+    public delegate void NotifyCollectionItemsChangedEventHandler(object sender, NotifyCollectionItemsChangedEventArgs e);
+
+    public partial class NotifyCollectionItemsChangedEventArgs : EventArgs
+    {
+        public NotifyCollectionItemsChangedEventArgs(IList items) { Items = items; }
+        public IList Items { get; }
+    }
+
+    // The bindable items the host keeps for the drawing (layers, layer filters, ...), with the current one.
+    public partial class DataItemCollection : IEnumerable, INotifyCollectionChanged, INotifyPropertyChanged
+    {
+        readonly List<IDataItem> items_ = new List<IDataItem>();
+        IDataItem currentItem_;
+        bool active_;
+
+        public event NotifyCollectionChangedEventHandler CollectionChanged;
+        public event NotifyCollectionItemsChangedEventHandler ItemsChanged;
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public int Count => items_.Count;
+
+        public IDataItem this[int index] => items_[index];
+
+        public bool Active
+        {
+            get { return active_; }
+            set
+            {
+                active_ = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Active"));
+            }
+        }
+
+        public IDataItem CurrentItem
+        {
+            get { return currentItem_; }
+            set
+            {
+                currentItem_ = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("CurrentItem"));
+            }
+        }
+
+        public void Add(IDataItem item)
+        {
+            items_.Add(item);
+            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, items_.Count - 1));
+        }
+
+        public void Remove(IDataItem item)
+        {
+            int index = items_.IndexOf(item);
+            if (index < 0)
+                return;
+            items_.RemoveAt(index);
+            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
+        }
+
+        public void Reset(IEnumerable<IDataItem> items)
+        {
+            items_.Clear();
+            items_.AddRange(items);
+            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
+        public void RaiseItemsChanged(IList items) { ItemsChanged?.Invoke(this, new NotifyCollectionItemsChangedEventArgs(items)); }
+
+        public IEnumerator GetEnumerator() => items_.GetEnumerator();
+    }
+}
+
+namespace Autodesk.AutoCAD.Windows.ToolPalette
+{
+    // Named only by using directives of the Layer Properties Manager.
+    public static partial class ToolPaletteNamespace
+    {
+    }
+}
