@@ -55,7 +55,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var obj = Object;
             if (obj == null || (obj.IsErased && !openErased))
                 throw new Autodesk.AutoCAD.Runtime.Exception(Autodesk.AutoCAD.Runtime.ErrorStatus.WasErased);
-            obj.IsWriteEnabled = mode == OpenMode.ForWrite;
+            if (mode == OpenMode.ForWrite)
+                obj.IsWriteEnabled = true;
             return obj;
         }
 
@@ -570,10 +571,23 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public static bool IsLayerDefpointsName(string name) => string.Equals(name, LayerDefpointsName, StringComparison.OrdinalIgnoreCase);
     }
 
-    public abstract partial class HostApplicationServices
+    // The services of the running host; the working database is the active drawing's unless one is set.
+    public partial class HostApplicationServices
     {
-        public static HostApplicationServices Current { get; set; }
+        static Database workingDatabase_;
 
-        public static Database WorkingDatabase { get; set; }
+        protected HostApplicationServices() { }
+
+        public static HostApplicationServices Current { get; set; } = new HostApplicationServices();
+
+        public static Database WorkingDatabase
+        {
+            get
+            {
+                var doc = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
+                return workingDatabase_ ?? doc?.Database;
+            }
+            set { workingDatabase_ = value; }
+        }
     }
 }

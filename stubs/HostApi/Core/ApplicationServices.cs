@@ -11,7 +11,14 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public static partial class Application
     {
         static readonly DocumentCollection documentManager_ = new DocumentCollection();
-        internal static readonly Dictionary<string, object> SystemVariables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        internal static readonly Dictionary<string, object> SystemVariables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
+        {
+            // The values a session starts with, for the variables the plug-ins read.
+            { "TILEMODE", (short)1 }, { "CVPORT", (short)2 }, { "REGENMODE", (short)1 }, { "LWUNITS", (short)1 },
+            { "NOMUTT", (short)0 }, { "CLEANSCREENSTATE", (short)0 }, { "LAYERMANAGERSTATE", (short)0 },
+            { "LAYERFILTERALERT", (short)2 }, { "LAYEREVAL", (short)0 }, { "LAYEREVALCTL", (short)1 },
+            { "LAYERNOTIFY", (short)0 }, { "SHOWLAYERUSAGE", (short)0 }, { "LAYLOCKFADECTL", (short)50 },
+        };
 
         public static DocumentCollection DocumentManager => documentManager_;
 
@@ -24,7 +31,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static void SetSystemVariable(string name, object value)
         {
             object old;
-            bool changed = !SystemVariables.TryGetValue(name, out old) || !Equals(old, value);
+            // A variable keeps its type, as the host converts the value given to it.
+            if (SystemVariables.TryGetValue(name, out old) && old is IConvertible && value is IConvertible && old.GetType() != value.GetType())
+                value = Convert.ChangeType(value, old.GetType());
+            bool changed = old == null || !Equals(old, value);
             SystemVariables[name] = value;
             OnSystemVariableSet(name, changed);
         }

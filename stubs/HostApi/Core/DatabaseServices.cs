@@ -108,6 +108,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public ObjectId Add(SymbolTableRecord record)
         {
+            if (record.Name != null && Has(record.Name))
+                throw new Autodesk.AutoCAD.Runtime.Exception(Autodesk.AutoCAD.Runtime.ErrorStatus.DuplicateRecordName);
             var id = Database.AddObject(record, ObjectId);
             Records.Add(id);
             return id;
@@ -139,6 +141,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var layer0 = new LayerTableRecord { Name = "0" };
             var layers = (LayerTable)LayerTableId.Object;
             Clayer = layers.Add(layer0);
+            layer0.LinetypeObjectId = ContinuousLinetype;
         }
 
         public TransactionManager TransactionManager { get; }
@@ -215,6 +218,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (!originals_.ContainsKey(id.Handle) && !added_.Contains(id))
                     originals_[id.Handle] = obj.Copy();
                 obj.IsWriteEnabled = true;
+                obj.IsModified = true;
             }
             return obj;
         }
@@ -225,10 +229,21 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 added_.Add(obj.ObjectId);
         }
 
+        // A nested transaction hands what it changed to the one around it, which can still abort it.
         public void Commit()
         {
             done_ = true;
             manager_.End(this);
+            var outer = manager_.TopTransaction;
+            if (outer != null)
+            {
+                foreach (var pair in originals_)
+                    if (!outer.originals_.ContainsKey(pair.Key))
+                        outer.originals_[pair.Key] = pair.Value;
+                outer.added_.AddRange(added_);
+            }
+            else
+                Close();
         }
 
         public void Abort()
@@ -242,6 +257,22 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             done_ = true;
             manager_.End(this);
+            Close();
+        }
+
+        // The objects opened for write are closed when the outermost transaction ends.
+        void Close()
+        {
+            foreach (var handle in originals_.Keys)
+            {
+                database_.Objects[handle].IsWriteEnabled = false;
+                database_.Objects[handle].IsModified = false;
+            }
+            foreach (var id in added_)
+            {
+                database_.Objects[id.Handle].IsWriteEnabled = false;
+                database_.Objects[id.Handle].IsModified = false;
+            }
         }
 
         public void Dispose()
