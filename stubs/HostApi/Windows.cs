@@ -48,6 +48,8 @@ namespace Autodesk.AutoCAD.Windows
     {
         Dark = 0,
         Light = 1,
+        eColorThemeDark = Dark,
+        eColorThemeLight = Light,
     }
 
     public delegate void PaletteSetStateEventHandler(object sender, PaletteSetStateEventArgs e);
