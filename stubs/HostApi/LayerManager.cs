@@ -232,34 +232,6 @@ namespace Autodesk.AutoCAD.LayerManager
         public IEnumerator GetEnumerator() => filters_.GetEnumerator();
     }
 
-    public static partial class LayerFilterCompareTool
-    {
-        // True when both filters are defined alike: kind, name, expression, layers of a group and nested filters.
-        public static bool CompareTo(LayerFilter a, LayerFilter b)
-        {
-            if (ReferenceEquals(a, b))
-                return true;
-            if (a == null || b == null || a.GetType() != b.GetType() || a.Name != b.Name || a.FilterExpression != b.FilterExpression)
-                return false;
-            var groupA = a as LayerGroup;
-            var groupB = b as LayerGroup;
-            if (groupA != null)
-            {
-                if (groupA.LayerIds.Count != groupB.LayerIds.Count)
-                    return false;
-                foreach (ObjectId id in groupA.LayerIds)
-                    if (!groupB.LayerIds.Contains(id))
-                        return false;
-            }
-            if (a.NestedFilters.Count != b.NestedFilters.Count)
-                return false;
-            for (int i = 0; i < a.NestedFilters.Count; i++)
-                if (!CompareTo(a.NestedFilters[i], b.NestedFilters[i]))
-                    return false;
-            return true;
-        }
-    }
-
     public partial class LayerFilterTree
     {
         public LayerFilterTree(LayerFilter root, LayerFilter current)
