@@ -62,8 +62,8 @@ namespace Autodesk.AutoCAD.LayerManager
         private FilterGrid gridFilter_;
         private System.Windows.Forms.Splitter splitter_; 
         private ContextMenu cmRowHeader_;
-        private MenuItem ID_FILTERCTX_DUPLICATE;
-        private MenuItem ID_FILTERCTX_DELETEROW;
+        private System.Windows.Forms.MenuItem ID_FILTERCTX_DUPLICATE;
+        private System.Windows.Forms.MenuItem ID_FILTERCTX_DELETEROW;
         private System.Windows.Forms.Button btnCancel_;
 		private Autodesk.AutoCAD.Internal.Forms.HelpProvider helpProvider_;
 

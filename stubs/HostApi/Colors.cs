@@ -40,6 +40,11 @@ namespace Autodesk.AutoCAD.Colors
         public byte Green { get; }
         public byte Blue { get; }
 
+        // A colour from a colour book keeps the book's name and its name in the book.
+        public string BookName { get; private set; }
+        public string ColorName { get; private set; }
+        public bool HasBookName => !string.IsNullOrEmpty(BookName);
+
         public bool IsByLayer => ColorMethod == ColorMethod.ByLayer;
         public bool IsByBlock => ColorMethod == ColorMethod.ByBlock;
         public bool IsByAci => ColorMethod == ColorMethod.ByAci;
@@ -58,6 +63,14 @@ namespace Autodesk.AutoCAD.Colors
         public static Color FromRgb(byte red, byte green, byte blue) => new Color(ColorMethod.ByColor, -1, red, green, blue);
 
         public static Color FromColor(System.Drawing.Color value) => FromRgb(value.R, value.G, value.B);
+
+        public static Color FromNames(string colorName, string bookName, byte red, byte green, byte blue)
+        {
+            var color = FromRgb(red, green, blue);
+            color.ColorName = colorName;
+            color.BookName = bookName;
+            return color;
+        }
 
         public System.Drawing.Color ColorValue => System.Drawing.Color.FromArgb(Red, Green, Blue);
 
@@ -94,7 +107,7 @@ namespace Autodesk.AutoCAD.Colors
         public override bool Equals(object obj)
         {
             var other = obj as Color;
-            return other != null && other.ColorMethod == ColorMethod && other.ColorIndex == ColorIndex && other.Red == Red && other.Green == Green && other.Blue == Blue;
+            return other != null && other.ColorMethod == ColorMethod && other.ColorIndex == ColorIndex && other.Red == Red && other.Green == Green && other.Blue == Blue && other.BookName == BookName && other.ColorName == ColorName;
         }
 
         public override int GetHashCode() => ((int)ColorMethod << 24) ^ (ColorIndex << 16) ^ (Red << 8) ^ Green ^ (Blue << 4);
