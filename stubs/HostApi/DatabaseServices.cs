@@ -241,6 +241,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             IsPlottable = true;
             IsReconciled = true;
             PlotStyleName = "Normal";
+            Description = "";
         }
 
         public bool IsOff { get; set; }

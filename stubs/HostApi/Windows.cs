@@ -198,6 +198,105 @@ namespace Autodesk.AutoCAD.Windows.Data
         ObjectId ObjectId { get; }
     }
 
+    // The bindable item of one drawing object: its public properties, where an object id reads as the item
+    // of the object it names; a layer's item adds its state in the current viewport. Whoever changes the
+    // object tells the item (NotifyChanged), which raises PropertyChanged.
+    public partial class DataItem : CustomTypeDescriptor, IDataItem
+    {
+        readonly DBObject object_;
+
+        public DataItem(DBObject dbObject) { object_ = dbObject; }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public ObjectId ObjectId => object_.ObjectId;
+
+        public DBObject Object => object_;
+
+        public void NotifyChanged(string propertyName) { PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName)); }
+
+        public override PropertyDescriptorCollection GetProperties() => GetProperties(null);
+
+        public override PropertyDescriptorCollection GetProperties(Attribute[] attributes)
+        {
+            var list = new List<PropertyDescriptor>();
+            foreach (PropertyDescriptor pd in TypeDescriptor.GetProperties(object_))
+                list.Add(new ItemProperty(pd.Name, pd.PropertyType, o => pd.GetValue(o)));
+            var layer = object_ as LayerTableRecord;
+            if (layer != null)
+                foreach (var extra in LayerExtras(layer))
+                    list.Add(extra);
+            return new PropertyDescriptorCollection(list.ToArray());
+        }
+
+        static IEnumerable<ItemProperty> LayerExtras(LayerTableRecord layer)
+        {
+            Func<LayerViewportProperties> vp = () =>
+            {
+                ObjectId id = CurrentViewportId(layer.Database);
+                return id.IsNull ? null : layer.GetViewportOverrides(id);
+            };
+            yield return new ItemProperty("IsFrozenInCurrentViewport", typeof(bool), o =>
+            {
+                ObjectId id = CurrentViewportId(layer.Database);
+                var viewport = id.IsValid ? id.GetObject(OpenMode.ForRead) as Viewport : null;
+                return viewport != null && viewport.IsLayerFrozenInViewport(layer.ObjectId);
+            });
+            yield return new ItemProperty("HasViewportOverrides", typeof(bool), o => vp() != null && layer.HasViewportOverrides(CurrentViewportId(layer.Database)));
+            yield return new ItemProperty("HasColorOverride", typeof(bool), o => vp() != null && vp().IsColorOverridden);
+            yield return new ItemProperty("ColorOverride", typeof(Autodesk.AutoCAD.Colors.Color), o => vp() != null ? vp().Color : layer.Color);
+            yield return new ItemProperty("HasLinetypeObjectIdOverride", typeof(bool), o => vp() != null && vp().IsLinetypeOverridden);
+            yield return new ItemProperty("LinetypeObjectIdOverride", typeof(ObjectId), o => vp() != null ? vp().LinetypeObjectId : layer.LinetypeObjectId);
+            yield return new ItemProperty("HasLineWeightOverride", typeof(bool), o => vp() != null && vp().IsLineWeightOverridden);
+            yield return new ItemProperty("LineWeightOverride", typeof(LineWeight), o => vp() != null ? vp().LineWeight : layer.LineWeight);
+            yield return new ItemProperty("HasTransparencyOverride", typeof(bool), o => vp() != null && vp().IsTransparencyOverridden);
+            yield return new ItemProperty("TransparencyOverride", typeof(Autodesk.AutoCAD.Colors.Transparency), o => vp() != null ? vp().Transparency : layer.Transparency);
+            yield return new ItemProperty("HasPlotStyleNameOverride", typeof(bool), o => vp() != null && vp().IsPlotStyleOverridden);
+            yield return new ItemProperty("PlotStyleNameOverride", typeof(string), o => vp() != null ? vp().PlotStyleName : layer.PlotStyleName);
+        }
+
+        static ObjectId CurrentViewportId(Database db)
+        {
+            if (db == null || db.TileMode)
+                return ObjectId.Null;
+            var doc = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.GetDocument(db);
+            return doc == null ? ObjectId.Null : doc.Editor.CurrentViewportObjectId;
+        }
+
+        // A read-only property of the item, read from its object; an object id reads as that object's item.
+        sealed class ItemProperty : PropertyDescriptor
+        {
+            readonly Type type_;
+            readonly Func<object, object> get_;
+
+            public ItemProperty(string name, Type type, Func<object, object> get) : base(name, null)
+            {
+                type_ = type;
+                get_ = get;
+            }
+
+            public override Type ComponentType => typeof(DataItem);
+            public override bool IsReadOnly => true;
+            public override Type PropertyType => type_ == typeof(ObjectId) ? typeof(IDataItem) : type_;
+            public override bool CanResetValue(object component) => false;
+            public override void ResetValue(object component) { }
+            public override void SetValue(object component, object value) { throw new NotSupportedException(); }
+            public override bool ShouldSerializeValue(object component) => false;
+
+            public override object GetValue(object component)
+            {
+                var item = (DataItem)component;
+                object value = get_(item.object_);
+                if (value is ObjectId)
+                {
+                    var id = (ObjectId)value;
+                    return id.IsValid ? new DataItem(id.GetObject(OpenMode.ForRead)) : null;
+                }
+                return value;
+            }
+        }
+    }
+
     public delegate void NotifyCollectionItemsChangedEventHandler(object sender, NotifyCollectionItemsChangedEventArgs e);
 
     public partial class NotifyCollectionItemsChangedEventArgs : EventArgs
