@@ -1384,7 +1384,7 @@ namespace Autodesk.AutoCAD.LayerManager
                         else if (string.Compare(col.DataPropertyName, "ViewportVisibilityDefault") == 0)
                             cmds.VplayerViewportVisibilityDefault((bool)val, false, items);
                         else if (string.Compare(col.DataPropertyName, "ViewportVisibilityCurrent") == 0)
-                            cmds.VplayerFrozen((bool)val, CommandPiper.VPType.kAllVP, items, ids);
+                            cmds.VplayerFrozen((bool)val, CommandPiper.VPType.kCUR, items, ids);
                         else if (string.Compare(col.DataPropertyName, "ViewportColor") == 0)
                             cmds.VplayerColor((Autodesk.AutoCAD.Colors.Color)val, false, items);
                         else if (string.Compare(col.DataPropertyName, "ViewportLinetypeName") == 0)
