@@ -1,0 +1,148 @@
+// Stand-in for the UI library AdWindows, namespace Autodesk.Windows: ComponentManager, the application
+// menu, the quick access toolbar, task dialogs and tooltips settings, only with the members that the files
+// of 002_AutodeskAutoCAD use, written from those callers. Objects keep the values set on them.
+// Compiled only (WPF); not the library.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Media;
+
+namespace Autodesk.Windows
+{
+    public interface IComponentHostService
+    {
+        void InvokeHelp(object sender);
+    }
+
+    public static class ComponentManager
+    {
+        public static ICommand CommandHandler { get; set; }
+        public static IComponentHostService HostService { get; set; }
+        public static IntPtr ApplicationWindow { get; set; }
+        public static RibbonControl Ribbon { get; set; }
+        public static ApplicationMenu ApplicationMenu { get; set; }
+        public static QuickAccessToolBarSource QuickAccessToolBar { get; set; }
+        public static QuickAccessToolBarLocation QuickAccessToolBarLocation { get; set; }
+        public static RibbonSplitButton HelpButton { get; set; }
+        public static ToolTipSettings ToolTipSettings { get; } = new ToolTipSettings();
+        public static bool UseOriginalImageSize { get; set; }
+        public static bool IsHorizontalTitleInVerticalOrientation { get; set; }
+        public static bool AreKeyTipsVisible { get; set; }
+        public static Autodesk.Internal.Windows.Theme CurrentTheme { get; set; }
+        public static Autodesk.Internal.InfoCenter.InfoToolbar InfoCenterToolBar { get; set; }
+        public static object InfoCenterToolBarHost { get; set; }
+        public static Autodesk.Internal.InfoCenter.PaletteMgr InfoCenterPaletteManager { get; set; }
+        public static event EventHandler<RibbonItemExecutedEventArgs> ItemExecuted;
+        public static event EventHandler<RibbonItemEventArgs> ItemInitialized;
+        public static event EventHandler ToolTipOpened;
+        public static event EventHandler PreviewExecute;
+
+        public static bool ProcessHelp() { return false; }
+    }
+
+    public class ToolTipSettings
+    {
+        public bool IsEnabled { get; set; } = true;
+        public bool ShowShortcut { get; set; }
+        public bool IsProgressiveDisplayEnabled { get; set; }
+        public double ProgressiveDisplayDelay { get; set; }
+        public double InitialShowDelay { get; set; }
+        public bool IsVideoToolClipAutoPlayEnabled { get; set; }
+        public Collection<ContentSource> ContentSources { get; } = new Collection<ContentSource>();
+    }
+
+    public class RibbonItemEventArgs : EventArgs
+    {
+        public RibbonItem Item { get; set; }
+    }
+
+    public class RibbonItemExecutedEventArgs : EventArgs
+    {
+        public RibbonItem Item { get; set; }
+        public Autodesk.Internal.Windows.RibbonItemHost ItemHost { get; set; }
+        public RibbonTab Tab { get; set; }
+        public RibbonPanel Panel { get; set; }
+    }
+
+    public class UriKey
+    {
+        public UriKey(Uri uri, string key) { Uri = uri; Key = key; }
+        public Uri Uri { get; }
+        public string Key { get; }
+    }
+
+    public class ContentSource
+    {
+        public Uri UriSource { get; set; }
+        public string SourceKey { get; set; }
+        public object Content { get; set; }
+        public virtual object LoadContent() { return Content; }
+    }
+
+    public enum DocumentView { Icon, SmallImage, LargeImage }
+    public enum DocumentGroupBy { OrderedList, AccessDate, Size, Type }
+    public enum DocumentListType { RecentDocuments, OpenDocuments }
+    public enum QuickAccessToolBarLocation { Top, Bottom }
+    [Flags]
+    public enum QuickAccessStandardCommands { None = 0 }
+
+    public class MenuContent
+    {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public ObservableCollection<DocumentItem> OpenDocuments { get; } = new ObservableCollection<DocumentItem>();
+        public ObservableCollection<DocumentItem> RecentDocuments { get; } = new ObservableCollection<DocumentItem>();
+    }
+
+    public class DocumentItem : INotifyPropertyChanged
+    {
+        public string FullName { get; set; }
+        public string Text { get; set; }
+        public ImageSource PreviewImage { get; set; }
+        public DateTime LastAccessTime { get; set; }
+        public DateTime LastWriteTime { get; set; }
+        public ImageSource Image { get; set; }
+        public ImageSource LargeImage { get; set; }
+        public ulong FileSize { get; set; }
+        public bool IsPinned { get; set; }
+        public string Version { get; set; }
+        public string CurrentlyOpenBy { get; set; }
+        public string LastSavedBy { get; set; }
+        public event PropertyChangedEventHandler PropertyChanged;
+    }
+
+    public class ApplicationMenu
+    {
+        public MenuContent MenuContent { get; } = new MenuContent();
+        public bool IsSearchEnabled { get; set; }
+        public bool IsOpen { get; set; }
+        public ICommand CommandHandler { get; set; }
+        public ApplicationMenuItem ExitButton { get; set; } = new ApplicationMenuItem();
+        public ApplicationMenuItem OptionsButton { get; set; } = new ApplicationMenuItem();
+        public Collection<Autodesk.Internal.Windows.ISearchable> SearchableContents { get; } = new Collection<Autodesk.Internal.Windows.ISearchable>();
+        public DataTemplate SearchResultItemTemplate { get; set; }
+        public DocumentView DocumentView { get; set; }
+        public DocumentGroupBy DocumentGroupBy { get; set; }
+        public DocumentListType DocumentListType { get; set; }
+        public event EventHandler<EventArgs> Opening;
+        public event EventHandler<EventArgs> Closing;
+        public event EventHandler<EventArgs> SubMenuOpening;
+    }
+
+    public class QuickAccessToolBarSource
+    {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public bool HasCustomizeCommand { get; set; }
+        public ICommand CustomizeCommand { get; set; }
+        public bool IsShowMenuBarCommandVisible { get; set; }
+        public bool IsMenuBarVisible { get; set; }
+        public QuickAccessStandardCommands DefaultCommands { get; set; }
+        public RibbonItemCollection CustomizeVisibilityItems { get; } = new RibbonItemCollection();
+        public bool IsBelowRibbonCommandVisible { get; set; }
+        public bool IsEnabled { get; set; } = true;
+        public bool IsVisible { get; set; } = true;
+        public void AddStandardItem(RibbonItem item) { Items.Add(item); }
+    }
+}

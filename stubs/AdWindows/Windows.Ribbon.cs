@@ -1,0 +1,307 @@
+// Stand-in for the UI library AdWindows, namespace Autodesk.Windows: the ribbon model (items, panels, tabs)
+// and the ribbon control, only with the members that the files of 002_AutodeskAutoCAD use, written from
+// those callers. Objects keep the values set on them. Compiled only (WPF); not the library.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+using System.Windows.Media;
+
+namespace Autodesk.Windows
+{
+    public enum RibbonItemSize { Standard, Large }
+    public enum RibbonSplitButtonListStyle { Icon, List, Descriptive }
+    public enum RibbonSeparatorStyle { Line, Spacer, Invisible }
+    [Flags]
+    public enum RibbonResizeStyles { None = 0, NoResize = 1, HideText = 2, ChangeImageSize = 4, Collapse = 8, AutoCollapse = 16 }
+    public enum GalleryDisplayMode { SingleRow, Horizontal, Vertical, Grid, Window, ComboBox, LargeIcon, StandardIcon }
+    public enum RibbonRowPanelResizeStyle { Standard, StandardMediumSmall, MediumSmall, Small, MediumSmallMedium, None }
+    public enum RibbonFoldPanelResizeStyle { LargeMedium, MediumSmall, LargeMediumSmall }
+    public enum RibbonFoldPanelSize { Small, Medium, Large }
+    public enum RibbonPanelOrientation { Horizontal, Vertical }
+
+    public class RibbonItem : INotifyPropertyChanged, ICloneable
+    {
+        public string Id { get; set; }
+        public string UID { get; set; }
+        public string Text { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public object Tag { get; set; }
+        public object ToolTip { get; set; }
+        public string KeyTip { get; set; }
+        public bool IsVisible { get; set; } = true;
+        public bool IsEnabled { get; set; } = true;
+        public bool IsToolTipEnabled { get; set; } = true;
+        public ImageSource Image { get; set; }
+        public ImageSource LargeImage { get; set; }
+        public double MinWidth { get; set; }
+        public double Width { get; set; }
+        public RibbonItemSize Size { get; set; }
+        public string Cookie { get; set; }
+        public bool ShowText { get; set; } = true;
+        public bool ShowImage { get; set; } = true;
+        public Uri HelpSource { get; set; }
+        public string HelpTopic { get; set; }
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public RibbonItem Clone()
+        {
+            RibbonItem item = (RibbonItem)Activator.CreateInstance(GetType());
+            item.CopyFrom(this);
+            return item;
+        }
+        object ICloneable.Clone() { return Clone(); }
+
+        public virtual void CopyFrom(RibbonItem other)
+        {
+            Id = other.Id; UID = other.UID; Text = other.Text; Name = other.Name; Description = other.Description;
+            Tag = other.Tag; ToolTip = other.ToolTip; KeyTip = other.KeyTip; IsVisible = other.IsVisible;
+            IsEnabled = other.IsEnabled; IsToolTipEnabled = other.IsToolTipEnabled; Image = other.Image;
+            LargeImage = other.LargeImage; MinWidth = other.MinWidth; Width = other.Width; Size = other.Size;
+            Cookie = other.Cookie; ShowText = other.ShowText; ShowImage = other.ShowImage;
+            HelpSource = other.HelpSource; HelpTopic = other.HelpTopic;
+        }
+
+        protected virtual void OnInitialized(object sender, EventArgs e) { }
+
+        protected void NotifyPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+
+    public class RibbonItemCollection : ObservableCollection<RibbonItem>
+    {
+    }
+
+    public class RibbonCommandItem : RibbonItem
+    {
+        public ICommand CommandHandler { get; set; }
+        public object CommandParameter { get; set; }
+        public BindingBase CommandHandlerBinding { get; set; }
+        public bool IsCheckable { get; set; }
+        public bool IsChecked { get; set; }
+        public BindingBase IsCheckedBinding { get; set; }
+        public string IsCheckedPropertyName { get; set; }
+    }
+
+    public class RibbonCommandItemCollection : ObservableCollection<RibbonCommandItem>
+    {
+    }
+
+    public class RibbonButton : RibbonCommandItem
+    {
+        public Orientation Orientation { get; set; }
+    }
+
+    public class RibbonToggleButton : RibbonButton
+    {
+        public bool IsThreeState { get; set; }
+        public string GroupName { get; set; }
+        protected virtual void OnCheckStateChanged() { }
+    }
+
+    public class RibbonListButton : RibbonButton
+    {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public RibbonItem Current { get; set; }
+        public RibbonSplitButtonListStyle ListStyle { get; set; }
+        public Autodesk.Private.Windows.RibbonListButtonStyle ListButtonStyle { get; set; }
+        public bool IsSplit { get; set; }
+        public bool IsSynchronizedWithCurrentItem { get; set; }
+        public bool IsGrouping { get; set; }
+        public event EventHandler DropDownOpened;
+        public event EventHandler DropDownClosed;
+    }
+
+    public class RibbonSplitButton : RibbonListButton
+    {
+    }
+
+    public class RibbonMenuButton : RibbonListButton
+    {
+    }
+
+    public class RibbonChecklistButton : RibbonMenuButton
+    {
+    }
+
+    public class RibbonMenuItem : RibbonCommandItem
+    {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public bool HasItems { get { return Items.Count > 0; } }
+    }
+
+    public class ApplicationMenuItem : RibbonMenuItem
+    {
+        public bool IsSplit { get; set; }
+    }
+
+    public class RibbonCombo : RibbonListButton
+    {
+        public RibbonItemCollection MenuItems { get; } = new RibbonItemCollection();
+    }
+
+    public class RibbonGallery : RibbonCombo
+    {
+        public GalleryDisplayMode DisplayMode { get; set; }
+    }
+
+    public class RibbonSpinner : RibbonCommandItem
+    {
+        public object Minimum { get; set; }
+        public object Maximum { get; set; }
+        public object Value { get; set; }
+        protected virtual string ConvertToString(object value, CultureInfo culture) { return Convert.ToString(value, culture); }
+        protected virtual object ConvertFromString(string value, CultureInfo culture) { return value; }
+    }
+
+    public class RibbonTextBox : RibbonCommandItem
+    {
+        public object TextValue { get; set; }
+    }
+
+    public class RibbonSlider : RibbonItem
+    {
+        public double Value { get; set; }
+    }
+
+    public class RibbonList : RibbonItem
+    {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+    }
+
+    public class RibbonLabel : RibbonItem
+    {
+    }
+
+    public class RibbonSeparator : RibbonItem
+    {
+        public RibbonSeparatorStyle SeparatorStyle { get; set; }
+    }
+
+    public class RibbonRowBreak : RibbonItem
+    {
+    }
+
+    public class RibbonPanelBreak : RibbonItem
+    {
+    }
+
+    public class RibbonRowPanel : RibbonItem
+    {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public RibbonRowPanelResizeStyle SubPanelResizeStyle { get; set; }
+        public bool IsTopJustified { get; set; }
+        public int ResizePriority { get; set; }
+    }
+
+    public class RibbonFoldPanel : RibbonRowPanel
+    {
+        public new RibbonFoldPanelResizeStyle SubPanelResizeStyle { get; set; }
+        public RibbonFoldPanelSize DefaultSize { get; set; }
+        public RibbonFoldPanelSize MinSize { get; set; }
+        public RibbonFoldPanelSize MaxSize { get; set; }
+    }
+
+    public class RibbonHwnd : RibbonItem
+    {
+        protected virtual IntPtr BuildWindowCore(IntPtr hwndParent) { return IntPtr.Zero; }
+        protected virtual void DestroyWindowCore(IntPtr hwnd) { }
+        protected virtual System.Windows.Size GetWindowSize(IntPtr hwnd) { return System.Windows.Size.Empty; }
+    }
+
+    public class RibbonToolTip
+    {
+        public string Title { get; set; }
+        public string Command { get; set; }
+        public object Content { get; set; }
+        public string Shortcut { get; set; }
+        public object CustomContent { get; set; }
+        public object ExpandedContent { get; set; }
+        public bool IsHelpEnabled { get; set; } = true;
+        public Uri HelpSource { get; set; }
+        public string HelpTopic { get; set; }
+    }
+
+    public class RibbonPanelSource : INotifyPropertyChanged
+    {
+        public string Id { get; set; }
+        public string UID { get; set; }
+        public string Name { get; set; }
+        public string Title { get; set; }
+        public string KeyTip { get; set; }
+        public object Tag { get; set; }
+        public ICommand DialogLauncher { get; set; }
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public event PropertyChangedEventHandler PropertyChanged;
+    }
+
+    public class RibbonPanel : INotifyPropertyChanged
+    {
+        public RibbonPanelSource Source { get; set; }
+        public string UID { get; set; }
+        public bool IsVisible { get; set; } = true;
+        public bool IsEnabled { get; set; } = true;
+        public bool IsFloating { get; set; }
+        public bool IsPinned { get; set; }
+        public Point InitialFloatingLocation { get; set; }
+        public int FloatingGroup { get; set; }
+        public int FloatingOrder { get; set; }
+        public RibbonPanelOrientation FloatingOrientation { get; set; }
+        public RibbonResizeStyles ResizeStyle { get; set; }
+        public int CollapseItemPriority { get; set; }
+        public int ResizeItemWidthPriority { get; set; }
+        public int HideTextPriority { get; set; }
+        public int ChangeImageSizePriority { get; set; }
+        public RibbonTab Tab { get; set; }
+        public event PropertyChangedEventHandler PropertyChanged;
+    }
+
+    public class RibbonPanelCollection : ObservableCollection<RibbonPanel>
+    {
+    }
+
+    public class RibbonTab : INotifyPropertyChanged
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Title { get; set; }
+        public string KeyTip { get; set; }
+        public object Tag { get; set; }
+        public bool IsVisible { get; set; } = true;
+        public bool IsActive { get; set; }
+        public bool IsContextualTab { get; set; }
+        public bool IsMergedContextualTab { get; set; }
+        public bool IsPanelEnabled { get; set; } = true;
+        public RibbonPanelCollection Panels { get; } = new RibbonPanelCollection();
+        public Autodesk.Internal.Windows.TabTheme Theme { get; set; }
+        public event EventHandler Activated;
+        public event EventHandler Initializing;
+        public event PropertyChangedEventHandler PropertyChanged;
+    }
+
+    public class RibbonTabCollection : ObservableCollection<RibbonTab>
+    {
+    }
+
+    public class RibbonControl : Control
+    {
+        public RibbonTabCollection Tabs { get; } = new RibbonTabCollection();
+        public RibbonTab ActiveTab { get; set; }
+
+        public RibbonTab FindTab(string id)
+        {
+            foreach (RibbonTab tab in Tabs)
+                if (tab.Id == id)
+                    return tab;
+            return null;
+        }
+    }
+}
