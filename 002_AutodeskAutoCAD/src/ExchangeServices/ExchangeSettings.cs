@@ -9,7 +9,7 @@ using System;
 using Autodesk.AutoCAD.Internal;
 using Microsoft.Win32;
 using Autodesk.AutoCAD.Ribbon;
-using Autodesk.AutoCAD.ProjectHubConn;
+
 using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.ExchangeServices
@@ -67,8 +67,8 @@ namespace Autodesk.AutoCAD.ExchangeServices
                     // null or the earlier relative value.
                     if (queryString != null && queryString.Length != 0)
                     {
-                        Autodesk.AutoCAD.ProjectHubConn.UPIData upiData = Autodesk.AutoCAD.ProjectHubConn.UPIService.UPIData;
-                        String locale =  Autodesk.AutoCAD.ProjectHubConn.UPIService.Language;
+                        UPIData upiData = UPIService.UPIData;
+                        String locale =  UPIService.Language;
                         // Build the query URL
                         queryString = string.Format(queryString, upiData.Productline, upiData.Release, locale);
                         string url = string.Format("{0}{1}", ServerUrl, queryString);
@@ -124,7 +124,7 @@ namespace Autodesk.AutoCAD.ExchangeServices
                     if (homePageString != null && homePageString.Length != 0)
                     {
                         UPIData upiData = UPIService.UPIData;
-                        String locale = Autodesk.AutoCAD.ProjectHubConn.UPIService.Language;
+                        String locale = UPIService.Language;
 
                         // Build the query URL
                         homePageString = string.Format(homePageString, upiData.Productline, upiData.Release, locale);

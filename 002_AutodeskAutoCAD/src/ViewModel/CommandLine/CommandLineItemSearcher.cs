@@ -75,7 +75,7 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
                     HintMatchType mt = HintNameComparer.Match(item.Value, Context.UserInput, true);
                     if (mt == HintMatchType.PrefixMatch)
                     {
-                        if (item.Type == HintItemType.SubCommand)
+                        if (item.Type == HintCategoryType.SubCommand)
                             return item as CommandSysvarHintItem;
                         else if (hintItem == null)
                             hintItem = item as CommandSysvarHintItem;

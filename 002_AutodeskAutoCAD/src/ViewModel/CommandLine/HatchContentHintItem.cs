@@ -67,14 +67,14 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
       // Hatch pattern name.
       data[0] = name;
       // "HPDOUBLE"
-      data[1] = Util.GetSysVarSafely<bool>("HPDOUBLE", false);
+      data[1] = Util.GetSysVarSafely<short>("HPDOUBLE", 0) != 0;
 
       if (HatchPatterns.Instance.GradientPatterns.Contains(name))
       {
         // "GFANG"
         data[2] = Util.GetSysVarSafely<double>("GFANG", 0.0);
         // "GFSHIFT"
-        data[3] = (Util.GetSysVarSafely<int>("GFSHIFT", 0) == 0) ? false : true;
+        data[3] = (Util.GetSysVarSafely<short>("GFSHIFT", 0) == 0) ? false : true;
         // "GFCLR1"
         Autodesk.AutoCAD.Colors.Color firstColor = Autodesk.AutoCAD.Colors.Color.FromRgb(0, 0, 0);
         // Falls back to black when the variable can't be read or holds no color; GFCLR2 below

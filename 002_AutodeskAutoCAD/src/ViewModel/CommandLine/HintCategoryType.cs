@@ -18,6 +18,10 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
         /// <summary>
         /// Dwg content
         /// </summary>
-        DwgContent
+        DwgContent,
+        /// <summary>
+        /// Sub command
+        /// </summary>
+        SubCommand
     }
 }

@@ -28,6 +28,7 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
         public SearchOptionsDialog()
         {
             InitializeComponent();
+            DataContext = mOptions;
 
             // A preview (tunneling) handler sees F1 before the focused child does, so help opens
             // wherever focus is; the key is not marked handled.

@@ -7,7 +7,7 @@
  */
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.GraphicsSystem;
-using Autodesk.AutoCAD.Ribbon.HideableDialogSettingsDialog;
+using static Autodesk.AutoCAD.Ribbon.HideableDialogSettingsDialog;
 using Autodesk.Internal.Windows;
 using Microsoft.Win32;
 using System;
