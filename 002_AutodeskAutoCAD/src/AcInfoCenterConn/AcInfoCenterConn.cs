@@ -19,7 +19,6 @@ using Autodesk.AutoCAD.Diagnostics;
 using System.Diagnostics;
 using System.Web;
 
-using ACET = Autodesk.AutoCAD.EditorInput.Thread;
 
 namespace Autodesk.AutoCAD.AcInfoCenterConn
 {

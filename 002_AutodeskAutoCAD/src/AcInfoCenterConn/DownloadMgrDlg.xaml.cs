@@ -20,7 +20,7 @@ namespace Autodesk.AutoCAD.AcInfoCenterConn
     /// <summary>
     /// Interaction logic for DownloadMgrDlg.xaml
     /// </summary>
-    public partial class DownloadMgrDlg : Window
+    public partial class DownloadMgrDlg : System.Windows.Window
     {
         /// <summary>
         /// These registered properties back the public wrappers below; WPF bindings call SetValue
