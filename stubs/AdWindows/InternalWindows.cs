@@ -192,8 +192,8 @@ namespace Autodesk.Internal.Windows
     {
         public Autodesk.Windows.RibbonCommandItemCollection FrameButtons { get; } = new Autodesk.Windows.RibbonCommandItemCollection();
         protected virtual void OnFrameButtonCommand(object parameter) { }
-        public virtual void Expand() { }
-        public virtual void Contract() { }
+        protected virtual void Expand() { }
+        protected virtual void Contract() { }
     }
 
     public class HideableDialogSettings

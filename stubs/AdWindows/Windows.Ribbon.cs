@@ -212,9 +212,9 @@ namespace Autodesk.Windows
 
     public class RibbonHwnd : RibbonItem
     {
-        protected virtual IntPtr BuildWindowCore(IntPtr hwndParent) { return IntPtr.Zero; }
-        protected virtual void DestroyWindowCore(IntPtr hwnd) { }
-        protected virtual System.Windows.Size GetWindowSize(IntPtr hwnd) { return System.Windows.Size.Empty; }
+        protected virtual System.Runtime.InteropServices.HandleRef BuildWindowCore(System.Runtime.InteropServices.HandleRef hwndParent) { return new System.Runtime.InteropServices.HandleRef(); }
+        protected virtual void DestroyWindowCore(System.Runtime.InteropServices.HandleRef hwnd) { }
+        protected virtual System.Windows.Size GetWindowSize(System.Runtime.InteropServices.HandleRef hwnd) { return System.Windows.Size.Empty; }
     }
 
     public class RibbonToolTip

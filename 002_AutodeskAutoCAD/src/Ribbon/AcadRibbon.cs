@@ -138,7 +138,7 @@ namespace Autodesk.AutoCAD.Ribbon
 			}
 			string strCmd = string.Format("^R^C^C_-hatchedit{0}_S{0}{1}{0}", CR, strCommand);
 			Autodesk.AutoCAD.ApplicationServices.Application.UIBindings.Collections.Selection.IsContinuing = true;
-			RibbonUtil.SendStringToExecute(strCmd, true, false, false, true, (string)null, SenderType.Ribbon, true);
+			RibbonUtil.SendStringToExecute(strCmd, true, false, false, true, (string)null, Autodesk.Internal.Windows.RibbonItemHost.kRibbonPanel, true, true);
 
 			return DependencyProperty.UnsetValue;
 		}

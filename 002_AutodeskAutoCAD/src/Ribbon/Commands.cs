@@ -12,6 +12,11 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
+// The classes of this assembly that hold commands, for the host's command loader.
+[assembly: CommandClass(typeof(Autodesk.AutoCAD.Ribbon.Commands))]
+[assembly: CommandClass(typeof(Autodesk.AutoCAD.ExchangeServices.Commands))]
+[assembly: CommandClass(typeof(Autodesk.AutoCAD.AcInfoCenterConn.AcInfoCenterConn))]
+
 namespace Autodesk.AutoCAD.Ribbon
 {
   /// <summary>

@@ -262,7 +262,7 @@ namespace Autodesk.AutoCAD.Ribbon
                 return;
             }
 
-            switch(mEventsListener.State)
+            switch(mEventsListener != null ? mEventsListener.State : QuickViewLayoutUpdateState.eNotModified)
             {
                 case QuickViewLayoutUpdateState.eLayoutModified:
                 {
@@ -284,7 +284,10 @@ namespace Autodesk.AutoCAD.Ribbon
                 mUpdateLayoutData = false;
             }
 
-            mEventsListener.ResetState();
+            if (mEventsListener != null)
+            {
+                mEventsListener.ResetState();
+            }
         }
 
         protected override void DocCollection_DocumentDestroyed(object sender, Autodesk.AutoCAD.ApplicationServices.DocumentDestroyedEventArgs e)

@@ -163,5 +163,16 @@ namespace Autodesk.AutoCAD.Ribbon
                 
             }
         }
+
+        /// <summary>
+        /// The "use current layer" entry: the current layer (CLAYER) as a layer item.
+        /// </summary>
+        private class HatchLayerUseCurrentItem : HatchLayerItem
+        {
+            public HatchLayerUseCurrentItem()
+                : base(Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("CLAYER") as string)
+            {
+            }
+        }
     }
 }

@@ -52,7 +52,7 @@ namespace Autodesk.AutoCAD.Ribbon
                         if (layer.IsFrozen || layer.IsErased || layer.IsDependent)
                         {
                             //Report error and do nothing
-                            if (LivePreview.IsPreviewRecording())
+                            if (Autodesk.AutoCAD.EditorInput.LivePreview.IsPreviewRecording())
                                 throw new NotSupportedException();  // Hook into LP exception handler
                             else
                             {

@@ -222,7 +222,7 @@ namespace Autodesk.AutoCAD.Ribbon
             // eLayoutModified requests a data and layout refresh, and eLayoutDictionaryModified a
             // data and margin refresh. Both are set before the base idle handling so that it sees
             // them on this same pass.
-            switch (mEventsListener.State)
+            switch (mEventsListener != null ? mEventsListener.State : QuickViewLayoutUpdateState.eNotModified)
             {
                 case QuickViewLayoutUpdateState.eLayoutModified:
                     mUpdateData = true;
@@ -255,7 +255,10 @@ namespace Autodesk.AutoCAD.Ribbon
             }
 
             // reset the tester
-            mEventsListener.ResetState();
+            if (mEventsListener != null)
+            {
+                mEventsListener.ResetState();
+            }
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace Autodesk.AutoCAD.Ribbon
 				}
 				string cmd = string.Format(Command, value.ToString());
 				Autodesk.AutoCAD.ApplicationServices.Application.UIBindings.Collections.Selection.IsContinuing = true;
-				RibbonUtil.SendStringToExecute(cmd, true, wrapInUndo: false, forceExecution: false, IsMenuMacro);
+				RibbonUtil.SendStringToExecute(cmd, true, false, false, IsMenuMacro);
 			}
 		}
 	}

@@ -42,7 +42,7 @@ namespace Autodesk.AutoCAD.Ribbon
             string ext = fi.Extension;
 
             int index = fileName.IndexOf(ext);
-            if (index != -1 && ext.Length >= 0)
+            if (index != -1 && ext.Length > 0)
                 sDoc = fileName.Remove(index);
             else
                 sDoc = fileName;

@@ -33,6 +33,7 @@ namespace Autodesk.AutoCAD.Ribbon
                 throw new ArgumentNullException("menuMacro");
             }
             mMenuMacro = sMenuMacro;
+            mMenuMacroId = sMenuMacroId;
         }
 
         [DefaultValue((string)null)]

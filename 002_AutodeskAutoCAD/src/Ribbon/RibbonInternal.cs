@@ -45,7 +45,10 @@ namespace Autodesk.AutoCAD.Ribbon
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (value is string)
-                return ConvertFromText((string)value);
+            {
+                double dVal = ConvertFromText((string)value);
+                return double.IsNaN(dVal) ? System.Windows.Data.Binding.DoNothing : dVal;
+            }
             return ConvertFromSliderValue((double)value);
         }
 
@@ -78,7 +81,7 @@ namespace Autodesk.AutoCAD.Ribbon
             }
             catch (FormatException)
             {
-                return (double)System.Windows.Data.Binding.DoNothing;
+                return double.NaN;
             }
             return dVal;
         }

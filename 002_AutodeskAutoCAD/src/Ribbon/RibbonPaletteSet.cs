@@ -2110,6 +2110,12 @@ namespace Autodesk.AutoCAD.Ribbon
                 Autodesk.Windows.ComponentManager.UseOriginalImageSize = !resize;
             }
             
+            if (e.Changed &&
+                e.Name == "FILETABSTATE")
+            {
+                UpdateFileTabDisplay();
+            }
+
             //Control Tab loading
             if (e.Changed &&
                 e.Name == "RIBBONBGLOAD")

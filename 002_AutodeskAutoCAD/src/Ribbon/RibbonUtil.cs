@@ -62,6 +62,15 @@ namespace Autodesk.AutoCAD.Ribbon
 		}
 		/// <summary>
 		/// Send a string representing a command to execute to the command queue
+		/// from a ribbon panel control, not synchronously and not logged.
+		/// </summary>
+		public static void SendStringToExecute(String sMacro, Boolean echoCommand, Boolean bCancelCurrentCmd, Boolean bRestoreSelection,
+			Boolean bMenuMacro, String id = null)
+		{
+			RibbonUtil.SendStringToExecute(sMacro, echoCommand, bCancelCurrentCmd, bRestoreSelection, bMenuMacro, null, id, RibbonItemHost.kRibbonPanel, false, false);
+		}
+		/// <summary>
+		/// Send a string representing a command to execute to the command queue
 		/// with a prepended CANCEL character.
 		/// </summary>
 		public static void SendStringToExecute(String sMacro, Boolean echoCommand, Boolean bCancelCurrentCmd, Boolean bRestoreSelection,

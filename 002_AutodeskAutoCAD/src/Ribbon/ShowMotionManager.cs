@@ -46,7 +46,7 @@ namespace Autodesk.AutoCAD.Ribbon
         //Close the frame
         public void Close()
         {
-            Autodesk.AutoCAD.Internal.Commands.DoCloseNavMotion();
+            Autodesk.AutoCAD.Ribbon.Commands.DoCloseNavMotion();
 
             if (Autodesk.AutoCAD.Internal.CipUtils.Instance().IsOperational() == true)
             {

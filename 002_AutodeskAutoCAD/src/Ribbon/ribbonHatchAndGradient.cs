@@ -386,7 +386,7 @@ namespace Autodesk.AutoCAD.Ribbon
             retArray[1] = Binding.DoNothing;
             retArray[2] = Binding.DoNothing;
 
-            if ( value != null || value != DependencyProperty.UnsetValue )
+            if ( value != null && value != DependencyProperty.UnsetValue )
             {
                 int unitType = 0;
                 if (parameter is string)
@@ -714,7 +714,7 @@ namespace Autodesk.AutoCAD.Ribbon
             retArray[0] = Autodesk.AutoCAD.Windows.Data.DataBindings.DoNothing;
             retArray[1] = Autodesk.AutoCAD.Windows.Data.DataBindings.DoNothing;
 
-            if (value != null || value != DependencyProperty.UnsetValue)
+            if (value != null && value != DependencyProperty.UnsetValue)
             {
                 if (value is double)
                 {
@@ -767,7 +767,7 @@ namespace Autodesk.AutoCAD.Ribbon
             retArray[1] = Autodesk.AutoCAD.Windows.Data.DataBindings.DoNothing;
             retArray[2] = Autodesk.AutoCAD.Windows.Data.DataBindings.DoNothing;
 
-            if (value != null || value != DependencyProperty.UnsetValue)
+            if (value != null && value != DependencyProperty.UnsetValue)
             {
                 if (value is double)
                 {
