@@ -142,7 +142,7 @@ namespace Autodesk.Internal.Windows
         public static Theme Light { get; } = new Theme { Name = "Light" };
     }
 
-    public class ToolTip : System.Windows.Controls.ToolTip
+    public partial class ToolTip : System.Windows.Controls.ToolTip
     {
         public bool IsHelpEnabled { get; set; }
         public void Show() { IsOpen = true; }

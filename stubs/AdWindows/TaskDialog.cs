@@ -1,6 +1,6 @@
-// Stand-in for the UI library AdWindows, namespace Autodesk.Windows: task dialogs, only with the members
-// that the files of 002_AutodeskAutoCAD use, written from those callers. A dialog keeps the id it was
-// created for; Show answers with the button id set in Result (none shown). Not the library.
+// Stand-in for the UI library AdWindows, namespace Autodesk.Windows: the task dialog members that the files
+// of 002_AutodeskAutoCAD use beyond ForLayerManager.cs (which creates the dialog from its id and answers
+// Show through TaskDialog.Answer): the hideable dialog settings, callback and icons. Not the library.
 using System;
 using System.Collections.Generic;
 using Autodesk.Internal.Windows;
@@ -23,24 +23,14 @@ namespace Autodesk.Windows
 
     public delegate bool TaskDialogCallback(ActiveTaskDialog taskDialog, TaskDialogCallbackArgs args, object callbackData);
 
-    public class TaskDialog
+    public partial class TaskDialog
     {
         public static HideableDialogSettingsDictionary HideableDialogSettingsDictionary { get; } = new HideableDialogSettingsDictionary();
         public static object DefaultWindowIcon { get; set; }
 
-        public string Source { get; set; }
-        public string Id { get; set; }
-        public Dictionary<string, string> Parameters { get; set; }
         public TaskDialogCallback Callback { get; set; }
         public object CustomMainIcon { get; set; }
-        public int Result { get; set; }
 
-        public static TaskDialog CreateFromFile(string source, string id, Dictionary<string, string> parameters)
-        {
-            return new TaskDialog { Source = source, Id = id, Parameters = parameters };
-        }
-
-        public int Show() { return Result; }
-        public int Show(IntPtr owner) { return Result; }
+        public int Show() { return Show(IntPtr.Zero); }
     }
 }

@@ -582,7 +582,7 @@ namespace Autodesk.AutoCAD.Ribbon
 
     }
 
-    internal class QuickViewFrame : Window
+    internal class QuickViewFrame : System.Windows.Window
     {
         [DllImport("user32.dll")]
         private static extern int GetSystemMetrics(int smIndex);
