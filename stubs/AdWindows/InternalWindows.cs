@@ -142,7 +142,7 @@ namespace Autodesk.Internal.Windows
         public static Theme Light { get; } = new Theme { Name = "Light" };
     }
 
-    public class ToolTip : System.Windows.Controls.ToolTip
+    public partial class ToolTip : System.Windows.Controls.ToolTip
     {
         public bool IsHelpEnabled { get; set; }
         public void Show() { IsOpen = true; }
@@ -192,8 +192,8 @@ namespace Autodesk.Internal.Windows
     {
         public Autodesk.Windows.RibbonCommandItemCollection FrameButtons { get; } = new Autodesk.Windows.RibbonCommandItemCollection();
         protected virtual void OnFrameButtonCommand(object parameter) { }
-        public virtual void Expand() { }
-        public virtual void Contract() { }
+        protected virtual void Expand() { }
+        protected virtual void Contract() { }
     }
 
     public class HideableDialogSettings
