@@ -15,5 +15,11 @@ namespace Autodesk.AutoCAD.Internal
         {
             Debug.Assert(condition, message);
         }
+
+        public static bool Verify(bool condition)
+        {
+            Debug.Assert(condition);
+            return condition;
+        }
     }
 }
