@@ -21,3 +21,12 @@ namespace Autodesk.AutoCAD.Windows
         }
     }
 }
+
+namespace Autodesk.AutoCAD.Windows
+{
+    // The host's own images.
+    public static partial class Visuals
+    {
+        public static System.Drawing.Icon ApplicationIcon { get; set; }
+    }
+}
