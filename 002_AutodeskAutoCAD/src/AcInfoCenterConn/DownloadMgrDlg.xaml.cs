@@ -12,7 +12,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Autodesk.AutoCAD.Ribbon;
-using Autodesk.AutoCAD.Internal;
 
 using Autodesk.AutoCAD.Windows;
 

@@ -10,6 +10,9 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
 {
     internal class HintItem
     {
+        // Kept untyped, so that a hint can be made where the image type is not loaded.
+        private object mImage;
+
         public string Name { get; set; }
 
         public string Value { get; set; }
@@ -25,7 +28,11 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
         /// </summary>
         public ICommand Command { get; set; }
 
-        public virtual ImageSource Image { get; set; }
+        public virtual ImageSource Image
+        {
+            get { return mImage as ImageSource; }
+            set { mImage = value; }
+        }
 
         public virtual object ToolTip { get; set; }
 

@@ -11,7 +11,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 
 using Autodesk.AutoCAD.Ribbon;
-using Autodesk.AutoCAD.Internal;
 
 namespace Autodesk.AutoCAD.ViewModel.CommandLine
 {
