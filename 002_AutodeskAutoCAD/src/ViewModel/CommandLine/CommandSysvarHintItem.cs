@@ -3,7 +3,7 @@
  * lists. It keeps the host item, shows and matches its name, knows the command it stands for, and
  * takes its icon from the host's bitmap through the shared bitmap cache.
  */
-using System.Windows.Media;
+using System;
 using Autodesk.AutoCAD.Windows.Data;
 
 namespace Autodesk.AutoCAD.ViewModel.CommandLine
@@ -28,7 +28,18 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
                     this.Type = HintCategoryType.SubCommand;
                 else
                     this.Type = HintCategoryType.Command;
+                if (item.Image != IntPtr.Zero)
+                    SetImage(item.Image);
             }
+        }
+
+        /// <summary>
+        /// The host's bitmaps are shared through the cache, so the icon is taken when the hint is
+        /// made.
+        /// </summary>
+        private void SetImage(IntPtr bitmap)
+        {
+            this.Image = CommandLineBitmapCache.Instance.GetCommandImage(bitmap);
         }
 
         public CommandLineItem Item
@@ -37,17 +48,5 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
         }
 
         public string UnderlyingCommand { get; private set; }
-
-        public override ImageSource Image
-        {
-            get
-            {
-                if (!this.ShowsImage || mItem == null)
-                    return null;
-                if (base.Image == null)
-                    base.Image = CommandLineBitmapCache.Instance.GetCommandImage(mItem.Image);
-                return base.Image;
-            }
-        }
     }
 }
