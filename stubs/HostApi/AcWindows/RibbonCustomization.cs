@@ -1,0 +1,379 @@
+// Stand-in for the CAD host's customization (CUI) model, Autodesk.AutoCAD.Customization: the menu group,
+// its ribbon tabs, panels and items, the workspaces' ribbon settings, menu macros and the few helpers the
+// ribbon of 002_AutodeskAutoCAD calls. Written from those callers; objects keep what is set on them and a
+// CustomizationSection keeps its file and menu group names (no CUI file is read). Not the host.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Xml.Serialization;
+
+namespace Autodesk.AutoCAD.Customization
+{
+    public enum RibbonButtonStyle { LargeWithText, LargeWithHorizontalText, LargeWithoutText, SmallWithText, SmallWithoutText }
+    public enum RibbonSplitButtonListStyle { Icon, List, Descriptive, IconText }
+    public enum RibbonSplitButtonBehavior { ButtonAndSplit, FollowCommand, CommandDropDown, LastUsed, SplitLastUsed, TrackCurrent, SplitTrackCurrent, SplitSmartDefault }
+    public enum RibbonSeparatorStyle { Line, Space, Invisible }
+    public enum RibbonPanelResizeStyle { None, AutoCollapse, NeverChangeImageSize, NeverHideText, NeverResize }
+    public enum RibbonAutoHideMode { Never, Always, Docking, Undocking }
+    [Flags]
+    public enum RibbonLockModes { LockNone = 0, LockDocked = 1, LockFloating = 2, LockPlacement = 4 }
+    public enum GalleryDisplayMode { SingleRow, Horizontal, Vertical, Grid, Window }
+    public enum RibbonRowPanelResizeStyle { Standard, StandardMediumSmall, MediumSmall, Small, MediumSmallMedium }
+    public enum RibbonFoldPanelResizeStyle { LargeMedium, MediumSmall }
+    public enum RibbonFoldPanelItemSize { Small, Medium, Large }
+    public enum RibbonPanelOrient { Docked, Floating }
+    public enum Orientation { Horizontal, Vertical }
+    public enum ContextualTabDisplayType { Full, Merged }
+
+    public class CustomizationElement
+    {
+        public string ElementID { get; set; }
+        [XmlIgnore]
+        public CustomizationElement Parent { get; set; }
+        [XmlIgnore]
+        public CustomizationSection CustomizationSection { get; set; }
+    }
+
+    public class AliasCollection : Collection<string>
+    {
+    }
+
+    public class MacroCommand
+    {
+        public string Name { get; set; }
+        public string Command { get; set; }
+    }
+
+    public class MenuMacro : CustomizationElement
+    {
+        public MacroCommand macro { get; set; } = new MacroCommand();
+    }
+
+    public class RibbonItem : CustomizationElement
+    {
+        public string Id { get; set; }
+        public string UID { get; set; }
+    }
+
+    public class RibbonItemCollection : Collection<RibbonItem>
+    {
+    }
+
+    public class RibbonPanelBreak : RibbonItem
+    {
+    }
+
+    public class RibbonRow : RibbonItem
+    {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+    }
+
+    public class RibbonRowPanel : RibbonItem
+    {
+        public string Text { get; set; }
+        public RibbonRowPanelResizeStyle ResizeStyle { get; set; }
+        public bool TopJustify { get; set; }
+        public int ResizePriority { get; set; }
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+    }
+
+    public class RibbonFoldPanel : RibbonRowPanel
+    {
+        public new RibbonFoldPanelResizeStyle ResizeStyle { get; set; }
+        public RibbonFoldPanelItemSize DefaultSize { get; set; }
+        public RibbonFoldPanelItemSize MinimumSize { get; set; }
+        public RibbonFoldPanelItemSize MaximumSize { get; set; }
+        public static bool IsValidChildType(RibbonItem item) { return !(item is RibbonFoldPanel) && !(item is RibbonRowPanel) && !(item is RibbonRow); }
+    }
+
+    public class RibbonControlBase : RibbonItem
+    {
+        public string Text { get; set; }
+        public string KeyTip { get; set; }
+    }
+
+    public class RibbonControl : RibbonControlBase
+    {
+        public double MinWidth { get; set; }
+        public double MaxWidth { get; set; }
+    }
+
+    public class RibbonGalleryControl : RibbonControl
+    {
+        public GalleryDisplayMode DisplayMode { get; set; }
+    }
+
+    public class RibbonSeparator : RibbonControlBase
+    {
+        public RibbonSeparatorStyle SeparatorStyle { get; set; }
+    }
+
+    public class RibbonButton : RibbonControlBase
+    {
+        public RibbonButtonStyle ButtonStyle { get; set; }
+    }
+
+    public class RibbonToggleButton : RibbonButton
+    {
+    }
+
+    public class RibbonCommandButton : RibbonButton
+    {
+        MenuMacro mMenuMacro;
+
+        public string MacroID { get; set; }
+        public string MenuMacroId { get { return MacroID; } set { MacroID = value; } }
+        public string GroupName { get; set; }
+        public string TooltipTitle { get; set; }
+
+        public MenuMacro GetMenuMacro() { return mMenuMacro; }
+        public void SetMenuMacro(MenuMacro macro) { mMenuMacro = macro; if (macro != null) MacroID = macro.ElementID; }
+    }
+
+    public class RibbonSplitButton : RibbonButton
+    {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public RibbonSplitButtonBehavior Behavior { get; set; }
+        public RibbonSplitButtonListStyle ListStyle { get; set; }
+        public bool Grouping { get; set; }
+        public string TooltipTitle { get; set; }
+        public string Description { get; set; }
+    }
+
+    public class RibbonDataBoundDropDown : RibbonSplitButton
+    {
+    }
+
+    public class RibbonPanelSource : CustomizationElement
+    {
+        public string Text { get; set; }
+        public string KeyTip { get; set; }
+        public AliasCollection Aliases { get; } = new AliasCollection();
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+    }
+
+    public class RibbonPanelSourceReference : RibbonItem
+    {
+        public string PanelId { get; set; }
+        public RibbonPanelResizeStyle ResizeStyle { get; set; }
+    }
+
+    public class RibbonTabSource : CustomizationElement
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Text { get; set; }
+        public string KeyTip { get; set; }
+        public ContextualTabDisplayType DisplayType { get; set; }
+        public AliasCollection Aliases { get; } = new AliasCollection();
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+    }
+
+    public class RibbonTabSelector : CustomizationElement
+    {
+        public string Rule { get; set; }
+        public List<string> Tabs { get; } = new List<string>();
+    }
+
+    public class RibbonRoot : CustomizationElement
+    {
+        public Collection<RibbonPanelSource> RibbonPanelSources { get; } = new Collection<RibbonPanelSource>();
+        public Collection<RibbonTabSource> RibbonTabSources { get; } = new Collection<RibbonTabSource>();
+        public Collection<RibbonTabSelector> RibbonTabSelectors { get; } = new Collection<RibbonTabSelector>();
+    }
+
+    public class MenuGroup : CustomizationElement
+    {
+        public string Name { get; set; }
+        public RibbonRoot RibbonRoot { get; set; }
+    }
+
+    public class WSRibbonPanelSourceReference : CustomizationElement
+    {
+        public string PanelId { get; set; }
+        public RibbonPanelOrient Orientation { get; set; }
+        public bool Show { get; set; } = true;
+        public double XCoordinate { get; set; }
+        public double YCoordinate { get; set; }
+        public int FloatingGroup { get; set; }
+        public int FloatingOrder { get; set; }
+        public Orientation FloatingOrientation { get; set; }
+        public int PanelResizeOrder { get; set; }
+    }
+
+    public class WSRibbonTabSourceReference : CustomizationElement
+    {
+        public string MenuGroup { get; set; }
+        public string TabId { get; set; }
+        public bool IsActive { get; set; }
+        public bool Show { get; set; } = true;
+        public string ToolPaletteGroupName { get; set; }
+        public Collection<WSRibbonPanelSourceReference> Panels { get; } = new Collection<WSRibbonPanelSourceReference>();
+    }
+
+    public class WSRibbonRoot : CustomizationElement
+    {
+        public Collection<WSRibbonTabSourceReference> WorkspaceTabs { get; } = new Collection<WSRibbonTabSourceReference>();
+        public bool ShowPanelTitleInHorizontalOrientation { get; set; } = true;
+        public bool ShowPanelTitleInVerticalOrientation { get; set; } = true;
+        public RibbonAutoHideMode AutoHideMode { get; set; }
+        public RibbonLockModes LockMode { get; set; }
+
+        public void CopyFrom(WSRibbonRoot other)
+        {
+            WorkspaceTabs.Clear();
+            foreach (WSRibbonTabSourceReference tab in other.WorkspaceTabs)
+                WorkspaceTabs.Add(tab);
+            ShowPanelTitleInHorizontalOrientation = other.ShowPanelTitleInHorizontalOrientation;
+            ShowPanelTitleInVerticalOrientation = other.ShowPanelTitleInVerticalOrientation;
+            AutoHideMode = other.AutoHideMode;
+            LockMode = other.LockMode;
+        }
+    }
+
+    public class Workspace : CustomizationElement
+    {
+        public string Name { get; set; }
+        public WSRibbonRoot WorkspaceRibbonRoot { get; set; }
+    }
+
+    public class QuickAccessToolbarStandardItem : RibbonItem
+    {
+        public QuickAccessToolbarStandardItem(CustomizationElement parent) { Parent = parent; }
+    }
+
+    public class CustomizationSection
+    {
+        readonly Collection<Workspace> mWorkspaces = new Collection<Workspace>();
+        readonly Dictionary<string, MenuMacro> mMacros = new Dictionary<string, MenuMacro>();
+
+        public CustomizationSection(string fileName, string menuGroupName)
+        {
+            CUIFileName = fileName;
+            MenuGroupName = menuGroupName;
+            MenuGroup = new MenuGroup { Name = menuGroupName, CustomizationSection = this };
+        }
+
+        public CustomizationSection(string fileName, string menuGroupName, bool readOnly, bool loadPartial, string[] parts)
+            : this(fileName, menuGroupName)
+        {
+            ReadOnly = readOnly;
+        }
+
+        public CustomizationSection(string fileName, string menuGroupName, bool readOnly, bool loadPartial, string[] parts, string[] excludedParts)
+            : this(fileName, menuGroupName, readOnly, loadPartial, parts)
+        {
+        }
+
+        public string CUIFileName { get; }
+        public string MenuGroupName { get; }
+        public bool ReadOnly { get; }
+        public MenuGroup MenuGroup { get; }
+        public Collection<Workspace> Workspaces { get { return mWorkspaces; } }
+
+        public MenuMacro FindMenuMacro(string elementId)
+        {
+            MenuMacro macro;
+            return elementId != null && mMacros.TryGetValue(elementId, out macro) ? macro : null;
+        }
+
+        public MenuMacro CloneMenuMacro(MenuMacro macro)
+        {
+            if (macro == null)
+                return null;
+            MenuMacro copy = new MenuMacro { ElementID = macro.ElementID, CustomizationSection = this };
+            copy.macro.Name = macro.macro.Name;
+            copy.macro.Command = macro.macro.Command;
+            mMacros[copy.ElementID ?? string.Empty] = copy;
+            return copy;
+        }
+
+        public void AddMenuMacro(MenuMacro macro)
+        {
+            macro.CustomizationSection = this;
+            mMacros[macro.ElementID ?? string.Empty] = macro;
+        }
+
+        public void Save() { }
+    }
+
+    public static class RibbonUtil
+    {
+        // "GROUP.id" <-> menu group and id.
+        public static string FormatId(string menuGroup, string id)
+        {
+            return string.IsNullOrEmpty(menuGroup) ? id : menuGroup + "." + id;
+        }
+
+        public static bool SplitId(string s, out string menuGroup, out string id)
+        {
+            int dot = s == null ? -1 : s.IndexOf('.');
+            if (dot < 0)
+            {
+                menuGroup = null;
+                id = s;
+                return false;
+            }
+            menuGroup = s.Substring(0, dot);
+            id = s.Substring(dot + 1);
+            return true;
+        }
+
+        public static string ExtractId(string s)
+        {
+            string menuGroup, id;
+            SplitId(s, out menuGroup, out id);
+            return id;
+        }
+
+        static int mUid = 0;
+
+        public static string IssueUIDFromCustomizationSection(CustomizationSection cs, CustomizationElement element, string prefix)
+        {
+            return prefix + (++mUid).ToString();
+        }
+
+        // The workspace ribbon settings as the XML text the profile stores.
+        public static string WriteRibbonWorkspaceData(WSRibbonRoot root)
+        {
+            XmlSerializer serializer = new XmlSerializer(typeof(WSRibbonRoot));
+            using (StringWriter writer = new StringWriter())
+            {
+                serializer.Serialize(writer, root);
+                return writer.ToString();
+            }
+        }
+
+        public static WSRibbonRoot ReadRibbonWorkspaceData(string xml)
+        {
+            XmlSerializer serializer = new XmlSerializer(typeof(WSRibbonRoot));
+            using (StringReader reader = new StringReader(xml))
+            {
+                return (WSRibbonRoot)serializer.Deserialize(reader);
+            }
+        }
+    }
+
+    // The package (CUIx) file of a menu group.
+    public class MenuPackage : IDisposable
+    {
+        readonly Dictionary<string, DateTime> mParts = new Dictionary<string, DateTime>();
+
+        public string FileName { get; private set; }
+
+        public bool OpenPackageForRead(string fileName)
+        {
+            FileName = fileName;
+            return System.IO.File.Exists(fileName);
+        }
+
+        public bool TryGetPartModifiedDate(string partName, out DateTime date)
+        {
+            return mParts.TryGetValue(partName, out date);
+        }
+
+        public void Dispose() { }
+    }
+}
