@@ -85,14 +85,14 @@ namespace Autodesk.Internal.Windows
 
     public enum RibbonContextMenuTarget { None, RibbonTab, RibbonPanel, RibbonItem }
 
-    public class RibbonContextMenuEventArgs : EventArgs
+    public partial class RibbonContextMenuEventArgs : EventArgs
     {
         public ContextMenu ContextMenu { get; set; }
         public RibbonContextMenuTarget Target { get; set; }
         public Autodesk.Windows.RibbonTab Tab { get; set; }
     }
 
-    public class HostEventArgs : RoutedEventArgs
+    public partial class HostEventArgs : RoutedEventArgs
     {
         public HostEventArgs() { }
         public HostEventArgs(bool stopIfHandled) { StopIfHandled = stopIfHandled; }
@@ -100,7 +100,7 @@ namespace Autodesk.Internal.Windows
         public object OriginalSender { get; set; }
     }
 
-    public class RibbonHostWindowSizeEventArgs : EventArgs
+    public partial class RibbonHostWindowSizeEventArgs : EventArgs
     {
         public RibbonHostWindowSizeEventArgs(Size size) { Size = size; }
         public Size Size { get; }
@@ -116,12 +116,12 @@ namespace Autodesk.Internal.Windows
         void OnHostEvent(object sender, HostEventArgs e);
     }
 
-    public class TabTheme
+    public partial class TabTheme
     {
         public string Name { get; set; }
     }
 
-    public static class TabThemes
+    public static partial class TabThemes
     {
         public static TabTheme Blue { get; } = new TabTheme { Name = "Blue" };
         public static TabTheme Cyan { get; } = new TabTheme { Name = "Cyan" };
@@ -131,12 +131,12 @@ namespace Autodesk.Internal.Windows
         public static Dictionary<string, TabTheme> CustomThemes { get; } = new Dictionary<string, TabTheme>();
     }
 
-    public class Theme
+    public partial class Theme
     {
         public string Name { get; set; }
     }
 
-    public static class Themes
+    public static partial class Themes
     {
         public static Theme Dark { get; } = new Theme { Name = "Dark" };
         public static Theme Light { get; } = new Theme { Name = "Light" };
@@ -150,7 +150,7 @@ namespace Autodesk.Internal.Windows
         public void Close(bool immediately) { IsOpen = false; }
     }
 
-    public class ImageAligner : Decorator
+    public partial class ImageAligner : Decorator
     {
     }
 
@@ -165,7 +165,7 @@ namespace Autodesk.Internal.Windows
         void Search(string text, ISearchResults results);
     }
 
-    public class SearchResult
+    public partial class SearchResult
     {
         public string Text { get; set; }
         public string Path { get; set; }
@@ -188,7 +188,7 @@ namespace Autodesk.Internal.Windows
         }
     }
 
-    public class FloatingFrame : Window
+    public partial class FloatingFrame : Window
     {
         public Autodesk.Windows.RibbonCommandItemCollection FrameButtons { get; } = new Autodesk.Windows.RibbonCommandItemCollection();
         protected virtual void OnFrameButtonCommand(object parameter) { }
@@ -196,7 +196,7 @@ namespace Autodesk.Internal.Windows
         protected virtual void Contract() { }
     }
 
-    public class HideableDialogSettings
+    public partial class HideableDialogSettings
     {
         public string Id { get; set; }
         public string Title { get; set; }
@@ -205,7 +205,7 @@ namespace Autodesk.Internal.Windows
         public object Preview { get; set; }
     }
 
-    public class HideableDialogSettingsDictionary
+    public partial class HideableDialogSettingsDictionary
     {
         private readonly Dictionary<string, HideableDialogSettings> mSettings = new Dictionary<string, HideableDialogSettings>();
         private readonly Dictionary<string, int> mResults = new Dictionary<string, int>();
@@ -218,7 +218,7 @@ namespace Autodesk.Internal.Windows
         public IEnumerable<HideableDialogSettings> Values { get { return mSettings.Values; } }
     }
 
-    public class HideableDialogSettingsControl : Control
+    public partial class HideableDialogSettingsControl : Control
     {
         public string DefaultApplication { get; set; }
         public void Save() { }

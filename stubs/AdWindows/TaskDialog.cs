@@ -9,14 +9,14 @@ namespace Autodesk.Windows
 {
     public enum TaskDialogNotification { Created, Navigated, ButtonClicked, HyperlinkClicked, Timer, Destroyed }
 
-    public class TaskDialogCallbackArgs : EventArgs
+    public partial class TaskDialogCallbackArgs : EventArgs
     {
         public TaskDialogNotification Notification { get; set; }
         public string Hyperlink { get; set; }
         public int ButtonId { get; set; }
     }
 
-    public class ActiveTaskDialog
+    public partial class ActiveTaskDialog
     {
         public IntPtr Handle { get; set; }
     }

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace Autodesk.Windows.ToolBars
 {
-    public class ToolBarHistoryButton : RibbonCommandItem
+    public partial class ToolBarHistoryButton : RibbonCommandItem
     {
         public IEnumerable ItemsSource { get; set; }
         public bool EnableUsingCommandHandler { get; set; }
@@ -16,11 +16,11 @@ namespace Autodesk.Windows.ToolBars
         public IList GetSelectedItems(RibbonItem item) { return new ArrayList(); }
     }
 
-    public class QuickAccessUndoButton : ToolBarHistoryButton
+    public partial class QuickAccessUndoButton : ToolBarHistoryButton
     {
     }
 
-    public class QuickAccessRedoButton : ToolBarHistoryButton
+    public partial class QuickAccessRedoButton : ToolBarHistoryButton
     {
     }
 }

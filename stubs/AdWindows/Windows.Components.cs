@@ -17,7 +17,7 @@ namespace Autodesk.Windows
         void InvokeHelp(object sender);
     }
 
-    public static class ComponentManager
+    public static partial class ComponentManager
     {
         public static ICommand CommandHandler { get; set; }
         public static IComponentHostService HostService { get; set; }
@@ -41,9 +41,22 @@ namespace Autodesk.Windows
         public static event EventHandler PreviewExecute;
 
         public static bool ProcessHelp() { return false; }
+
+        // Creates the InfoCenter toolbar in the given frame window, talking to the product through
+        // the connector.
+        public static void CreateInfoCenter(IntPtr frameWindow, Autodesk.Internal.InfoCenter.ICommunicationCenterConnector connector)
+        {
+            InfoCenterToolBar = new Autodesk.Internal.InfoCenter.InfoToolbar();
+            InfoCenterPaletteManager = new Autodesk.Internal.InfoCenter.PaletteMgr();
+        }
+
+        public static void CreateExchangeInfoCenter(IntPtr frameWindow, Autodesk.Internal.InfoCenter.ICommunicationCenterConnector connector)
+        {
+            CreateInfoCenter(frameWindow, connector);
+        }
     }
 
-    public class ToolTipSettings
+    public partial class ToolTipSettings
     {
         public bool IsEnabled { get; set; } = true;
         public bool ShowShortcut { get; set; }
@@ -54,12 +67,12 @@ namespace Autodesk.Windows
         public Collection<ContentSource> ContentSources { get; } = new Collection<ContentSource>();
     }
 
-    public class RibbonItemEventArgs : EventArgs
+    public partial class RibbonItemEventArgs : EventArgs
     {
         public RibbonItem Item { get; set; }
     }
 
-    public class RibbonItemExecutedEventArgs : EventArgs
+    public partial class RibbonItemExecutedEventArgs : EventArgs
     {
         public RibbonItem Item { get; set; }
         public Autodesk.Internal.Windows.RibbonItemHost ItemHost { get; set; }
@@ -67,14 +80,14 @@ namespace Autodesk.Windows
         public RibbonPanel Panel { get; set; }
     }
 
-    public class UriKey
+    public partial class UriKey
     {
         public UriKey(Uri uri, string key) { Uri = uri; Key = key; }
         public Uri Uri { get; }
         public string Key { get; }
     }
 
-    public class ContentSource
+    public partial class ContentSource
     {
         public Uri UriSource { get; set; }
         public string SourceKey { get; set; }
@@ -89,14 +102,14 @@ namespace Autodesk.Windows
     [Flags]
     public enum QuickAccessStandardCommands { None = 0 }
 
-    public class MenuContent
+    public partial class MenuContent
     {
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
         public ObservableCollection<DocumentItem> OpenDocuments { get; } = new ObservableCollection<DocumentItem>();
         public ObservableCollection<DocumentItem> RecentDocuments { get; } = new ObservableCollection<DocumentItem>();
     }
 
-    public class DocumentItem : INotifyPropertyChanged
+    public partial class DocumentItem : INotifyPropertyChanged
     {
         public string FullName { get; set; }
         public string Text { get; set; }
@@ -113,7 +126,7 @@ namespace Autodesk.Windows
         public event PropertyChangedEventHandler PropertyChanged;
     }
 
-    public class ApplicationMenu
+    public partial class ApplicationMenu
     {
         public MenuContent MenuContent { get; } = new MenuContent();
         public bool IsSearchEnabled { get; set; }
@@ -131,7 +144,7 @@ namespace Autodesk.Windows
         public event EventHandler<EventArgs> SubMenuOpening;
     }
 
-    public class QuickAccessToolBarSource
+    public partial class QuickAccessToolBarSource
     {
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
         public bool HasCustomizeCommand { get; set; }

@@ -25,7 +25,7 @@ namespace Autodesk.Windows
     public enum RibbonFoldPanelSize { Small, Medium, Large }
     public enum RibbonPanelOrientation { Horizontal, Vertical }
 
-    public class RibbonItem : INotifyPropertyChanged, ICloneable
+    public partial class RibbonItem : INotifyPropertyChanged, ICloneable
     {
         public string Id { get; set; }
         public string UID { get; set; }
@@ -76,11 +76,11 @@ namespace Autodesk.Windows
         }
     }
 
-    public class RibbonItemCollection : ObservableCollection<RibbonItem>
+    public partial class RibbonItemCollection : ObservableCollection<RibbonItem>
     {
     }
 
-    public class RibbonCommandItem : RibbonItem
+    public partial class RibbonCommandItem : RibbonItem
     {
         public ICommand CommandHandler { get; set; }
         public object CommandParameter { get; set; }
@@ -91,23 +91,23 @@ namespace Autodesk.Windows
         public string IsCheckedPropertyName { get; set; }
     }
 
-    public class RibbonCommandItemCollection : ObservableCollection<RibbonCommandItem>
+    public partial class RibbonCommandItemCollection : ObservableCollection<RibbonCommandItem>
     {
     }
 
-    public class RibbonButton : RibbonCommandItem
+    public partial class RibbonButton : RibbonCommandItem
     {
         public Orientation Orientation { get; set; }
     }
 
-    public class RibbonToggleButton : RibbonButton
+    public partial class RibbonToggleButton : RibbonButton
     {
         public bool IsThreeState { get; set; }
         public string GroupName { get; set; }
         protected virtual void OnCheckStateChanged() { }
     }
 
-    public class RibbonListButton : RibbonButton
+    public partial class RibbonListButton : RibbonButton
     {
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
         public RibbonItem Current { get; set; }
@@ -120,40 +120,40 @@ namespace Autodesk.Windows
         public event EventHandler DropDownClosed;
     }
 
-    public class RibbonSplitButton : RibbonListButton
+    public partial class RibbonSplitButton : RibbonListButton
     {
     }
 
-    public class RibbonMenuButton : RibbonListButton
+    public partial class RibbonMenuButton : RibbonListButton
     {
     }
 
-    public class RibbonChecklistButton : RibbonMenuButton
+    public partial class RibbonChecklistButton : RibbonMenuButton
     {
     }
 
-    public class RibbonMenuItem : RibbonCommandItem
+    public partial class RibbonMenuItem : RibbonCommandItem
     {
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
         public bool HasItems { get { return Items.Count > 0; } }
     }
 
-    public class ApplicationMenuItem : RibbonMenuItem
+    public partial class ApplicationMenuItem : RibbonMenuItem
     {
         public bool IsSplit { get; set; }
     }
 
-    public class RibbonCombo : RibbonListButton
+    public partial class RibbonCombo : RibbonListButton
     {
         public RibbonItemCollection MenuItems { get; } = new RibbonItemCollection();
     }
 
-    public class RibbonGallery : RibbonCombo
+    public partial class RibbonGallery : RibbonCombo
     {
         public GalleryDisplayMode DisplayMode { get; set; }
     }
 
-    public class RibbonSpinner : RibbonCommandItem
+    public partial class RibbonSpinner : RibbonCommandItem
     {
         public object Minimum { get; set; }
         public object Maximum { get; set; }
@@ -162,39 +162,39 @@ namespace Autodesk.Windows
         protected virtual object ConvertFromString(string value, CultureInfo culture) { return value; }
     }
 
-    public class RibbonTextBox : RibbonCommandItem
+    public partial class RibbonTextBox : RibbonCommandItem
     {
         public object TextValue { get; set; }
     }
 
-    public class RibbonSlider : RibbonItem
+    public partial class RibbonSlider : RibbonItem
     {
         public double Value { get; set; }
     }
 
-    public class RibbonList : RibbonItem
+    public partial class RibbonList : RibbonItem
     {
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
     }
 
-    public class RibbonLabel : RibbonItem
+    public partial class RibbonLabel : RibbonItem
     {
     }
 
-    public class RibbonSeparator : RibbonItem
+    public partial class RibbonSeparator : RibbonItem
     {
         public RibbonSeparatorStyle SeparatorStyle { get; set; }
     }
 
-    public class RibbonRowBreak : RibbonItem
+    public partial class RibbonRowBreak : RibbonItem
     {
     }
 
-    public class RibbonPanelBreak : RibbonItem
+    public partial class RibbonPanelBreak : RibbonItem
     {
     }
 
-    public class RibbonRowPanel : RibbonItem
+    public partial class RibbonRowPanel : RibbonItem
     {
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
         public RibbonRowPanelResizeStyle SubPanelResizeStyle { get; set; }
@@ -202,7 +202,7 @@ namespace Autodesk.Windows
         public int ResizePriority { get; set; }
     }
 
-    public class RibbonFoldPanel : RibbonRowPanel
+    public partial class RibbonFoldPanel : RibbonRowPanel
     {
         public new RibbonFoldPanelResizeStyle SubPanelResizeStyle { get; set; }
         public RibbonFoldPanelSize DefaultSize { get; set; }
@@ -210,14 +210,14 @@ namespace Autodesk.Windows
         public RibbonFoldPanelSize MaxSize { get; set; }
     }
 
-    public class RibbonHwnd : RibbonItem
+    public partial class RibbonHwnd : RibbonItem
     {
         protected virtual System.Runtime.InteropServices.HandleRef BuildWindowCore(System.Runtime.InteropServices.HandleRef hwndParent) { return new System.Runtime.InteropServices.HandleRef(); }
         protected virtual void DestroyWindowCore(System.Runtime.InteropServices.HandleRef hwnd) { }
         protected virtual System.Windows.Size GetWindowSize(System.Runtime.InteropServices.HandleRef hwnd) { return System.Windows.Size.Empty; }
     }
 
-    public class RibbonToolTip
+    public partial class RibbonToolTip
     {
         public string Title { get; set; }
         public string Command { get; set; }
@@ -230,7 +230,7 @@ namespace Autodesk.Windows
         public string HelpTopic { get; set; }
     }
 
-    public class RibbonPanelSource : INotifyPropertyChanged
+    public partial class RibbonPanelSource : INotifyPropertyChanged
     {
         public string Id { get; set; }
         public string UID { get; set; }
@@ -243,7 +243,7 @@ namespace Autodesk.Windows
         public event PropertyChangedEventHandler PropertyChanged;
     }
 
-    public class RibbonPanel : INotifyPropertyChanged
+    public partial class RibbonPanel : INotifyPropertyChanged
     {
         public RibbonPanelSource Source { get; set; }
         public string UID { get; set; }
@@ -264,11 +264,11 @@ namespace Autodesk.Windows
         public event PropertyChangedEventHandler PropertyChanged;
     }
 
-    public class RibbonPanelCollection : ObservableCollection<RibbonPanel>
+    public partial class RibbonPanelCollection : ObservableCollection<RibbonPanel>
     {
     }
 
-    public class RibbonTab : INotifyPropertyChanged
+    public partial class RibbonTab : INotifyPropertyChanged
     {
         public string Id { get; set; }
         public string Name { get; set; }
@@ -287,11 +287,11 @@ namespace Autodesk.Windows
         public event PropertyChangedEventHandler PropertyChanged;
     }
 
-    public class RibbonTabCollection : ObservableCollection<RibbonTab>
+    public partial class RibbonTabCollection : ObservableCollection<RibbonTab>
     {
     }
 
-    public class RibbonControl : Control
+    public partial class RibbonControl : Control
     {
         public RibbonTabCollection Tabs { get; } = new RibbonTabCollection();
         public RibbonTab ActiveTab { get; set; }

@@ -57,7 +57,7 @@ namespace Autodesk.AutoCAD.Customization
         public string UID { get; set; }
     }
 
-    public class RibbonItemCollection : Collection<RibbonItem>
+    public class RibbonItemElementCollection : Collection<RibbonItem>
     {
     }
 
@@ -67,7 +67,7 @@ namespace Autodesk.AutoCAD.Customization
 
     public class RibbonRow : RibbonItem
     {
-        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public RibbonItemElementCollection Items { get; } = new RibbonItemElementCollection();
     }
 
     public class RibbonRowPanel : RibbonItem
@@ -76,7 +76,7 @@ namespace Autodesk.AutoCAD.Customization
         public RibbonRowPanelResizeStyle ResizeStyle { get; set; }
         public bool TopJustify { get; set; }
         public int ResizePriority { get; set; }
-        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public RibbonItemElementCollection Items { get; } = new RibbonItemElementCollection();
     }
 
     public class RibbonFoldPanel : RibbonRowPanel
@@ -134,7 +134,7 @@ namespace Autodesk.AutoCAD.Customization
 
     public class RibbonSplitButton : RibbonButton
     {
-        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public RibbonItemElementCollection Items { get; } = new RibbonItemElementCollection();
         public RibbonSplitButtonBehavior Behavior { get; set; }
         public RibbonSplitButtonListStyle ListStyle { get; set; }
         public bool Grouping { get; set; }
@@ -151,7 +151,7 @@ namespace Autodesk.AutoCAD.Customization
         public string Text { get; set; }
         public string KeyTip { get; set; }
         public AliasCollection Aliases { get; } = new AliasCollection();
-        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public RibbonItemElementCollection Items { get; } = new RibbonItemElementCollection();
     }
 
     public class RibbonPanelSourceReference : RibbonItem
@@ -168,7 +168,7 @@ namespace Autodesk.AutoCAD.Customization
         public string KeyTip { get; set; }
         public ContextualTabDisplayType DisplayType { get; set; }
         public AliasCollection Aliases { get; } = new AliasCollection();
-        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+        public RibbonItemElementCollection Items { get; } = new RibbonItemElementCollection();
     }
 
     public class RibbonTabSelector : CustomizationElement
