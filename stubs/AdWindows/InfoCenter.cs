@@ -73,6 +73,7 @@ namespace Autodesk.Internal.InfoCenter
     public partial class InfoToolbarItemClickedEventArgs : EventArgs
     {
         public int PaletteIndex { get; set; }
+        public string QueryText { get; set; }
     }
 
     public partial class IcLaunchEventArgs : EventArgs
@@ -90,6 +91,7 @@ namespace Autodesk.Internal.InfoCenter
         public string ChmFilename { get; set; }
         public string Topic { get; set; }
         public string HTM { get; set; }
+        public string Uri { get; set; }
     }
 
     // The InfoCenter's balloons and events. A shown balloon is recorded by its message id.

@@ -145,6 +145,8 @@ namespace Autodesk.Internal.Windows
     public partial class ToolTip : System.Windows.Controls.ToolTip
     {
         public bool IsHelpEnabled { get; set; }
+        public Uri HelpSource { get; set; }
+        public string HelpTopic { get; set; }
         public void Show() { IsOpen = true; }
         public void Show(double x, double y) { HorizontalOffset = x; VerticalOffset = y; IsOpen = true; }
         public void Close(bool immediately) { IsOpen = false; }
@@ -167,6 +169,7 @@ namespace Autodesk.Internal.Windows
 
     public partial class SearchResult
     {
+        public string Name { get; set; }
         public string Text { get; set; }
         public string Path { get; set; }
         public string GroupName { get; set; }
@@ -179,12 +182,12 @@ namespace Autodesk.Internal.Windows
         public object ToolTip { get; set; }
         public Uri HelpSource { get; set; }
         public string HelpTopic { get; set; }
-        public virtual void CopyFrom(SearchResult other)
+        // Takes the text, images, tooltip and help of a ribbon item.
+        public virtual void CopyFrom(Autodesk.Windows.RibbonItem item)
         {
-            Text = other.Text; Path = other.Path; GroupName = other.GroupName; Image = other.Image;
-            LargeImage = other.LargeImage; Tag = other.Tag; IsVisible = other.IsVisible; IsEnabled = other.IsEnabled;
-            CommandParameter = other.CommandParameter; ToolTip = other.ToolTip; HelpSource = other.HelpSource;
-            HelpTopic = other.HelpTopic;
+            Name = item.Name; Text = item.Text; Image = item.Image; LargeImage = item.LargeImage;
+            IsVisible = item.IsVisible; IsEnabled = item.IsEnabled; ToolTip = item.ToolTip;
+            HelpSource = item.HelpSource; HelpTopic = item.HelpTopic;
         }
     }
 

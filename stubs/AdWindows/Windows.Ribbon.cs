@@ -23,7 +23,7 @@ namespace Autodesk.Windows
     public enum RibbonRowPanelResizeStyle { Standard, StandardMediumSmall, MediumSmall, Small, MediumSmallMedium, None }
     public enum RibbonFoldPanelResizeStyle { LargeMedium, MediumSmall, LargeMediumSmall }
     public enum RibbonFoldPanelSize { Small, Medium, Large }
-    public enum RibbonPanelOrientation { Horizontal, Vertical }
+    public enum SynchronizationOptions { None, SynchronizeText, SynchronizeImage, SynchronizeAll }
 
     public partial class RibbonItem : INotifyPropertyChanged, ICloneable
     {
@@ -78,6 +78,15 @@ namespace Autodesk.Windows
 
     public partial class RibbonItemCollection : ObservableCollection<RibbonItem>
     {
+        // Replaces the items with clones of the other collection's items.
+        public void CopyFrom(RibbonItemCollection other)
+        {
+            Clear();
+            if (other == null)
+                return;
+            foreach (RibbonItem item in other)
+                Add(item.Clone());
+        }
     }
 
     public partial class RibbonCommandItem : RibbonItem
@@ -116,6 +125,7 @@ namespace Autodesk.Windows
         public bool IsSplit { get; set; }
         public bool IsSynchronizedWithCurrentItem { get; set; }
         public bool IsGrouping { get; set; }
+        public SynchronizationOptions SynchronizeOption { get; set; }
         public event EventHandler DropDownOpened;
         public event EventHandler DropDownClosed;
     }
@@ -238,7 +248,7 @@ namespace Autodesk.Windows
         public string Title { get; set; }
         public string KeyTip { get; set; }
         public object Tag { get; set; }
-        public ICommand DialogLauncher { get; set; }
+        public RibbonCommandItem DialogLauncher { get; set; }
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
         public event PropertyChangedEventHandler PropertyChanged;
     }
@@ -254,7 +264,7 @@ namespace Autodesk.Windows
         public Point InitialFloatingLocation { get; set; }
         public int FloatingGroup { get; set; }
         public int FloatingOrder { get; set; }
-        public RibbonPanelOrientation FloatingOrientation { get; set; }
+        public Orientation FloatingOrientation { get; set; }
         public RibbonResizeStyles ResizeStyle { get; set; }
         public int CollapseItemPriority { get; set; }
         public int ResizeItemWidthPriority { get; set; }

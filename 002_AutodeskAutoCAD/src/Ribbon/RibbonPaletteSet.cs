@@ -24,6 +24,7 @@ using Autodesk.AutoCAD.UserControls;
 
 using Autodesk.Windows;
 using Autodesk.Internal.Windows;
+using RibbonAutoHideMode = Autodesk.Internal.Windows.RibbonAutoHideMode;
 
 using WinForms = System.Windows.Forms;
 using Drawing = System.Drawing;

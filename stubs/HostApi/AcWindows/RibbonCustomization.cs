@@ -27,7 +27,7 @@ namespace Autodesk.AutoCAD.Customization
     public enum Orientation { Horizontal, Vertical }
     public enum ContextualTabDisplayType { Full, Merged }
 
-    public class CustomizationElement
+    public partial class CustomizationElement
     {
         public string ElementID { get; set; }
         [XmlIgnore]
@@ -36,51 +36,73 @@ namespace Autodesk.AutoCAD.Customization
         public CustomizationSection CustomizationSection { get; set; }
     }
 
-    public class AliasCollection : Collection<string>
+    public partial class AliasCollection : Collection<string>
     {
     }
 
-    public class MacroCommand
+    public partial class MacroCommand
     {
         public string Name { get; set; }
         public string Command { get; set; }
     }
 
-    public class MenuMacro : CustomizationElement
+    public partial class MenuMacro : CustomizationElement
     {
         public MacroCommand macro { get; set; } = new MacroCommand();
     }
 
-    public class RibbonItem : CustomizationElement
+    public partial class RibbonItem : CustomizationElement
     {
+        public RibbonItem() { }
+        public RibbonItem(CustomizationElement parent) { Parent = parent; }
+
         public string Id { get; set; }
         public string UID { get; set; }
+        public string Text { get; set; }
     }
 
-    public class RibbonItemElementCollection : Collection<RibbonItem>
+    // The command a control runs, by its menu macro id.
+    public partial class RibbonCommandReference
+    {
+        public string CommandID { get; set; }
+        public string KeyTip { get; set; }
+    }
+
+    public partial class RibbonItemElementCollection : Collection<RibbonItem>
     {
     }
 
-    public class RibbonPanelBreak : RibbonItem
+    public partial class RibbonPanelBreak : RibbonItem
     {
+        public RibbonPanelBreak() { }
+        public RibbonPanelBreak(CustomizationElement parent) : base(parent) { }
+
     }
 
-    public class RibbonRow : RibbonItem
+    public partial class RibbonRow : RibbonItem
     {
+        public RibbonRow() { }
+        public RibbonRow(CustomizationElement parent) : base(parent) { }
+
         public RibbonItemElementCollection Items { get; } = new RibbonItemElementCollection();
     }
 
-    public class RibbonRowPanel : RibbonItem
+    public partial class RibbonRowPanel : RibbonItem
     {
-        public string Text { get; set; }
+        public RibbonRowPanel() { }
+        public RibbonRowPanel(CustomizationElement parent) : base(parent) { }
+
         public RibbonRowPanelResizeStyle ResizeStyle { get; set; }
         public bool TopJustify { get; set; }
         public int ResizePriority { get; set; }
         public RibbonItemElementCollection Items { get; } = new RibbonItemElementCollection();
     }
 
-    public class RibbonFoldPanel : RibbonRowPanel
+    public partial class RibbonFoldPanel : RibbonRowPanel
     {
+        public RibbonFoldPanel() { }
+        public RibbonFoldPanel(CustomizationElement parent) : base(parent) { }
+
         public new RibbonFoldPanelResizeStyle ResizeStyle { get; set; }
         public RibbonFoldPanelItemSize DefaultSize { get; set; }
         public RibbonFoldPanelItemSize MinimumSize { get; set; }
@@ -88,39 +110,59 @@ namespace Autodesk.AutoCAD.Customization
         public static bool IsValidChildType(RibbonItem item) { return !(item is RibbonFoldPanel) && !(item is RibbonRowPanel) && !(item is RibbonRow); }
     }
 
-    public class RibbonControlBase : RibbonItem
+    public partial class RibbonControlBase : RibbonItem
     {
-        public string Text { get; set; }
+        public RibbonControlBase() { }
+        public RibbonControlBase(CustomizationElement parent) : base(parent) { }
+
         public string KeyTip { get; set; }
     }
 
-    public class RibbonControl : RibbonControlBase
+    public partial class RibbonControl : RibbonControlBase
     {
+        public RibbonControl() { }
+        public RibbonControl(CustomizationElement parent) : base(parent) { }
+
         public double MinWidth { get; set; }
         public double MaxWidth { get; set; }
     }
 
-    public class RibbonGalleryControl : RibbonControl
+    public partial class RibbonGalleryControl : RibbonControl
     {
+        public RibbonGalleryControl() { }
+        public RibbonGalleryControl(CustomizationElement parent) : base(parent) { }
+
         public GalleryDisplayMode DisplayMode { get; set; }
     }
 
-    public class RibbonSeparator : RibbonControlBase
+    public partial class RibbonSeparator : RibbonControlBase
     {
+        public RibbonSeparator() { }
+        public RibbonSeparator(CustomizationElement parent) : base(parent) { }
+
         public RibbonSeparatorStyle SeparatorStyle { get; set; }
     }
 
-    public class RibbonButton : RibbonControlBase
+    public partial class RibbonButton : RibbonControlBase
     {
+        public RibbonButton() { }
+        public RibbonButton(CustomizationElement parent) : base(parent) { }
+
         public RibbonButtonStyle ButtonStyle { get; set; }
     }
 
-    public class RibbonToggleButton : RibbonButton
+    public partial class RibbonToggleButton : RibbonButton
     {
+        public RibbonToggleButton() { }
+        public RibbonToggleButton(CustomizationElement parent) : base(parent) { }
+
     }
 
-    public class RibbonCommandButton : RibbonButton
+    public partial class RibbonCommandButton : RibbonButton
     {
+        public RibbonCommandButton() { }
+        public RibbonCommandButton(CustomizationElement parent) : base(parent) { }
+
         MenuMacro mMenuMacro;
 
         public string MacroID { get; set; }
@@ -132,35 +174,69 @@ namespace Autodesk.AutoCAD.Customization
         public void SetMenuMacro(MenuMacro macro) { mMenuMacro = macro; if (macro != null) MacroID = macro.ElementID; }
     }
 
-    public class RibbonSplitButton : RibbonButton
+    public partial class RibbonSplitButton : RibbonButton
     {
+        public RibbonSplitButton() { }
+        public RibbonSplitButton(CustomizationElement parent) : base(parent) { }
+
         public RibbonItemElementCollection Items { get; } = new RibbonItemElementCollection();
         public RibbonSplitButtonBehavior Behavior { get; set; }
         public RibbonSplitButtonListStyle ListStyle { get; set; }
         public bool Grouping { get; set; }
         public string TooltipTitle { get; set; }
         public string Description { get; set; }
+        public string SmallImage { get; set; }
+        public string LargeImage { get; set; }
+        public RibbonCommandReference Command { get; set; }
     }
 
-    public class RibbonDataBoundDropDown : RibbonSplitButton
+    public partial class RibbonDataBoundDropDown : RibbonSplitButton
     {
+        public RibbonDataBoundDropDown() { }
+        public RibbonDataBoundDropDown(CustomizationElement parent) : base(parent) { }
+
     }
 
-    public class RibbonPanelSource : CustomizationElement
+    public partial class RibbonPanelSource : CustomizationElement
     {
+        public RibbonCommandReference DialogBoxLauncher { get; set; }
+
+        public RibbonItem FindItem(string uid)
+        {
+            return FindItem(Items, uid);
+        }
+
+        static RibbonItem FindItem(IEnumerable items, string uid)
+        {
+            foreach (RibbonItem item in items)
+            {
+                if (item.UID == uid || item.ElementID == uid)
+                    return item;
+                IEnumerable children = item is RibbonRow ? ((RibbonRow)item).Items : item is RibbonRowPanel ? ((RibbonRowPanel)item).Items
+                    : item is RibbonSplitButton ? (IEnumerable)((RibbonSplitButton)item).Items : null;
+                RibbonItem found = children != null ? FindItem(children, uid) : null;
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
         public string Text { get; set; }
         public string KeyTip { get; set; }
         public AliasCollection Aliases { get; } = new AliasCollection();
         public RibbonItemElementCollection Items { get; } = new RibbonItemElementCollection();
     }
 
-    public class RibbonPanelSourceReference : RibbonItem
+    public partial class RibbonPanelSourceReference : RibbonItem
     {
+        public RibbonPanelSourceReference() { }
+        public RibbonPanelSourceReference(CustomizationElement parent) : base(parent) { }
+
         public string PanelId { get; set; }
         public RibbonPanelResizeStyle ResizeStyle { get; set; }
     }
 
-    public class RibbonTabSource : CustomizationElement
+    public partial class RibbonTabSource : CustomizationElement
     {
         public string Id { get; set; }
         public string Name { get; set; }
@@ -171,26 +247,26 @@ namespace Autodesk.AutoCAD.Customization
         public RibbonItemElementCollection Items { get; } = new RibbonItemElementCollection();
     }
 
-    public class RibbonTabSelector : CustomizationElement
+    public partial class RibbonTabSelector : CustomizationElement
     {
         public string Rule { get; set; }
         public List<string> Tabs { get; } = new List<string>();
     }
 
-    public class RibbonRoot : CustomizationElement
+    public partial class RibbonRoot : CustomizationElement
     {
         public Collection<RibbonPanelSource> RibbonPanelSources { get; } = new Collection<RibbonPanelSource>();
         public Collection<RibbonTabSource> RibbonTabSources { get; } = new Collection<RibbonTabSource>();
         public Collection<RibbonTabSelector> RibbonTabSelectors { get; } = new Collection<RibbonTabSelector>();
     }
 
-    public class MenuGroup : CustomizationElement
+    public partial class MenuGroup : CustomizationElement
     {
         public string Name { get; set; }
         public RibbonRoot RibbonRoot { get; set; }
     }
 
-    public class WSRibbonPanelSourceReference : CustomizationElement
+    public partial class WSRibbonPanelSourceReference : CustomizationElement
     {
         public string PanelId { get; set; }
         public RibbonPanelOrient Orientation { get; set; }
@@ -203,7 +279,7 @@ namespace Autodesk.AutoCAD.Customization
         public int PanelResizeOrder { get; set; }
     }
 
-    public class WSRibbonTabSourceReference : CustomizationElement
+    public partial class WSRibbonTabSourceReference : CustomizationElement
     {
         public string MenuGroup { get; set; }
         public string TabId { get; set; }
@@ -213,7 +289,7 @@ namespace Autodesk.AutoCAD.Customization
         public Collection<WSRibbonPanelSourceReference> Panels { get; } = new Collection<WSRibbonPanelSourceReference>();
     }
 
-    public class WSRibbonRoot : CustomizationElement
+    public partial class WSRibbonRoot : CustomizationElement
     {
         public Collection<WSRibbonTabSourceReference> WorkspaceTabs { get; } = new Collection<WSRibbonTabSourceReference>();
         public bool ShowPanelTitleInHorizontalOrientation { get; set; } = true;
@@ -233,18 +309,18 @@ namespace Autodesk.AutoCAD.Customization
         }
     }
 
-    public class Workspace : CustomizationElement
+    public partial class Workspace : CustomizationElement
     {
         public string Name { get; set; }
         public WSRibbonRoot WorkspaceRibbonRoot { get; set; }
     }
 
-    public class QuickAccessToolbarStandardItem : RibbonItem
+    public partial class QuickAccessToolbarStandardItem : RibbonItem
     {
         public QuickAccessToolbarStandardItem(CustomizationElement parent) { Parent = parent; }
     }
 
-    public class CustomizationSection
+    public partial class CustomizationSection
     {
         readonly Collection<Workspace> mWorkspaces = new Collection<Workspace>();
         readonly Dictionary<string, MenuMacro> mMacros = new Dictionary<string, MenuMacro>();
@@ -357,7 +433,7 @@ namespace Autodesk.AutoCAD.Customization
     }
 
     // The package (CUIx) file of a menu group.
-    public class MenuPackage : IDisposable
+    public partial class MenuPackage : IDisposable
     {
         readonly Dictionary<string, DateTime> mParts = new Dictionary<string, DateTime>();
 
