@@ -20,6 +20,7 @@ using Autodesk.Internal.Windows;
 using Autodesk.AutoCAD.Internal.Windows;
 using System.Windows;
 using Core = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using Win32 = Autodesk.AutoCAD.Ribbon.Win32;
 
 namespace Autodesk.AutoCAD.Windows
 {

@@ -36,7 +36,7 @@ namespace Autodesk.AutoCAD.Windows
                 if(item.CommandParameter != null && item.CommandParameter is string)
 				    RibbonUtil.SendStringToExecute(item.CommandParameter as string,
 					    item.Id,
-					    RibbonItemHost.ApplicationMenu, true);
+					    RibbonItemHost.ApplicationMenuItem, true);
 			}
 			else if (parameter is Autodesk.Windows.DocumentItem)
 			{
@@ -65,7 +65,7 @@ namespace Autodesk.AutoCAD.Windows
                         MacroResultItem macroResultItem = commandItem as MacroResultItem;
                         
                         RibbonUtil.SendStringToExecute(macroResultItem.Macro.Command,
-                               commandItem.Id, RibbonItemHost.ApplicationMenu, true);
+                               commandItem.Id, RibbonItemHost.ApplicationMenuItem, true);
                     }
                     else
                     {
