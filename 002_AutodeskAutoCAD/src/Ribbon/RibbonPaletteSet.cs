@@ -24,6 +24,7 @@ using Autodesk.AutoCAD.UserControls;
 
 using Autodesk.Windows;
 using Autodesk.Internal.Windows;
+using RibbonAutoHideMode = Autodesk.Internal.Windows.RibbonAutoHideMode;
 
 using WinForms = System.Windows.Forms;
 using Drawing = System.Drawing;
@@ -2110,6 +2111,12 @@ namespace Autodesk.AutoCAD.Ribbon
                 Autodesk.Windows.ComponentManager.UseOriginalImageSize = !resize;
             }
             
+            if (e.Changed &&
+                e.Name == "FILETABSTATE")
+            {
+                UpdateFileTabDisplay();
+            }
+
             //Control Tab loading
             if (e.Changed &&
                 e.Name == "RIBBONBGLOAD")
