@@ -110,6 +110,35 @@ namespace Autodesk.AutoCAD.Windows.Data
         IDataItemTransaction StartTransaction(OpenMode mode);
     }
 
+    // A data item opens its object in the drawing while the transaction lasts.
+    // A data item is also the named value of the named collections: the record's name, and itself.
+    public partial class DataItem : INamedValue
+    {
+        public IDataItemTransaction StartTransaction(OpenMode mode) => new DataItemTransaction(ObjectId, mode);
+
+        string INamedValue.Name => (Object as SymbolTableRecord)?.Name;
+
+        object INamedValue.Value => this;
+    }
+
+    sealed class DataItemTransaction : IDataItemTransaction
+    {
+        readonly Transaction transaction_;
+
+        internal DataItemTransaction(ObjectId id, OpenMode mode)
+        {
+            transaction_ = id.Database.TransactionManager.StartTransaction();
+            Item = transaction_.GetObject(id, mode);
+        }
+
+        public DBObject Item { get; }
+
+        public void Dispose()
+        {
+            transaction_.Dispose();
+        }
+    }
+
     // The drawing object of a data item, open while the transaction lasts.
     public partial interface IDataItemTransaction : IDisposable
     {

@@ -59,13 +59,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public static partial class Application
     {
         internal static readonly List<string> SearchQueries = new List<string>();
-        internal static readonly List<string> HelpRequests = new List<string>();
 
         public static InfoCenter InfoCenter { get; } = new InfoCenter();
 
         public static void PostSearchQuery(string query) { SearchQueries.Add(query); }
-
-        public static void InvokeHelp(string file, string topic) { HelpRequests.Add(file + "|" + topic); }
     }
 }
 
