@@ -25,7 +25,7 @@ namespace Tests.AcWindows
         [Fact]
         public void TypedTextGivesCommandHintsAndTheRelatedCommand()
         {
-            var context = new HintSearchService().Search("li", false);
+            var context = CommandLineService.Search("li", false);
 
             Assert.Equal(new[] { "LINE", "LIMITS", "LA", "OSNAPLIST" }, context.AutoCompleteSearchResult.Hints.Select(h => h.Value));
             Assert.Equal("LINE", context.FirstStartWithItemInAutoComplete.Value);
@@ -35,7 +35,7 @@ namespace Tests.AcWindows
             Assert.Equal("LINE", context.RelativeCommandName);
 
             // An alias stands for its command, which the content search takes as the related command.
-            var alias = new HintSearchService().Search("la", false);
+            var alias = CommandLineService.Search("la", false);
             Assert.Equal("LAYER", alias.RelativeCommandName);
         }
 
@@ -44,7 +44,7 @@ namespace Tests.AcWindows
         {
             var doc = Application.DocumentManager.MdiActiveDocument ?? Application.DocumentManager.Add("acad.dwt");
             doc.PendingInput.Clear();
-            var line = new HintSearchService().Search("li", false).AutoCompleteSearchResult.Hints[0];
+            var line = CommandLineService.Search("li", false).AutoCompleteSearchResult.Hints[0];
 
             line.Command.Execute(line);
 
@@ -58,15 +58,15 @@ namespace Tests.AcWindows
             try
             {
                 // A mistype without a clear winner gives nothing while typing; content is not searched then.
-                var fast = new HintSearchService().Search("lnie", true);
+                var fast = CommandLineService.Search("lnie", true);
                 Assert.False(fast.AutoCorrectSearchResult.HasResult);
                 Assert.Null(fast.DwgContentSearchResult);
                 AutoCorrectList.ClearWinners.Add("lnie");
-                Assert.Equal(new[] { "LINE" }, new HintSearchService().Search("lnie", true).AutoCorrectSearchResult.Hints.Select(h => h.Value));
+                Assert.Equal(new[] { "LINE" }, CommandLineService.Search("lnie", true).AutoCorrectSearchResult.Hints.Select(h => h.Value));
 
                 settings.AutoComplete = false;
                 settings.SearchContent = false;
-                var off = new HintSearchService().Search("li", false);
+                var off = CommandLineService.Search("li", false);
                 Assert.Null(off.AutoCompleteSearchResult);
                 Assert.Null(off.DwgContentSearchResult);
             }
