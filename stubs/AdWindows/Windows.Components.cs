@@ -64,7 +64,7 @@ namespace Autodesk.Windows
         public double ProgressiveDisplayDelay { get; set; }
         public double InitialShowDelay { get; set; }
         public bool IsVideoToolClipAutoPlayEnabled { get; set; }
-        public Collection<ContentSource> ContentSources { get; } = new Collection<ContentSource>();
+        public Collection<Uri> ContentSources { get; } = new Collection<Uri>();
     }
 
     public partial class RibbonItemEventArgs : EventArgs

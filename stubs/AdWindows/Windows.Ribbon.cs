@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
+using Autodesk.Internal.Windows;
 
 namespace Autodesk.Windows
 {
@@ -119,15 +120,15 @@ namespace Autodesk.Windows
     public partial class RibbonListButton : RibbonButton
     {
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
-        public RibbonItem Current { get; set; }
+        public object Current { get; set; }
         public RibbonSplitButtonListStyle ListStyle { get; set; }
         public Autodesk.Private.Windows.RibbonListButtonStyle ListButtonStyle { get; set; }
         public bool IsSplit { get; set; }
         public bool IsSynchronizedWithCurrentItem { get; set; }
         public bool IsGrouping { get; set; }
         public SynchronizationOptions SynchronizeOption { get; set; }
-        public event EventHandler DropDownOpened;
-        public event EventHandler DropDownClosed;
+        public event EventHandler<EventArgs> DropDownOpened;
+        public event EventHandler<EventArgs> DropDownClosed;
     }
 
     public partial class RibbonSplitButton : RibbonListButton
@@ -174,7 +175,7 @@ namespace Autodesk.Windows
 
     public partial class RibbonTextBox : RibbonCommandItem
     {
-        public object TextValue { get; set; }
+        public string TextValue { get; set; }
     }
 
     public partial class RibbonSlider : RibbonItem
@@ -303,8 +304,43 @@ namespace Autodesk.Windows
 
     public partial class RibbonControl : Control
     {
+        private RibbonAutoHideMode mAutoHideMode;
+
         public RibbonTabCollection Tabs { get; } = new RibbonTabCollection();
         public RibbonTab ActiveTab { get; set; }
+        public RibbonDock Dock { get; set; }
+        public IRibbonControlHostWindow HostWindow { get; set; }
+        public RibbonDragDropOptions DragDropOption { get; set; }
+        public RibbonLockModes LockMode { get; set; }
+        public Orientation RibbonOrientation { get; set; }
+        public double PanelBarMinHeight { get; set; }
+        public bool IsAutoHideEnabledInVerticalOrientation { get; set; }
+        public bool IsBackgroundTabRenderingEnabled { get; set; }
+        public bool IsBackgroundTabRenderingStarted { get; private set; }
+        public bool ShowPanelTitleInHorizontalRibbon { get; set; } = true;
+        public bool ShowPanelTitleInVerticalRibbon { get; set; } = true;
+
+        public event EventHandler AutoHideModeChanged;
+        public event EventHandler<RibbonContextMenuEventArgs> ContextMenuOpened;
+        public event EventHandler<RibbonContextMenuEventArgs> ContextMenuClosed;
+
+        public RibbonAutoHideMode AutoHideMode
+        {
+            get { return mAutoHideMode; }
+            set
+            {
+                if (mAutoHideMode == value)
+                    return;
+                mAutoHideMode = value;
+                AutoHideModeChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        // The auto-hide mode in effect: the set one, except for a floating ribbon.
+        public RibbonAutoHideMode CurrentAutoHideMode
+        {
+            get { return Dock == RibbonDock.Floating ? RibbonAutoHideMode.None : mAutoHideMode; }
+        }
 
         public RibbonTab FindTab(string id)
         {
@@ -313,5 +349,72 @@ namespace Autodesk.Windows
                     return tab;
             return null;
         }
+
+        // The panel (and its tab) whose items hold the item, searched through rows and lists.
+        public RibbonPanel FindParent(RibbonItem item, bool searchSubItems, out RibbonTab tab)
+        {
+            foreach (RibbonTab t in Tabs)
+            {
+                foreach (RibbonPanel panel in t.Panels)
+                {
+                    if (panel.Source != null && Contains(panel.Source.Items, item, searchSubItems))
+                    {
+                        tab = t;
+                        return panel;
+                    }
+                }
+            }
+            tab = null;
+            return null;
+        }
+
+        private static bool Contains(IEnumerable<RibbonItem> items, RibbonItem item, bool searchSubItems)
+        {
+            foreach (RibbonItem child in items)
+            {
+                if (child == item)
+                    return true;
+                if (!searchSubItems)
+                    continue;
+                IEnumerable<RibbonItem> subItems = child is RibbonRowPanel ? ((RibbonRowPanel)child).Items
+                    : child is RibbonListButton ? ((RibbonListButton)child).Items
+                    : child is RibbonMenuItem ? (IEnumerable<RibbonItem>)((RibbonMenuItem)child).Items : null;
+                if (subItems != null && Contains(subItems, item, true))
+                    return true;
+            }
+            return false;
+        }
+
+        // A contextual tab joins the tabs when shown and leaves them when hidden.
+        public void ShowContextualTab(RibbonTab tab, bool merged, bool activate)
+        {
+            tab.IsContextualTab = true;
+            tab.IsMergedContextualTab = merged;
+            tab.IsVisible = true;
+            if (!Tabs.Contains(tab))
+                Tabs.Add(tab);
+            if (activate)
+                ActiveTab = tab;
+        }
+
+        public void HideContextualTab(RibbonTab tab)
+        {
+            tab.IsVisible = false;
+            if (ActiveTab == tab)
+                ActiveTab = null;
+        }
+
+        public void ResetHeight()
+        {
+            PanelBarMinHeight = 0;
+        }
+
+        public void StartBackgroundTabRendering()
+        {
+            IsBackgroundTabRenderingStarted = true;
+        }
+
+        public void RaiseContextMenuOpened(RibbonContextMenuEventArgs e) { ContextMenuOpened?.Invoke(this, e); }
+        public void RaiseContextMenuClosed(RibbonContextMenuEventArgs e) { ContextMenuClosed?.Invoke(this, e); }
     }
 }

@@ -93,9 +93,9 @@ namespace Autodesk.AutoCAD.Ribbon
  
             bool isNumber = false;
             if (this.IsScale)
-                isNumber = TextIPEUtils.StringToNoUnitsNumber(stringValue, out value);
+                isNumber = TextIPEUtils.StringToNoUnitsNumber(stringValue, ref value);
             else
-                isNumber = Utils.UnitsStringToNumber(stringValue, out value);
+                isNumber = Utils.UnitsStringToNumber(stringValue, ref value);
             if (isNumber)
                 if (info.Equals(System.Globalization.CultureInfo.InvariantCulture) || value > minValue)
                     return value;

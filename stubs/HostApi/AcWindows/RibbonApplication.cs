@@ -215,7 +215,7 @@ namespace Autodesk.AutoCAD.Windows
         public bool AutoRollUp { get; set; }
         public PaletteSetTitleBarLocation TitleBarLocation { get; set; }
         public System.Windows.Size DeviceIndependentSize { get; set; }
-        public System.Drawing.Size PaletteSize { get; set; }
+        public System.Windows.Size PaletteSize { get; set; }
         public bool TransparencyEnabled { get; private set; }
 
         // The WPF elements shown in the palette set, by name.

@@ -250,7 +250,7 @@ namespace Autodesk.AutoCAD.Customization
     public partial class RibbonTabSelector : CustomizationElement
     {
         public string Rule { get; set; }
-        public List<string> Tabs { get; } = new List<string>();
+        public string[] Tabs { get; set; } = new string[0];
     }
 
     public partial class RibbonRoot : CustomizationElement
@@ -355,7 +355,7 @@ namespace Autodesk.AutoCAD.Customization
             return elementId != null && mMacros.TryGetValue(elementId, out macro) ? macro : null;
         }
 
-        public MenuMacro CloneMenuMacro(MenuMacro macro)
+        public MenuMacro CloneMenuMacro(MenuMacro macro, bool keepElementId)
         {
             if (macro == null)
                 return null;

@@ -49,7 +49,7 @@ namespace Autodesk.AutoCAD.Windows.Data
             return true;
         }
 
-        public Dictionary<string, object> CommonProperties { get; } = new Dictionary<string, object>();
+        public Dictionary<string, CommonProperty> CommonProperties { get; } = new Dictionary<string, CommonProperty>();
     }
 
     // The colours offered in colour lists.
@@ -76,14 +76,17 @@ namespace Autodesk.AutoCAD.Windows.Data
 
     public partial class TransparencyItem
     {
-        public TransparencyItem(Transparency transparency, string layerValue)
+        public TransparencyItem(Transparency transparency, string text)
         {
             Transparency = transparency;
-            LayerValue = layerValue;
+            Text = text;
         }
 
         public Transparency Transparency { get; }
-        public string LayerValue { get; }
+        // The text the user typed when it gave no transparency.
+        public string Text { get; }
+        // The transparency percent of the layer, shown for a ByLayer value.
+        public double LayerValue { get; set; }
     }
 
     // Converts between a value and its text the way the host formats values of a type.
@@ -165,6 +168,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public CurrentViewport CurrentViewport { get; } = new CurrentViewport();
         public EffectivePropertySource EffectivePropertySource { get; } = new EffectivePropertySource();
         public HatchCommandsSource HatchCommands { get; } = new HatchCommandsSource();
+        public Views2DCommands Views2DCommands { get; } = new Views2DCommands();
 
         // The array being created or edited, while ARRAYCREATION is on.
         public object ArrayCreation { get; set; }

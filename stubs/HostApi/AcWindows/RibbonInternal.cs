@@ -280,7 +280,7 @@ namespace Autodesk.AutoCAD.Diagnostics
 {
     public static partial class PERF_PROVIDER_AUTOCAD
     {
-        public static bool EventWriteStartRibbonTabSwitchEvent() { return true; }
-        public static bool EventWriteEndRibbonTabSwitchEvent() { return true; }
+        public static bool EventWriteStartRibbonTabSwitchEvent(string tabName) { return true; }
+        public static bool EventWriteEndRibbonTabSwitchEvent(string tabName) { return true; }
     }
 }
