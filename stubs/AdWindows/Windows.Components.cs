@@ -61,13 +61,18 @@ namespace Autodesk.Windows
         public bool IsEnabled { get; set; } = true;
         public bool ShowShortcut { get; set; }
         public bool IsProgressiveDisplayEnabled { get; set; }
-        public double ProgressiveDisplayDelay { get; set; }
-        public double InitialShowDelay { get; set; }
+        public int ProgressiveDisplayDelay { get; set; }
+        public int InitialShowDelay { get; set; }
         public bool IsVideoToolClipAutoPlayEnabled { get; set; }
         public Collection<Uri> ContentSources { get; } = new Collection<Uri>();
     }
 
     public partial class RibbonItemEventArgs : EventArgs
+    {
+        public RibbonItem Item { get; set; }
+    }
+
+    public partial class RibbonItemToolTipEventArgs : EventArgs
     {
         public RibbonItem Item { get; set; }
     }
@@ -105,30 +110,27 @@ namespace Autodesk.Windows
     public partial class MenuContent
     {
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
-        public ObservableCollection<DocumentItem> OpenDocuments { get; } = new ObservableCollection<DocumentItem>();
-        public ObservableCollection<DocumentItem> RecentDocuments { get; } = new ObservableCollection<DocumentItem>();
+        public RibbonItemCollection OpenDocuments { get; } = new RibbonItemCollection();
+        public RibbonItemCollection RecentDocuments { get; } = new RibbonItemCollection();
     }
 
-    public partial class DocumentItem : INotifyPropertyChanged
+    // A document listed in the application menu.
+    public partial class DocumentItem : RibbonItem
     {
         public string FullName { get; set; }
-        public string Text { get; set; }
         public ImageSource PreviewImage { get; set; }
         public DateTime LastAccessTime { get; set; }
         public DateTime LastWriteTime { get; set; }
-        public ImageSource Image { get; set; }
-        public ImageSource LargeImage { get; set; }
         public ulong FileSize { get; set; }
         public bool IsPinned { get; set; }
         public string Version { get; set; }
         public string CurrentlyOpenBy { get; set; }
         public string LastSavedBy { get; set; }
-        public event PropertyChangedEventHandler PropertyChanged;
     }
 
     public partial class ApplicationMenu
     {
-        public MenuContent MenuContent { get; } = new MenuContent();
+        public MenuContent MenuContent { get; set; } = new MenuContent();
         public bool IsSearchEnabled { get; set; }
         public bool IsOpen { get; set; }
         public ICommand CommandHandler { get; set; }
@@ -148,7 +150,7 @@ namespace Autodesk.Windows
     {
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
         public bool HasCustomizeCommand { get; set; }
-        public ICommand CustomizeCommand { get; set; }
+        public RibbonCommandItem CustomizeCommand { get; set; }
         public bool IsShowMenuBarCommandVisible { get; set; }
         public bool IsMenuBarVisible { get; set; }
         public QuickAccessStandardCommands DefaultCommands { get; set; }

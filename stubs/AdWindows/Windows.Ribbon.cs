@@ -98,7 +98,8 @@ namespace Autodesk.Windows
         public bool IsCheckable { get; set; }
         public bool IsChecked { get; set; }
         public BindingBase IsCheckedBinding { get; set; }
-        public string IsCheckedPropertyName { get; set; }
+        // The name under which IsChecked changes are told.
+        public const string IsCheckedPropertyName = "IsChecked";
     }
 
     public partial class RibbonCommandItemCollection : ObservableCollection<RibbonCommandItem>

@@ -271,17 +271,15 @@ namespace Autodesk.AutoCAD.Runtime
         public static Variables Variables { get; } = new Variables();
     }
 
-    public enum ReservedStringEnumType { ByLayer, ByBlock, Model, Varies }
-
     public static partial class Utilities
     {
-        public static string GetReservedString(ReservedStringEnumType type, bool global)
+        public static string GetReservedString(Autodesk.AutoCAD.DatabaseServices.ReservedStringEnumType type, bool global)
         {
             switch (type)
             {
-                case ReservedStringEnumType.ByLayer: return "ByLayer";
-                case ReservedStringEnumType.ByBlock: return "ByBlock";
-                case ReservedStringEnumType.Model: return "Model";
+                case Autodesk.AutoCAD.DatabaseServices.ReservedStringEnumType.ByLayer: return "ByLayer";
+                case Autodesk.AutoCAD.DatabaseServices.ReservedStringEnumType.ByBlock: return "ByBlock";
+                case Autodesk.AutoCAD.DatabaseServices.ReservedStringEnumType.Model: return "Model";
                 default: return "*VARIES*";
             }
         }
@@ -389,6 +387,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public partial class Surface : Entity
     {
     }
+
+    public enum ReservedStringEnumType { ByLayer, ByBlock, Model, Varies }
 
     public enum TableCellType { UnknownCell = 0, TextCell = 1, BlockCell = 2, MultipleContentCell = 4 }
 
