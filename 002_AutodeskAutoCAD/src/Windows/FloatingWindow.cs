@@ -93,14 +93,14 @@ namespace Autodesk.AutoCAD.Windows
                                     window.SizeChanging(window, args);
                                     if (args.NewLocation != null)
                                     {
-                                        Point location = Util.FromDIPToPixel(args.NewLocation.Value);
+                                        Point location = Ribbon.Util.FromDIPToPixel(args.NewLocation.Value);
                                         pos.flags &= ~Win32.SWP_NOMOVE;
                                         pos.x = (int)(location.X);
                                         pos.y = (int)(location.Y);
                                     }
                                     if (args.NewSize != null)
                                     {
-                                        Size size = Util.FromDIPToPixel(args.NewSize.Value);
+                                        Size size = Ribbon.Util.FromDIPToPixel(args.NewSize.Value);
                                         pos.cx = (int)(size.Width);
                                         pos.cy = (int)(size.Height);
                                     }
@@ -117,7 +117,7 @@ namespace Autodesk.AutoCAD.Windows
                                     window.LocationChanging(window, args);
                                     if (args.NewLocation != null)
                                     {
-                                        Point location = Util.FromDIPToPixel(args.NewLocation.Value);
+                                        Point location = Ribbon.Util.FromDIPToPixel(args.NewLocation.Value);
                                         pos.x = (int)location.X;
                                         pos.y = (int)location.Y;
                                     }

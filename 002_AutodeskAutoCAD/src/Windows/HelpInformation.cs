@@ -135,6 +135,12 @@ namespace Autodesk.AutoCAD.Windows
       int iEnd = -1;
       for ( int i = 0; i < macro.Length; i++)
       {
+        // A control code before the word, such as the ^C of "^C^C_line", is not part of it.
+        if (macro[i] == '^' && iStart == -1)
+        {
+          i++;
+          continue;
+        }
         if (Char.IsLetterOrDigit(macro[i]) ||
             macro[i] == '-' ||
             (macro[i] == '_' && iStart != -1))

@@ -141,13 +141,16 @@ namespace Autodesk.AutoCAD.Windows
         {
             get
             {
-                this.SetToolTipPinButton(this.mIsPinned);
+                // The pin button exists only once the control panel is loaded.
+                if (this.mQVPinButton != null)
+                    this.SetToolTipPinButton(this.mIsPinned);
                 return this.mIsPinned;
             }
             set
             {
                 this.mIsPinned = value;
-                this.SetToolTipPinButton(this.mIsPinned);
+                if (this.mQVPinButton != null)
+                    this.SetToolTipPinButton(this.mIsPinned);
             }
         }
 
@@ -297,7 +300,7 @@ namespace Autodesk.AutoCAD.Windows
         }
 
         /* For SHIFT LMB selections when the ALT key is held. Updates the Control Panel Buttons. */
-        protected void UpdateAllActiveLevelPreviews(bool select, int iStartIndex)
+        protected void UpdateAllActiveLevelPreviews(bool select, int iStartIndex = 1)
         {
             int levelArray = -1;
             int index = -1;

@@ -500,7 +500,7 @@ namespace Autodesk.AutoCAD.Windows
         protected void QuickViewLevel_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
             QuickViewLevel sourceLevel = sender as QuickViewLevel;
-            if (sourceLevel.Level < 0 && mnLevelTotal <= sourceLevel.Level)
+            if (sourceLevel.Level < 0 || mnLevelTotal <= sourceLevel.Level)
             {
                 return;
             }
@@ -1203,7 +1203,7 @@ namespace Autodesk.AutoCAD.Windows
                 System.Windows.Controls.StackPanel spParent = spTop.Parent as System.Windows.Controls.StackPanel;
                 if (spParent != null)
                 {
-                    if (e.State == EditState.ReadOnly)
+                    if (e.State == EditState.Read)
                     {
                         mIsEditMode = false;
                         ntb.Width = double.NaN;

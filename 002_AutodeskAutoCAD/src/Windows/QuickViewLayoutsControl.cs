@@ -117,7 +117,7 @@ namespace Autodesk.AutoCAD.Windows
             Ribbon.Util.CIPClickedLog("LAYOUT RCM");
 
             // Invoke layout menu
-            WindowInteropHelper windowInteropHelper = new WindowInteropHelper((Window)this.Parent);
+            WindowInteropHelper windowInteropHelper = new WindowInteropHelper((System.Windows.Window)this.Parent);
             InvokedExternalUI = true;
             LayoutContextMenu cm = new LayoutContextMenu(this.LayoutContextMenuHandler);
             cm.Invoke(doc, nLevelID, windowInteropHelper.Handle);

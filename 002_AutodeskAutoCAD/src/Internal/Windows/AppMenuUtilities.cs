@@ -194,7 +194,7 @@ namespace Autodesk.AutoCAD.Internal.Windows
                 }
                 catch (System.Exception)
                 {
-                    return null;
+                    // Not a loadable resource: try the other forms below.
                 }
             }
 

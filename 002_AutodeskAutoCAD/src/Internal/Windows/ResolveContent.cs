@@ -9,6 +9,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Windows;
 using Autodesk.AutoCAD.Internal.Customization;
+using RibbonUtil = Autodesk.AutoCAD.Ribbon.RibbonUtil;
 using Autodesk.AutoCAD.Internal.Forms;
 
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;

@@ -201,7 +201,7 @@ namespace Autodesk.AutoCAD.Windows.Layout
             }
         }
 
-        private static Window MakeFloat(object target)
+        private static System.Windows.Window MakeFloat(object target)
         {
 
             // Remembers the cursor position.

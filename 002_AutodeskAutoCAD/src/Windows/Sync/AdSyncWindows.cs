@@ -5,9 +5,12 @@ using Autodesk.Windows;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Internal;
+using Core = Autodesk.AutoCAD.ApplicationServices.Core;
 
 namespace Autodesk.AutoCAD.Windows.Sync
 {
+	using InfoCenter = Autodesk.Internal.InfoCenter;
+
 	internal class SyncManager : ICommand
 	{
 		#region Private fields

@@ -68,11 +68,11 @@ namespace Autodesk.AutoCAD.Windows.Sync
                 var.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(CustomizationSyncEnableStateChanged);
             }
 
+            LoadSettingBalloonTimer = new System.Windows.Forms.Timer();
+            LoadSettingBalloonTimer.Interval = LOADSETTING_TIMER_INTERVAL;
+            LoadSettingBalloonTimer.Tick += new EventHandler(LoadSettingBalloonTimer_Tick);
             if (ComponentManager.InfoCenterToolBar != null)
             {
-                LoadSettingBalloonTimer = new System.Windows.Forms.Timer();
-                LoadSettingBalloonTimer.Interval = LOADSETTING_TIMER_INTERVAL;
-                LoadSettingBalloonTimer.Tick += new EventHandler(LoadSettingBalloonTimer_Tick);
                 mWebServicesLoginButton = ComponentManager.InfoCenterToolBar.WebServicesLoginButton;
             }
         }
