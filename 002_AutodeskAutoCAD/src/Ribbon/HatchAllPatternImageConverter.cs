@@ -14,7 +14,6 @@ using System.Windows.Media.Imaging;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.Windows.Data;
 using Autodesk.Windows;
-using Win32 = Autodesk.AutoCAD.Internal.Win32;
 
 #pragma warning disable 1591
 

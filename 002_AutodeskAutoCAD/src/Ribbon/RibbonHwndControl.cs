@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Windows;
 using Autodesk.AutoCAD.Internal.Windows;
-using Win32 = Autodesk.AutoCAD.Internal.Win32;
 
 namespace Autodesk.AutoCAD.Ribbon
 {

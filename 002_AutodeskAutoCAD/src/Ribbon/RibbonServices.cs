@@ -17,7 +17,6 @@ using System.Xml;
 using Autodesk.Windows;
 
 using Cui = Autodesk.AutoCAD.Customization;
-using Win32 = Autodesk.AutoCAD.Internal.Win32;
 
 namespace Autodesk.AutoCAD.Ribbon
 {

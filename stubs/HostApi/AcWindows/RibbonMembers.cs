@@ -125,7 +125,6 @@ namespace Autodesk.AutoCAD.Internal
     {
         // The customer-involvement logger is never running here.
         public bool IsOperational() => false;
-        public void SetUaLaunchType(string launchType) { Logged.Add("UaLaunchType " + launchType); }
         public string getMacroString(string name) => name;
         public void WaypointReachedWithStringAtt(string waypoint, string state, string attribute, string value) { Logged.Add(waypoint); }
         public void LogRibbonItemCommandExecute(string command, string tab, string panel, bool menuMacro, int context) { Logged.Add(command); }
@@ -141,22 +140,6 @@ namespace Autodesk.AutoCAD.Internal
         public const string StandardInvalidNameTooLong = "Standard.InvalidNameTooLong";
         public const string StandardInvalidNameUnsupportedCharacters = "Standard.InvalidNameUnsupportedCharacters";
         public const string StandardDuplicateNameError = "Standard.DuplicateNameError";
-    }
-
-    // The state of the material library download.
-    public static partial class MLibDownloadUtils
-    {
-        public static bool Downloading { get; set; }
-        public static bool DownloadComplete { get; set; }
-        public static bool Extracting { get; set; }
-        public static bool ReadyToInstall { get; set; }
-        public static bool Error { get; set; }
-
-        public static bool IsMLibDownloading() => Downloading;
-        public static bool IsMLibDownloadComplete() => DownloadComplete;
-        public static bool IsMLibExtracting() => Extracting;
-        public static bool IsMLibReadyToInstall() => ReadyToInstall;
-        public static bool IsMLibError() => Error;
     }
 
     public static partial class Win32
@@ -220,29 +203,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
 namespace Autodesk.AutoCAD.EditorInput
 {
-    public partial class PromptResult
-    {
-        public PromptResult(PromptStatus status, string stringResult)
-        {
-            Status = status;
-            StringResult = stringResult;
-        }
-        public PromptStatus Status { get; }
-        public string StringResult { get; }
-    }
-
     public partial class Editor
     {
-        // The answers the user gives to string prompts, in order; with none left the prompt is cancelled.
-        public static Queue<string> StringAnswers { get; } = new Queue<string>();
-
         public ObjectId ActiveViewportId { get; set; }
-
-        public PromptResult GetString(string message)
-        {
-            WriteMessage(message);
-            return StringAnswers.Count > 0 ? new PromptResult(PromptStatus.OK, StringAnswers.Dequeue()) : new PromptResult(PromptStatus.Cancel, null);
-        }
     }
 }
 
@@ -406,25 +369,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectIdCollection DataLinks { get; } = new ObjectIdCollection();
         public ObjectIdCollection GetDataLink() => DataLinks;
     }
-
-    public abstract partial class HostApplicationServices
-    {
-        public string Product { get; set; } = "";
-        public string UserRegistryProductRootKey { get; set; } = "";
-        public string MachineRegistryProductRootKey { get; set; } = "";
-    }
 }
 
 namespace Autodesk.AutoCAD.Colors
 {
-    public sealed partial class Color
-    {
-        public string BookName { get; set; }
-        public string ColorName { get; set; }
-        public bool HasBookName => !string.IsNullOrEmpty(BookName);
-        public bool IsNone => ColorMethod == ColorMethod.None;
-    }
-
     public partial struct Transparency
     {
         public bool IsInvalid => IsByAlpha == false && IsByLayer == false && IsByBlock == false;
