@@ -202,7 +202,7 @@ namespace Autodesk.AutoCAD.Internal.Forms
         protected struct NMHDR 
         { 
             public IntPtr hwndFrom; 
-            public int idFrom; 
+            public IntPtr idFrom; 
             public int code; 
         };
 
