@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.InternalForms
 {
     // The list view's calls into user32 go to the stand-in stubs/User32 (libuser32.so beside the assembly).
-    public class ExListViewTests
+    public class ExListViewTests : IDisposable
     {
         // xunit runs the tests from shadow copies, and Mono looks for libuser32.so beside the copy of
         // InternalForms.dll. Once loaded from the build folder, Mono's lookup by name finds it.
@@ -29,6 +29,13 @@ namespace Tests.InternalForms
         class TestList : ExListView
         {
             public void ClickColumn(int column) => OnColumnClick(new ColumnClickEventArgs(column));
+
+            public LabelEditEventArgs StartLabelEdit(int item)
+            {
+                var e = new LabelEditEventArgs(item);
+                OnBeforeLabelEdit(e);
+                return e;
+            }
 
             // WM_NOTIFY from the header as Windows sends it: lParam points to an NMHEADER, that is an
             // NMHDR (hwndFrom, idFrom, code: pointer, pointer-sized, int) and iItem, iButton, pitem.
@@ -50,9 +57,12 @@ namespace Tests.InternalForms
             }
         }
 
-        static TestList List(params string[] names)
+        readonly Form form = new Form { Width = 400, Height = 300 };
+
+        public void Dispose() => form.Dispose();
+
+        TestList List(params string[] names)
         {
-            var form = new Form { Width = 400, Height = 300 };
             var list = new TestList { Dock = DockStyle.Fill, View = View.Details, CheckBoxes = true };
             list.Columns.Add("Name", 100, HorizontalAlignment.Left);
             list.Columns.Add(new ExColumnHeader { Text = "Note", Width = 120, AllowCellEdit = true });
@@ -117,6 +127,17 @@ namespace Tests.InternalForms
             Application.DoEvents();
             Assert.False(editor.Visible);
             Assert.Equal((1, 1), (hidden.RowIndex, hidden.ColumnIndex));
+        }
+
+        [Fact]
+        public void LabelEditStartOpensTheCellUnderTheCursor()
+        {
+            var list = List("a", "b");
+            Rectangle row = list.GetItemRect(1);
+            Cursor.Position = list.PointToScreen(new Point(list.Columns[0].Width + 20, row.Y + row.Height / 2));
+            Assert.True(list.StartLabelEdit(1).CancelEdit);
+            Assert.True(Editor(list).Visible);
+            Assert.Equal("note b", Editor(list).Text);
         }
 
         [Fact]
