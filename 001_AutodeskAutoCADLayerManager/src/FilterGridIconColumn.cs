@@ -68,7 +68,7 @@ namespace Autodesk.AutoCAD.LayerManager
                 new EventHandler(Editor_SelectionChangeCommitted);
 
             // Start the timer to bring up the list after a small delay.
-            if (DataGridView.LeftHitRegion == FilterGridView.HitRegion.IconCommandItem)
+            if (DataGridView.LeftHitRegion == FilterGrid.HitRegion.IconCommandItem)
                 droppedDownTimer.Start();
         }
 

@@ -984,7 +984,7 @@ namespace Autodesk.AutoCAD.LayerManager {
           break;
         case LTRProperty.kViewportVisibilityCurrent:
           if (null != cp) {
-            cp.VplayerFrozen((bool)val, CommandPiper.VPType.kALL, oldName, id_);
+            cp.VplayerFrozen((bool)val, CommandPiper.VPType.kCUR, oldName, id_);
           }
           cache_.ViewportVisibilityCurrent = (bool)val;
           OnViewportVisibilityCurrentChanged();

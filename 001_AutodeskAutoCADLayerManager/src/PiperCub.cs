@@ -121,6 +121,8 @@ namespace Autodesk.AutoCAD.LayerManager
                 }
                 Clear();
             }
+            else
+                TransferCommandsToQueue(0);
             return ErrorStatus.OK;
         }
 
@@ -206,6 +208,53 @@ namespace Autodesk.AutoCAD.LayerManager
         {
         }
 
+        // the viewports a -VPLAYER freeze or thaw applies to: the current one, all but the current one, all
+        public enum VPType { kCUR, FrozenVP, FrozenAll }
+
+        public static int QueueCount { get { return CommandInfo.QueueCount; } }
+        public static void QueueClear() { CommandInfo.QueueClear(); }
+        public static void QueueSend() { CommandInfo.QueueSend(); }
+        public static bool CommandWillStart(int layerMgrCtrlId) { return CommandInfo.CommandWillStart(layerMgrCtrlId); }
+        public static int GetRegenLayers(ObjectIdCollection layerIds) { return CommandInfo.GetRegenLayers(layerIds); }
+        public static void CommandsSentButNotStartedClear() { CommandInfo.CommandsSentButNotStartedClear(); }
+        public static bool SkipUpdate() { return CommandInfo.SkipUpdate(); }
+
+        // commands during which the layers cannot be changed from the palette
+        static readonly string[] blockingCommands_ = { "XREF", "-XREF", "XBIND", "-XBIND", "REFEDIT", "-REFEDIT", "REFCLOSE", "LAYMRG", "-LAYMRG", "LAYDEL", "-LAYDEL", "LAYTRANS" };
+        public static bool IsBlockingCommand(string globalCommandName) { return Array.IndexOf(blockingCommands_, globalCommandName) >= 0; }
+
+        static ArrayList Items(ArrayList names, ObjectIdCollection ids)
+        {
+            ArrayList list = new ArrayList();
+            for (int i = 0; i < names.Count; i++)
+                list.Add(new ItemNameId((string)names[i], i < ids.Count ? ids[i] : ObjectId.Null));
+            return list;
+        }
+
+        public void LayerDelete(ArrayList layerList) { LayerDelete(ref layerList); }
+        public void LayerOn(bool value, ArrayList layerList) { LayerOn(value, ref layerList); }
+        public void LayerFrozen(bool value, ArrayList layerList, ObjectIdCollection ids) { ArrayList items = Items(layerList, ids); LayerFrozen(value, ref items); }
+        public void LayerLocked(bool value, ArrayList layerList) { LayerLocked(value, ref layerList); }
+        public bool LayerColor(Color value, ArrayList layerList) { return LayerColor(value, ref layerList); }
+        public void LayerLinetype(string value, ArrayList layerList) { LayerLinetype(value, ref layerList); }
+        public void LayerLineWeight(LineWeight value, ArrayList layerList) { LayerLineWeight(value, ref layerList); }
+        public void LayerTransparency(string value, ArrayList layerList) { LayerTransparency(value, ref layerList); }
+        public void LayerPlotStyle(string value, ArrayList layerList) { LayerPlotStyle(value, ref layerList); }
+        public void LayerPlot(bool value, ArrayList layerList) { LayerPlot(value, ref layerList); }
+        public void LayerDescription(string value, bool existingValueEmpty, ArrayList layerList) { LayerDescription(value, existingValueEmpty, ref layerList); }
+        public void LayerReconcile(ArrayList layerList) { LayerReconcile(ref layerList); }
+        public void LayerFilterEditGroup(bool add, string filterName, ArrayList layerList) { LayerFilterEditGroup(add, filterName, ref layerList); }
+        public void LayerFilterEditGroupReplace(string filterName, string parentName, ArrayList layerList) { LayerFilterEditGroupReplace(filterName, parentName, ref layerList); }
+        public void LayerFilterDelete(ArrayList filterList) { LayerFilterDelete(ref filterList); }
+        public void VplayerFrozen(bool value, VPType type, ArrayList layerList, ObjectIdCollection ids) { ArrayList items = Items(layerList, ids); VplayerFrozen(value, type, ref items); }
+        public bool VplayerColor(Color value, bool all, ArrayList layerList) { return VplayerColor(value, all, ref layerList); }
+        public void VplayerLinetype(string value, bool all, ArrayList layerList) { VplayerLinetype(value, all, ref layerList); }
+        public void VplayerLineWeight(LineWeight value, bool all, ArrayList layerList) { VplayerLineWeight(value, all, ref layerList); }
+        public void VplayerTransparency(string value, bool all, ArrayList layerList) { VplayerTransparency(value, all, ref layerList); }
+        public void VplayerPlotStyle(string value, bool all, ArrayList layerList) { VplayerPlotStyle(value, all, ref layerList); }
+        public void VplayerViewportVisibilityDefault(bool bFrozen, bool all, ArrayList layerList) { VplayerViewportVisibilityDefault(bFrozen, all, ref layerList); }
+        public void VplayerRemoveOverrides(string property, bool all, ArrayList layerList) { VplayerRemoveOverrides(all, ref layerList, property); }
+
         public void LayerClose()
         {
             CommandStringer cmdStrer = new CommandStringer();
@@ -216,7 +265,7 @@ namespace Autodesk.AutoCAD.LayerManager
             Add(cmdStrer.Command);
         }
 
-        public void LayerCurrent(string layerName, ObjectId layerId)
+        public void LayerCurrent(string layerName, ObjectId layerId = default(ObjectId))
         {
             CommandStringer cmdStrer = new CommandStringer();
 
@@ -266,7 +315,7 @@ namespace Autodesk.AutoCAD.LayerManager
                              NO_REGEN );
         }
 
-        public void LayerDelete(string layerName, ObjectId id)
+        public void LayerDelete(string layerName, ObjectId id = default(ObjectId))
         {
             System.Collections.ArrayList layerList = new System.Collections.ArrayList();
             layerList.Add(new ItemNameId(layerName, id));
@@ -299,14 +348,14 @@ namespace Autodesk.AutoCAD.LayerManager
                             NO_REGEN );
         }
 
-        public void LayerOn(bool value, string layerName, ObjectId id)
+        public void LayerOn(bool value, string layerName, ObjectId id = default(ObjectId))
         {
             ArrayList layerList = new System.Collections.ArrayList();
             layerList.Add(new ItemNameId(layerName, id));
             LayerOn(value, ref layerList);
         }
 
-        public void LayerOffCurrent(string layerName, ObjectId id)
+        public void LayerOffCurrent(string layerName, ObjectId id = default(ObjectId))
         {
             CommandStringer cmdStrer = new CommandStringer();
 
@@ -362,7 +411,7 @@ namespace Autodesk.AutoCAD.LayerManager
                              NO_REGEN );
         }
 
-        public void LayerLocked(bool value, string layerName, ObjectId id)
+        public void LayerLocked(bool value, string layerName, ObjectId id = default(ObjectId))
         {
             System.Collections.ArrayList layerList = new System.Collections.ArrayList();
             layerList.Add( new ItemNameId(layerName, id) );
@@ -391,7 +440,7 @@ namespace Autodesk.AutoCAD.LayerManager
             return true;
         }
 
-        public bool LayerColor(Color value, string layerName, ObjectId layerId )
+        public bool LayerColor(Color value, string layerName, ObjectId layerId = default(ObjectId))
         {
             ArrayList layerList = new System.Collections.ArrayList();
             layerList.Add( new ItemNameId(layerName, layerId) );
@@ -414,7 +463,7 @@ namespace Autodesk.AutoCAD.LayerManager
                              NO_REGEN );
         }
 
-        public void LayerLinetype(string value, string layerName, ObjectId id)
+        public void LayerLinetype(string value, string layerName, ObjectId id = default(ObjectId))
         {
             System.Collections.ArrayList layerList = new System.Collections.ArrayList();
             layerList.Add(new ItemNameId(layerName, id));
@@ -440,7 +489,7 @@ namespace Autodesk.AutoCAD.LayerManager
                              NO_REGEN );
         }
 
-       public void LayerLineWeight(LineWeight value, string layerName, ObjectId id)
+       public void LayerLineWeight(LineWeight value, string layerName, ObjectId id = default(ObjectId))
        {
             System.Collections.ArrayList layerList = new System.Collections.ArrayList();
             layerList.Add(new ItemNameId(layerName, id));
@@ -675,12 +724,12 @@ namespace Autodesk.AutoCAD.LayerManager
                              NO_REGEN );
         }
 
-        public void VplayerFrozen(bool value, bool all,
+        public void VplayerFrozen(bool value, VPType type,
             ref System.Collections.ArrayList layerList)
         {
             CommandStringer cmdStrer = new CommandStringer();
 
-            cmdStrer.VplayerFrozen(value, all);
+            cmdStrer.VplayerFrozen(value, type);
             Clear();
 
             int regenFlags = NO_REGEN;
@@ -698,11 +747,11 @@ namespace Autodesk.AutoCAD.LayerManager
                              regenFlags );
         }
 
-        public void VplayerFrozen(bool value, bool all, string layerName, ObjectId id)
+        public void VplayerFrozen(bool value, VPType type, string layerName, ObjectId id)
         {
             System.Collections.ArrayList layerList = new System.Collections.ArrayList();
             layerList.Add(new ItemNameId(layerName, id));
-            VplayerFrozen(value, all, ref layerList);
+            VplayerFrozen(value, type, ref layerList);
         }
 
         public bool VplayerColor(Color value, bool all,
@@ -727,7 +776,7 @@ namespace Autodesk.AutoCAD.LayerManager
             return true;
         }
 
-        public bool VplayerColor(Color value, bool all, string layerName, ObjectId layerId)
+        public bool VplayerColor(Color value, bool all, string layerName, ObjectId layerId = default(ObjectId))
         {
             System.Collections.ArrayList layerList = new System.Collections.ArrayList();
             layerList.Add(new ItemNameId(layerName, layerId));
@@ -752,7 +801,7 @@ namespace Autodesk.AutoCAD.LayerManager
                              NO_REGEN );
         }
 
-        public void VplayerLinetype(string value, bool all, string layerName, ObjectId id)
+        public void VplayerLinetype(string value, bool all, string layerName, ObjectId id = default(ObjectId))
         {
             System.Collections.ArrayList layerList = new System.Collections.ArrayList();
             layerList.Add(new ItemNameId(layerName, id));
@@ -779,7 +828,7 @@ namespace Autodesk.AutoCAD.LayerManager
                              NO_REGEN );
         }
 
-        public void VplayerLineWeight(LineWeight value, bool all, string layerName, ObjectId id)
+        public void VplayerLineWeight(LineWeight value, bool all, string layerName, ObjectId id = default(ObjectId))
         {
             System.Collections.ArrayList layerList = new System.Collections.ArrayList();
             layerList.Add(new ItemNameId(layerName, id));
@@ -937,7 +986,7 @@ namespace Autodesk.AutoCAD.LayerManager
             int l = 0;
             for (int i = 0; i < list.Count; i++)
             {
-                ItemNameId idItem = (ItemNameId)list[i];
+                ItemNameId idItem = list[i] as ItemNameId ?? new ItemNameId((string)list[i], ObjectId.Null);
                 if (idItem.name_.Length > 0)
                 {
                     if (l > 0)
