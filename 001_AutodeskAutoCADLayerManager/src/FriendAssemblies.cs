@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// the tests reach the manager's internal classes
+[assembly: InternalsVisibleTo("Tests")]
