@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -8,28 +9,48 @@ namespace Autodesk.AutoCAD.LayerManager
     /// The quick search box of the palette: a text box that shows a prompt (Notification)
     /// while nothing is typed in it and has a button that clears it.
     /// </summary>
-    internal class SearchBox : TextBox
+    internal class SearchBox : UserControl
     {
-        private string notification_ = "";
-        private string defaultText_ = "";
-        private bool bShowingNotification_;
+        private TextBox edit_;
+        private Label prompt_;
         private Button clearButton_;
+        private string defaultText_ = "";
 
         public SearchBox()
         {
+            edit_ = new TextBox();
+            edit_.BorderStyle = BorderStyle.None;
+            edit_.Dock = DockStyle.Fill;
+            edit_.TextChanged += new EventHandler(Edit_TextChanged);
+            edit_.GotFocus += new EventHandler(Edit_FocusChanged);
+            edit_.LostFocus += new EventHandler(Edit_FocusChanged);
+            edit_.KeyDown += new KeyEventHandler(Edit_KeyDown);
+
+            prompt_ = new Label();
+            prompt_.Dock = DockStyle.Fill;
+            prompt_.AutoEllipsis = true;
+            prompt_.Click += new EventHandler(Prompt_Click);
+
             clearButton_ = new Button();
             clearButton_.FlatStyle = FlatStyle.Flat;
             clearButton_.FlatAppearance.BorderSize = 0;
             clearButton_.Text = "\u00D7";
-            clearButton_.Cursor = Cursors.Default;
             clearButton_.TabStop = false;
             clearButton_.Dock = DockStyle.Right;
             clearButton_.Width = 18;
             clearButton_.Visible = false;
             clearButton_.Click += new EventHandler(ClearButton_Click);
-            Controls.Add(clearButton_);
 
-            ShowNotification();
+            Controls.Add(prompt_);
+            Controls.Add(edit_);
+            Controls.Add(clearButton_);
+        }
+
+        [Browsable(true)]
+        public override string Text
+        {
+            get { return edit_.Text; }
+            set { edit_.Text = value; }
         }
 
         /// <summary>
@@ -37,13 +58,8 @@ namespace Autodesk.AutoCAD.LayerManager
         /// </summary>
         public string Notification
         {
-            get { return notification_; }
-            set
-            {
-                notification_ = value == null ? "" : value;
-                if (bShowingNotification_)
-                    ShowNotification();
-            }
+            get { return prompt_.Text; }
+            set { prompt_.Text = value; }
         }
 
         /// <summary>
@@ -59,16 +75,15 @@ namespace Autodesk.AutoCAD.LayerManager
         {
             get
             {
-                if (bShowingNotification_)
-                    return true;
-                string text = Text.Trim();
+                string text = edit_.Text.Trim();
                 return text.Length == 0 || text == defaultText_;
             }
         }
 
         public void ClearEditor()
         {
-            ShowNotification();
+            edit_.Text = "";
+            UpdatePrompt();
         }
 
         public void SetButtonBackgroundColorForThemeChange(Color backColor, bool isDark)
@@ -79,56 +94,42 @@ namespace Autodesk.AutoCAD.LayerManager
             clearButton_.FlatAppearance.MouseDownBackColor = backColor;
         }
 
-        void ShowNotification()
+        void UpdatePrompt()
         {
-            bShowingNotification_ = true;
-            clearButton_.Visible = false;
-            if (Text != notification_)
-                Text = notification_;
+            bool empty = edit_.Text.Length == 0;
+            prompt_.Visible = empty && !edit_.Focused;
+            clearButton_.Visible = !empty;
         }
 
-        protected override void OnGotFocus(EventArgs e)
+        void Edit_TextChanged(object sender, EventArgs e)
         {
-            if (bShowingNotification_)
+            UpdatePrompt();
+            OnTextChanged(e);
+        }
+
+        void Edit_FocusChanged(object sender, EventArgs e)
+        {
+            UpdatePrompt();
+        }
+
+        void Edit_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Escape && edit_.Text.Length > 0)
             {
-                bShowingNotification_ = false;
-                Text = "";
+                edit_.Text = "";
+                e.Handled = true;
             }
-            base.OnGotFocus(e);
         }
 
-        protected override void OnLostFocus(EventArgs e)
+        void Prompt_Click(object sender, EventArgs e)
         {
-            base.OnLostFocus(e);
-            if (Text.Length == 0)
-                ShowNotification();
-        }
-
-        protected override void OnTextChanged(EventArgs e)
-        {
-            if (!bShowingNotification_ || Text != notification_)
-            {
-                if (Focused || Text.Length > 0)
-                    bShowingNotification_ = false;
-            }
-            clearButton_.Visible = !bShowingNotification_ && Text.Length > 0;
-            base.OnTextChanged(e);
-        }
-
-        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
-        {
-            if (keyData == Keys.Escape && !bShowingNotification_)
-            {
-                Text = "";
-                return true;
-            }
-            return base.ProcessCmdKey(ref msg, keyData);
+            edit_.Focus();
         }
 
         void ClearButton_Click(object sender, EventArgs e)
         {
-            Text = "";
-            Focus();
+            edit_.Text = "";
+            edit_.Focus();
         }
     }
 }

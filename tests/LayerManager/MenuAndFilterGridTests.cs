@@ -73,5 +73,27 @@ namespace Tests.LayerManager
             Assert.True(((FilterComponent)view[1]).IsEmpty);
             form.Close();
         }
+
+        [Fact]
+        public void TheSearchBoxPromptIsNoTextAndTheDefaultTextCountsAsEmpty()
+        {
+            var box = new SearchBox();
+            int changes = 0;
+            box.TextChanged += (s, e) => changes++;
+
+            box.Notification = "Search for layer";
+            Assert.Equal(0, changes);
+            Assert.True(box.IsEditEmpty);
+
+            box.DefaultText = "*";
+            box.Text = "*";
+            Assert.True(box.IsEditEmpty);
+            box.Text = "W*";
+            Assert.False(box.IsEditEmpty);
+
+            box.ClearEditor();
+            Assert.Equal("", box.Text);
+            Assert.Equal(3, changes);
+        }
     }
 }
