@@ -141,13 +141,11 @@ namespace Tests.LayerManager
 
             using (var editor = new FilterEditor(null, mgr, proxy, images, new System.Windows.Forms.ContextMenu(), true))
             {
-                editor.Show();
                 var grid = (FilterGrid)editor.Controls.Find("gridFilter_", true)[0];
                 var preview = (LayerGrid)editor.Controls.Find("gridPreview_", true)[0];
                 Assert.Equal("W*", grid.Rows[0].Cells["Name"].Value);
                 Assert.Equal(2, grid.RowCount);
                 Assert.Equal(2, preview.RowCount);
-                editor.Close();
             }
         }
     }

@@ -53,7 +53,6 @@ namespace Tests.LayerManager
             form.Controls.Add(grid);
             var images = new ImageList();
             grid.InitializeColumns(view, images, false, false, mgr.LinetypeCache);
-            form.Show();
 
             var names = new string[grid.Columns.Count];
             for (int i = 0; i < names.Length; i++)
@@ -71,7 +70,7 @@ namespace Tests.LayerManager
             Assert.Equal(2, view.Count);
             Assert.Equal("NAME==\"W*\"", ((FilterComponent)view[0]).Expression);
             Assert.True(((FilterComponent)view[1]).IsEmpty);
-            form.Close();
+            form.Dispose();
         }
 
         [Fact]
