@@ -6,6 +6,8 @@ using System.Resources;
 using System.Windows.Forms;
 using System.Globalization;
 
+[assembly: Autodesk.AutoCAD.Runtime.ExtensionApplication(typeof(Autodesk.AutoCAD.LayerManager.MyApplication))]
+
 namespace Autodesk.AutoCAD.LayerManager
 {
   public class MyApplication : Autodesk.AutoCAD.Runtime.IExtensionApplication
