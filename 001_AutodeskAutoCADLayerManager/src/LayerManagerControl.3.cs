@@ -930,7 +930,7 @@ namespace Autodesk.AutoCAD.LayerManager
 
           LayerFilterCollection prevFilters = oldFilter.NestedFilters;
           LayerFilterCollection newFilters = group.NestedFilters;
-          foreach (LayerFilter item in prevFilters)
+          foreach (LayerFilter item in prevFilters.Cast<LayerFilter>().ToList())
           {
             prevFilters.Remove(item);
             newFilters.Add(item);

@@ -318,6 +318,8 @@ namespace Autodesk.AutoCAD.LayerManager
 						return;
 					}
 				}
+				else if ( opFlag == RegistryOperation.Read )
+					return;
 				else
 					layerTools = dialogs.CreateSubsection("LayerTools");
 
