@@ -829,7 +829,7 @@ namespace Autodesk.AutoCAD.LayerManager
         if (replace && bModal_)
         {
           LayerView view = mgr_.CurrentView;
-          for (int i = view.Count - 1; i >= view.IndexOfFirstLayer; i--)
+          for (int i = view.Count - 1; view.IndexOfFirstLayer >= 0 && i >= view.IndexOfFirstLayer; i--)
           {
             view.RemoveLayer(mgr_.CurrentFilterProxy, (LayerRecord)view[i], false);
           }
