@@ -32,5 +32,33 @@ using System.Windows;
     {
       return resourceManager.GetObject(strID);
     }
+
+    private static ResxResource groupName = new ResxResource();
+
+    /// <summary>
+    /// The strings as properties of one object, for XAML bindings
+    /// ({Binding Source={x:Static p:ResxResource.GroupName}, Path=key}).
+    /// </summary>
+    public static ResxResource GroupName
+    {
+      get { return groupName; }
+    }
+
+    public string CML_Autocomplete { get { return GetString("CML_Autocomplete"); } }
+    public string CML_Autocorrect { get { return GetString("CML_Autocorrect"); } }
+    public string CML_Btn_Down { get { return GetString("CML_Btn_Down"); } }
+    public string CML_Btn_Up { get { return GetString("CML_Btn_Up"); } }
+    public string CML_Display_Sysvar { get { return GetString("CML_Display_Sysvar"); } }
+    public string CML_MidString_Search { get { return GetString("CML_MidString_Search"); } }
+    public string CML_Remember_MS_Type { get { return GetString("CML_Remember_MS_Type"); } }
+    public string CML_SeparateSystemVariable { get { return GetString("CML_SeparateSystemVariable"); } }
+    public string CML_Sortby_Usage { get { return GetString("CML_Sortby_Usage"); } }
+    public string CML_Tri_State_Command_Help { get { return GetString("CML_Tri_State_Command_Help"); } }
+    public string CML_Tri_State_Command_OK { get { return GetString("CML_Tri_State_Command_OK"); } }
+    public string Toyo_TransparencyDlg_LabelGeneral { get { return GetString("Toyo_TransparencyDlg_LabelGeneral"); } }
+    public string Toyo_TransparencyDlg_LabelRollover { get { return GetString("Toyo_TransparencyDlg_LabelRollover"); } }
+    public string Toyo_TransparencyDlg_Ok { get { return GetString("Toyo_TransparencyDlg_Ok"); } }
+    public string Toyo_TransparencyDlg_Preview { get { return GetString("Toyo_TransparencyDlg_Preview"); } }
+    public string Toyo_TransparencyDlg_Title { get { return GetString("Toyo_TransparencyDlg_Title"); } }
   }
 }
