@@ -11,18 +11,10 @@ using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.Internal
 {
-    // The host's thin wrappers of window and GDI calls. The operating system is not here: the calls do
-    // nothing and report no window.
+    // The host's wrappers of window and GDI calls. RibbonPaletteSet names it in a using alias; the calls
+    // themselves go to the assembly's own Win32 helper, so no member is needed here.
     public static partial class Win32
     {
-        public delegate int WndProc(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
-
-        public static IntPtr SetWindowLong(IntPtr hWnd, int index, WndProc newProc) { return IntPtr.Zero; }
-        public static int CallWindowProc(IntPtr prevProc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam) { return 0; }
-        public static bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam) { return false; }
-        public static bool EnableWindow(IntPtr hWnd, IntPtr enable) { return false; }
-        public static bool DestroyWindow(IntPtr hWnd) { return false; }
-        public static bool DeleteObject(IntPtr hObject) { return false; }
     }
 
     public delegate void ColorThemeChangedEventHandler(object sender, EventArgs e);

@@ -141,13 +141,6 @@ namespace Autodesk.AutoCAD.Internal
         public const string StandardInvalidNameUnsupportedCharacters = "Standard.InvalidNameUnsupportedCharacters";
         public const string StandardDuplicateNameError = "Standard.DuplicateNameError";
     }
-
-    public static partial class Win32
-    {
-        public static System.Windows.Point GetCursorPosition() => new System.Windows.Point(0, 0);
-        public static IntPtr GetForegroundWindow() => IntPtr.Zero;
-        public static int GetWindowThreadProcessId(IntPtr hWnd, out int processId) { processId = 0; return 0; }
-    }
 }
 
 namespace Autodesk.AutoCAD.Internal.Windows
