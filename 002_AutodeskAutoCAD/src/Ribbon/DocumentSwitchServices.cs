@@ -5,9 +5,11 @@
  * commands change it and the ribbon palette follows it (RibbonPaletteSet.UpdateFileTabDisplay). The
  * ribbon commands call PlaceDocumentSwitchControl whenever the ribbon is shown or hidden.
  */
+using System;
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 using Autodesk.AutoCAD.Ribbon;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
@@ -73,7 +75,9 @@ namespace Autodesk.AutoCAD.ViewModel.DocumentSwitch
             RibbonPaletteSet ribbonPaletteSet = RibbonServices.RibbonPaletteSet;
             if (ribbonPaletteSet != null && ribbonPaletteSet.Visible)
             {
-                ribbonPaletteSet.UpdateFileTabDisplay();
+                // The tabs stand in the palette's template, which WPF applies once the shown palette
+                // is laid out.
+                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(ribbonPaletteSet.UpdateFileTabDisplay));
             }
         }
     }
