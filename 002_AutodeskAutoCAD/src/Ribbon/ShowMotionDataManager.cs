@@ -38,6 +38,8 @@ namespace Autodesk.AutoCAD.Ribbon
                 while ( done )
                 {
                     done = false;
+                    qvdList.Clear();
+                    cat.Clear();
                     int categoryIndex = 0;
                     foreach ( ObjectId id in SMManager.GetSequenceIds( ) )
                     {
@@ -147,6 +149,7 @@ namespace Autodesk.AutoCAD.Ribbon
                 while ( done )
                 {
                     done = false;
+                    qvdList.Clear();
                     int shotIndex = 0;
                     foreach (ObjectId id in ids)
                     {

@@ -959,7 +959,7 @@ namespace Autodesk.AutoCAD.Ribbon
                 }
                 else
                 {
-                    int extensionInTheStringPosition = tmpFileName.IndexOf(fiExt);
+                    int extensionInTheStringPosition = tmpFileName.LastIndexOf(fiExt);
                     if ((extensionInTheStringPosition != -1) && (fiExt.Length >= 0))
                         result = tmpFileName.Remove(extensionInTheStringPosition);
                     else
