@@ -173,8 +173,10 @@ namespace Autodesk.Internal.Windows
         public string Text { get; set; }
         public string Path { get; set; }
         public string GroupName { get; set; }
-        public ImageSource Image { get; set; }
-        public ImageSource LargeImage { get; set; }
+        private object mImage;
+        public ImageSource Image { get { return (ImageSource)mImage; } set { mImage = value; } }
+        private object mLargeImage;
+        public ImageSource LargeImage { get { return (ImageSource)mLargeImage; } set { mLargeImage = value; } }
         public object Tag { get; set; }
         public bool IsVisible { get; set; } = true;
         public bool IsEnabled { get; set; } = true;
@@ -185,7 +187,7 @@ namespace Autodesk.Internal.Windows
         // Takes the text, images, tooltip and help of a ribbon item.
         public virtual void CopyFrom(Autodesk.Windows.RibbonItem item)
         {
-            Name = item.Name; Text = item.Text; Image = item.Image; LargeImage = item.LargeImage;
+            Name = item.Name; Text = item.Text; mImage = item.mImage; mLargeImage = item.mLargeImage;
             IsVisible = item.IsVisible; IsEnabled = item.IsEnabled; ToolTip = item.ToolTip;
             HelpSource = item.HelpSource; HelpTopic = item.HelpTopic;
         }

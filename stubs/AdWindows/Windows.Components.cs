@@ -22,7 +22,8 @@ namespace Autodesk.Windows
         public static ICommand CommandHandler { get; set; }
         public static IComponentHostService HostService { get; set; }
         public static IntPtr ApplicationWindow { get; set; }
-        public static RibbonControl Ribbon { get; set; }
+        private static object mRibbon;
+        public static RibbonControl Ribbon { get { return (RibbonControl)mRibbon; } set { mRibbon = value; } }
         public static ApplicationMenu ApplicationMenu { get; set; }
         public static QuickAccessToolBarSource QuickAccessToolBar { get; set; }
         public static QuickAccessToolBarLocation QuickAccessToolBarLocation { get; set; }
@@ -118,7 +119,8 @@ namespace Autodesk.Windows
     public partial class DocumentItem : RibbonItem
     {
         public string FullName { get; set; }
-        public ImageSource PreviewImage { get; set; }
+        private object mPreviewImage;
+        public ImageSource PreviewImage { get { return (ImageSource)mPreviewImage; } set { mPreviewImage = value; } }
         public DateTime LastAccessTime { get; set; }
         public DateTime LastWriteTime { get; set; }
         public ulong FileSize { get; set; }
@@ -137,7 +139,8 @@ namespace Autodesk.Windows
         public ApplicationMenuItem ExitButton { get; set; } = new ApplicationMenuItem();
         public ApplicationMenuItem OptionsButton { get; set; } = new ApplicationMenuItem();
         public Collection<Autodesk.Internal.Windows.ISearchable> SearchableContents { get; } = new Collection<Autodesk.Internal.Windows.ISearchable>();
-        public DataTemplate SearchResultItemTemplate { get; set; }
+        private object mSearchResultItemTemplate;
+        public DataTemplate SearchResultItemTemplate { get { return (DataTemplate)mSearchResultItemTemplate; } set { mSearchResultItemTemplate = value; } }
         public DocumentView DocumentView { get; set; }
         public DocumentGroupBy DocumentGroupBy { get; set; }
         public DocumentListType DocumentListType { get; set; }

@@ -39,8 +39,10 @@ namespace Autodesk.Windows
         public bool IsVisible { get; set; } = true;
         public bool IsEnabled { get; set; } = true;
         public bool IsToolTipEnabled { get; set; } = true;
-        public ImageSource Image { get; set; }
-        public ImageSource LargeImage { get; set; }
+        internal object mImage;
+        public ImageSource Image { get { return (ImageSource)mImage; } set { mImage = value; } }
+        internal object mLargeImage;
+        public ImageSource LargeImage { get { return (ImageSource)mLargeImage; } set { mLargeImage = value; } }
         public double MinWidth { get; set; }
         public double Width { get; set; }
         public RibbonItemSize Size { get; set; }
@@ -63,8 +65,8 @@ namespace Autodesk.Windows
         {
             Id = other.Id; UID = other.UID; Text = other.Text; Name = other.Name; Description = other.Description;
             Tag = other.Tag; ToolTip = other.ToolTip; KeyTip = other.KeyTip; IsVisible = other.IsVisible;
-            IsEnabled = other.IsEnabled; IsToolTipEnabled = other.IsToolTipEnabled; Image = other.Image;
-            LargeImage = other.LargeImage; MinWidth = other.MinWidth; Width = other.Width; Size = other.Size;
+            IsEnabled = other.IsEnabled; IsToolTipEnabled = other.IsToolTipEnabled; mImage = other.mImage;
+            mLargeImage = other.mLargeImage; MinWidth = other.MinWidth; Width = other.Width; Size = other.Size;
             Cookie = other.Cookie; ShowText = other.ShowText; ShowImage = other.ShowImage;
             HelpSource = other.HelpSource; HelpTopic = other.HelpTopic;
         }
@@ -94,12 +96,25 @@ namespace Autodesk.Windows
     {
         public ICommand CommandHandler { get; set; }
         public object CommandParameter { get; set; }
-        public BindingBase CommandHandlerBinding { get; set; }
+        internal object mCommandHandlerBinding;
+        public BindingBase CommandHandlerBinding { get { return (BindingBase)mCommandHandlerBinding; } set { mCommandHandlerBinding = value; } }
         public bool IsCheckable { get; set; }
         public bool IsChecked { get; set; }
-        public BindingBase IsCheckedBinding { get; set; }
+        internal object mIsCheckedBinding;
+        public BindingBase IsCheckedBinding { get { return (BindingBase)mIsCheckedBinding; } set { mIsCheckedBinding = value; } }
         // The name under which IsChecked changes are told.
         public const string IsCheckedPropertyName = "IsChecked";
+
+        public override void CopyFrom(RibbonItem other)
+        {
+            base.CopyFrom(other);
+            RibbonCommandItem item = other as RibbonCommandItem;
+            if (item == null)
+                return;
+            CommandHandler = item.CommandHandler; CommandParameter = item.CommandParameter;
+            mCommandHandlerBinding = item.mCommandHandlerBinding; IsCheckable = item.IsCheckable;
+            IsChecked = item.IsChecked; mIsCheckedBinding = item.mIsCheckedBinding;
+        }
     }
 
     public partial class RibbonCommandItemCollection : ObservableCollection<RibbonCommandItem>
@@ -108,7 +123,8 @@ namespace Autodesk.Windows
 
     public partial class RibbonButton : RibbonCommandItem
     {
-        public Orientation Orientation { get; set; }
+        private object mOrientation;
+        public Orientation Orientation { get { return mOrientation != null ? (Orientation)mOrientation : default(Orientation); } set { mOrientation = value; } }
     }
 
     public partial class RibbonToggleButton : RibbonButton
@@ -128,6 +144,18 @@ namespace Autodesk.Windows
         public bool IsSynchronizedWithCurrentItem { get; set; }
         public bool IsGrouping { get; set; }
         public SynchronizationOptions SynchronizeOption { get; set; }
+
+        public override void CopyFrom(RibbonItem other)
+        {
+            base.CopyFrom(other);
+            RibbonListButton button = other as RibbonListButton;
+            if (button == null)
+                return;
+            ListStyle = button.ListStyle; ListButtonStyle = button.ListButtonStyle; IsSplit = button.IsSplit;
+            IsSynchronizedWithCurrentItem = button.IsSynchronizedWithCurrentItem; IsGrouping = button.IsGrouping;
+            SynchronizeOption = button.SynchronizeOption;
+            Items.CopyFrom(button.Items);
+        }
         public event EventHandler<EventArgs> DropDownOpened;
         public event EventHandler<EventArgs> DropDownClosed;
     }
@@ -148,6 +176,14 @@ namespace Autodesk.Windows
     {
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
         public bool HasItems { get { return Items.Count > 0; } }
+
+        public override void CopyFrom(RibbonItem other)
+        {
+            base.CopyFrom(other);
+            RibbonMenuItem item = other as RibbonMenuItem;
+            if (item != null)
+                Items.CopyFrom(item.Items);
+        }
     }
 
     public partial class ApplicationMenuItem : RibbonMenuItem
@@ -266,7 +302,8 @@ namespace Autodesk.Windows
         public Point InitialFloatingLocation { get; set; }
         public int FloatingGroup { get; set; }
         public int FloatingOrder { get; set; }
-        public Orientation FloatingOrientation { get; set; }
+        private object mFloatingOrientation;
+        public Orientation FloatingOrientation { get { return mFloatingOrientation != null ? (Orientation)mFloatingOrientation : default(Orientation); } set { mFloatingOrientation = value; } }
         public RibbonResizeStyles ResizeStyle { get; set; }
         public int CollapseItemPriority { get; set; }
         public int ResizeItemWidthPriority { get; set; }
