@@ -24,10 +24,11 @@ namespace Autodesk.Windows
         public static IntPtr ApplicationWindow { get; set; }
         private static object mRibbon;
         public static RibbonControl Ribbon { get { return (RibbonControl)mRibbon; } set { mRibbon = value; } }
-        public static ApplicationMenu ApplicationMenu { get; set; }
-        public static QuickAccessToolBarSource QuickAccessToolBar { get; set; }
+        // The library's own application menu, quick access toolbar and help button.
+        public static ApplicationMenu ApplicationMenu { get; set; } = new ApplicationMenu();
+        public static QuickAccessToolBarSource QuickAccessToolBar { get; set; } = new QuickAccessToolBarSource();
         public static QuickAccessToolBarLocation QuickAccessToolBarLocation { get; set; }
-        public static RibbonSplitButton HelpButton { get; set; }
+        public static RibbonSplitButton HelpButton { get; set; } = new RibbonSplitButton();
         public static ToolTipSettings ToolTipSettings { get; } = new ToolTipSettings();
         public static bool UseOriginalImageSize { get; set; }
         public static bool IsHorizontalTitleInVerticalOrientation { get; set; }
