@@ -12,7 +12,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 {
     public delegate void BeginDoubleClickEventHandler(object sender, BeginDoubleClickEventArgs e);
 
-    public class BeginDoubleClickEventArgs : EventArgs
+    public partial class BeginDoubleClickEventArgs : EventArgs
     {
         public BeginDoubleClickEventArgs(Autodesk.AutoCAD.Geometry.Point3d location) { Location = location; }
         public Autodesk.AutoCAD.Geometry.Point3d Location { get; }
@@ -20,14 +20,14 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public delegate void DocumentDestroyedEventHandler(object sender, DocumentDestroyedEventArgs e);
 
-    public class DocumentDestroyedEventArgs : EventArgs
+    public partial class DocumentDestroyedEventArgs : EventArgs
     {
         public DocumentDestroyedEventArgs(string fileName) { FileName = fileName; }
         public string FileName { get; }
     }
 
     // Arranges the document windows inside the main window; records what was asked.
-    public class DocumentWindowCollection
+    public partial class DocumentWindowCollection
     {
         public List<string> Requests { get; } = new List<string>();
 
@@ -150,7 +150,7 @@ namespace Autodesk.AutoCAD.Windows
     public enum PaletteSetTitleBarLocation { Left, Right }
 
     // A menu item of a palette set's context menu.
-    public class MenuItem
+    public partial class MenuItem
     {
         public MenuItem(string text) { Text = text; }
 
@@ -173,31 +173,31 @@ namespace Autodesk.AutoCAD.Windows
     public delegate void PaletteSetTitleBarLocationChangeEventHandler(object sender, EventArgs e);
     public delegate void PaletteSetHelpEventHandler(object sender, PaletteSetHelpEventArgs e);
 
-    public class PaletteSetSizeEventArgs : EventArgs
+    public partial class PaletteSetSizeEventArgs : EventArgs
     {
         public PaletteSetSizeEventArgs(double width, double height) { Width = width; Height = height; }
         public double Width { get; }
         public double Height { get; }
     }
 
-    public class PalettePersistEventArgs : EventArgs
+    public partial class PalettePersistEventArgs : EventArgs
     {
         public PalettePersistEventArgs(Autodesk.AutoCAD.ApplicationServices.IConfigurationSection configurationSection) { ConfigurationSection = configurationSection; }
         public Autodesk.AutoCAD.ApplicationServices.IConfigurationSection ConfigurationSection { get; }
     }
 
-    public class PaletteAddContextMenuEventArgs : EventArgs
+    public partial class PaletteAddContextMenuEventArgs : EventArgs
     {
         public List<MenuItem> MenuItems { get; } = new List<MenuItem>();
         public List<int> RemoveMenuItems { get; } = new List<int>();
     }
 
-    public class PaletteShowDockBarEventArgs : EventArgs
+    public partial class PaletteShowDockBarEventArgs : EventArgs
     {
         public bool ShowDockBar { get; set; } = true;
     }
 
-    public class PaletteSetHelpEventArgs : EventArgs
+    public partial class PaletteSetHelpEventArgs : EventArgs
     {
     }
 
@@ -251,7 +251,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public delegate void DatabaseIOEventHandler(object sender, DatabaseIOEventArgs e);
 
-    public class DatabaseIOEventArgs : EventArgs
+    public partial class DatabaseIOEventArgs : EventArgs
     {
         public DatabaseIOEventArgs(string fileName) { FileName = fileName; }
         public string FileName { get; }
@@ -289,7 +289,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
 namespace Autodesk.AutoCAD.Geometry
 {
-    public struct Point3d
+    public partial struct Point3d
     {
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
         public double X { get; }
@@ -303,7 +303,7 @@ namespace Autodesk.AcadViewGallery
     using Autodesk.AutoCAD.ApplicationServices;
 
     // Walks the layouts of a document with their thumbnails.
-    public class LayoutThumbnailEnumerator
+    public partial class LayoutThumbnailEnumerator
     {
         [Flags]
         public enum ThumbnailCaptureFlags { None = 0, ForceRegen = 1 }

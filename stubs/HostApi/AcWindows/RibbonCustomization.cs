@@ -375,7 +375,7 @@ namespace Autodesk.AutoCAD.Customization
         public void Save() { }
     }
 
-    public static class RibbonUtil
+    public static partial class RibbonUtil
     {
         // "GROUP.id" <-> menu group and id.
         public static string FormatId(string menuGroup, string id)

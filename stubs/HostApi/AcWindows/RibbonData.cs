@@ -13,7 +13,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.Windows.Data
 {
-    public static class DataBindings
+    public static partial class DataBindings
     {
         // The value a converter returns when nothing is to be written.
         public static readonly object DoNothing = System.Windows.Data.Binding.DoNothing;

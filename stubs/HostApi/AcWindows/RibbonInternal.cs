@@ -123,7 +123,7 @@ namespace Autodesk.AutoCAD.Internal.Reactors
 {
     using Autodesk.AutoCAD.Customization;
 
-    public class WorkspaceEventArgs : EventArgs
+    public partial class WorkspaceEventArgs : EventArgs
     {
         public WorkspaceEventArgs(string name, Workspace workspace, CustomizationSection customizationSection)
         {
@@ -136,7 +136,7 @@ namespace Autodesk.AutoCAD.Internal.Reactors
         public CustomizationSection CustomizationSection { get; }
     }
 
-    public class CuiLoadEventArgs : EventArgs
+    public partial class CuiLoadEventArgs : EventArgs
     {
         public CuiLoadEventArgs(string currentWorkspaceName) { CurrentWorkspaceName = currentWorkspaceName; }
         public string CurrentWorkspaceName { get; }
