@@ -344,7 +344,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
     }
 
-    public enum ReservedStringEnumType { ByLayer, ByBlock, Model, Varies }
+    // The callers spell ByLayer and ByBlock two ways; both spellings are declared with one value.
+    public enum ReservedStringEnumType { ByLayer, ByBlock, Model, Varies, Bylayer = ByLayer, Byblock = ByBlock }
 
     public enum TableCellType { UnknownCell = 0, TextCell = 1, BlockCell = 2, MultipleContentCell = 4 }
 
