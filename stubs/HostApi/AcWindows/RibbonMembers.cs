@@ -141,13 +141,6 @@ namespace Autodesk.AutoCAD.Internal
         public const string StandardInvalidNameUnsupportedCharacters = "Standard.InvalidNameUnsupportedCharacters";
         public const string StandardDuplicateNameError = "Standard.DuplicateNameError";
     }
-
-    public static partial class Win32
-    {
-        public static System.Windows.Point GetCursorPosition() => new System.Windows.Point(0, 0);
-        public static IntPtr GetForegroundWindow() => IntPtr.Zero;
-        public static int GetWindowThreadProcessId(IntPtr hWnd, out int processId) { processId = 0; return 0; }
-    }
 }
 
 namespace Autodesk.AutoCAD.Internal.Windows
@@ -351,7 +344,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
     }
 
-    public enum ReservedStringEnumType { ByLayer, ByBlock, Model, Varies }
+    // The callers spell ByLayer and ByBlock two ways; both spellings are declared with one value.
+    public enum ReservedStringEnumType { ByLayer, ByBlock, Model, Varies, Bylayer = ByLayer, Byblock = ByBlock }
 
     public enum TableCellType { UnknownCell = 0, TextCell = 1, BlockCell = 2, MultipleContentCell = 4 }
 
