@@ -41,26 +41,34 @@ namespace Tests.AcWindows
             Assert.Equal(string.Empty, HelpInformation.GetTopicFromMacro("$(getvar,TILEMODE)"));
         }
 
+        // ResxResource itself cannot start under Mono (its ResourceManager reads the assembly's attributes,
+        // among them the WPF ThemeInfo), so the table is read under the manifest name ResxResource loads.
         [Fact]
         public void StringTableHoldsEveryKeyTheAssemblyReads()
         {
-            string src = Path.Combine(Path.GetDirectoryName(typeof(ResxResource).Assembly.Location), "..", "..", "002_AutodeskAutoCAD", "src");
+            var table = new Dictionary<string, object>();
+            using (Stream stream = typeof(HelpInformation).Assembly.GetManifestResourceStream("Autodesk.AutoCAD.Windows.Resources.StringResource.resources"))
+            using (var reader = new System.Resources.ResourceReader(stream))
+                foreach (System.Collections.DictionaryEntry entry in reader)
+                    table[(string)entry.Key] = entry.Value;
+
+            string src = Path.Combine(Path.GetDirectoryName(new Uri(typeof(WindowsTests).Assembly.CodeBase).LocalPath), "..", "..", "002_AutodeskAutoCAD", "src");
             var keys = new HashSet<string>();
             foreach (string file in Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories))
-                foreach (Match m in Regex.Matches(File.ReadAllText(file), @"ResxResource\s*\.\s*GetString\s*\(\s*@?""([^""]*)"""))
-                    keys.Add(m.Groups[1].Value);
+                foreach (Match m in Regex.Matches(File.ReadAllText(file), @"ResxResource\s*\.\s*Get(String|Object)\s*\(\s*@?""([^""]*)""\s*\)"))
+                    keys.Add(m.Groups[2].Value);
             foreach (string file in Directory.GetFiles(src, "*.xaml", SearchOption.AllDirectories))
                 foreach (Match m in Regex.Matches(File.ReadAllText(file), @"ResxResource\.GroupName\}\s*,\s*Path=(\w+)"))
                 {
                     keys.Add(m.Groups[1].Value);
-                    Assert.Equal(ResxResource.GetString(m.Groups[1].Value), typeof(ResxResource).GetProperty(m.Groups[1].Value).GetValue(ResxResource.GroupName));
+                    Assert.NotNull(typeof(ResxResource).GetProperty(m.Groups[1].Value));
                 }
 
             Assert.True(keys.Count > 200);
-            Assert.Empty(keys.Where(k => string.IsNullOrEmpty(ResxResource.GetString(k))));
-            Assert.Contains("X", string.Format(ResxResource.GetString("Exit"), "X"));
-            Assert.Contains("{0}", ResxResource.GetString("SearchGroupRibbon"));
-            Assert.IsType<byte[]>(ResxResource.GetObject("DykTemplate"));
+            Assert.Empty(keys.Where(k => !table.ContainsKey(k)));
+            Assert.Contains("X", string.Format((string)table["Exit"], "X"));
+            Assert.Contains("{0}", (string)table["SearchGroupRibbon"]);
+            Assert.IsType<byte[]>(table["DykTemplate"]);
         }
 
         [Fact]

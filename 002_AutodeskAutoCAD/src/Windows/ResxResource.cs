@@ -44,6 +44,14 @@ using System.Windows;
       get { return groupName; }
     }
 
+    public string AppLoader_AppLoad_Failed_Action { get { return GetString("AppLoader_AppLoad_Failed_Action"); } }
+    public string AppLoader_AppLoad_Failed_Message { get { return GetString("AppLoader_AppLoad_Failed_Message"); } }
+    public string AppLoader_AppLoaded_Link { get { return GetString("AppLoader_AppLoaded_Link"); } }
+    public string MLibDownload_StartBalloon_Link { get { return GetString("MLibDownload_StartBalloon_Link"); } }
+    public string MigrateRibbon_Balloon_Link { get { return GetString("MigrateRibbon_Balloon_Link"); } }
+    public string MigrateRibbon_Balloon_Text { get { return GetString("MigrateRibbon_Balloon_Text"); } }
+    public string MyAutoCAD_Balloon_Link { get { return GetString("MyAutoCAD_Balloon_Link"); } }
+    public string MyAutoCAD_Balloon_Text { get { return GetString("MyAutoCAD_Balloon_Text"); } }
     public string CML_Autocomplete { get { return GetString("CML_Autocomplete"); } }
     public string CML_Autocorrect { get { return GetString("CML_Autocorrect"); } }
     public string CML_Btn_Down { get { return GetString("CML_Btn_Down"); } }

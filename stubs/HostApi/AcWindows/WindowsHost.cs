@@ -12,11 +12,18 @@ using Autodesk.AutoCAD.Internal.Windows;
 namespace Autodesk.AutoCAD.ApplicationServices
 {
     // A drawing of the host's recent-files list. It stays readable after Dispose (the application menu
-    // reads remote entries on a background thread after disposing them).
+    // reads remote entries on a background thread after disposing them). The preview is kept untyped, so
+    // that the class loads where WPF does not.
     public partial class RecentDocument : IDisposable
     {
+        object mPreview;
+
         public string Path { get; set; }
-        public System.Windows.Media.Imaging.BitmapSource Preview { get; set; }
+        public System.Windows.Media.Imaging.BitmapSource Preview
+        {
+            get { return (System.Windows.Media.Imaging.BitmapSource)mPreview; }
+            set { mPreview = value; }
+        }
         public DateTime LastOpenedTime { get; set; }
         public bool IsPinned { get; set; }
         public string Version { get; set; }
@@ -105,17 +112,30 @@ namespace Autodesk.AutoCAD.Internal.Customization
 
 namespace Autodesk.AutoCAD.Internal.Windows
 {
-    // A menu macro of a loaded menu group as the ribbon and the search see it.
+    // A menu macro of a loaded menu group as the ribbon and the search see it. The images are kept
+    // untyped, so that the class loads where WPF does not.
     public partial class RibbonMenuMacro
     {
+        object mSmallImage;
+        object mLargeImage;
+
         public string Name { get; set; }
         public string Command { get; set; }
         public string CLICommand { get; set; }
         public string UserTag { get; set; }
         public string ElementID { get; set; }
         public CommandToolTipData ToolTipData { get; set; }
-        public System.Windows.Media.ImageSource SmallImage { get; set; }
-        public System.Windows.Media.ImageSource LargeImage { get; set; }
+        public System.Windows.Media.ImageSource SmallImage
+        {
+            get { return (System.Windows.Media.ImageSource)mSmallImage; }
+            set { mSmallImage = value; }
+        }
+
+        public System.Windows.Media.ImageSource LargeImage
+        {
+            get { return (System.Windows.Media.ImageSource)mLargeImage; }
+            set { mLargeImage = value; }
+        }
     }
 
     public partial class MenuGroupData
