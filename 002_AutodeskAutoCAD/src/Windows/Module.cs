@@ -67,12 +67,13 @@ namespace Autodesk.AutoCAD.Windows
 			// Runs first, so the command handler, host service and application window are set on
 			// the component manager before the later start-up steps run.
 			ComponentHostService.Initialize();
-			// The application menu and the quick access toolbar need the component manager set above;
-			// an empty product name makes the menu take the host's product name.
+			// The application menu needs the component manager set above; an empty product name
+			// makes the menu take the host's product name.
 			Autodesk.AutoCAD.Internal.Windows.MenuServices.Initialize(null, 9);
-			Autodesk.AutoCAD.Internal.Windows.QuickAccessToolbarService.LoadQuickAccessToolbar();
             Autodesk.AutoCAD.AcInfoCenterConn.AcInfoCenterConn.LoadInfoCenter();
-			// The sync menu items wait for the first Idle, when the info center toolbar exists.
+			// The toolbar adds its cloud entry to the info center's sign-in button, so it loads after
+			// the info center; the sync menu items wait for the first Idle.
+			Autodesk.AutoCAD.Internal.Windows.QuickAccessToolbarService.LoadQuickAccessToolbar();
 			Autodesk.AutoCAD.Windows.Sync.SyncService.Initialize();
             MLibDownloadHelper.RegisterTimerCallback(); 
 			// Tries to defer the download service start until the host UI is up; if registration
