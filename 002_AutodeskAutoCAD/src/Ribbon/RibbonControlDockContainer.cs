@@ -5,9 +5,6 @@ using Autodesk.AutoCAD.Internal;
 using Autodesk.AutoCAD.Internal.Windows;
 using Autodesk.Windows;
 
-// The default styles of the assembly's controls (DefaultStyleKey) are in its Themes/Generic.xaml.
-[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
-
 namespace Autodesk.AutoCAD.Ribbon
 {
     /// <summary>
