@@ -4,14 +4,17 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.Internal;
 using Autodesk.AutoCAD.Internal.Windows;
 using Autodesk.AutoCAD.Windows;
+using Autodesk.AutoCAD.Windows.Sync;
+using Autodesk.Windows;
 using Xunit;
 
 namespace Tests.AcWindows
 {
     // The plain parts of 002's Windows and Internal/Windows folders: the help topic of a macro, the string
-    // table, the command-event fan-out and the rollover colour's text form. The quick views, the menus, the
+    // table, the online sync command, the command-event fan-out and the rollover colour's text form. The quick views, the menus, the
     // toolbar and the sync menu are WPF and followed through the code only.
     [Collection("AcWindows")]
     public class WindowsTests
@@ -41,34 +44,73 @@ namespace Tests.AcWindows
             Assert.Equal(string.Empty, HelpInformation.GetTopicFromMacro("$(getvar,TILEMODE)"));
         }
 
-        // ResxResource itself cannot start under Mono (its ResourceManager reads the assembly's attributes,
-        // among them the WPF ThemeInfo), so the table is read under the manifest name ResxResource loads.
         [Fact]
         public void StringTableHoldsEveryKeyTheAssemblyReads()
         {
-            var table = new Dictionary<string, object>();
-            using (Stream stream = typeof(HelpInformation).Assembly.GetManifestResourceStream("Autodesk.AutoCAD.Windows.Resources.StringResource.resources"))
-            using (var reader = new System.Resources.ResourceReader(stream))
-                foreach (System.Collections.DictionaryEntry entry in reader)
-                    table[(string)entry.Key] = entry.Value;
-
             string src = Path.Combine(Path.GetDirectoryName(new Uri(typeof(WindowsTests).Assembly.CodeBase).LocalPath), "..", "..", "002_AutodeskAutoCAD", "src");
             var keys = new HashSet<string>();
             foreach (string file in Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories))
-                foreach (Match m in Regex.Matches(File.ReadAllText(file), @"ResxResource\s*\.\s*Get(String|Object)\s*\(\s*@?""([^""]*)""\s*\)"))
-                    keys.Add(m.Groups[2].Value);
+                foreach (Match m in Regex.Matches(File.ReadAllText(file), @"ResxResource\s*\.\s*GetString\s*\(\s*@?""([^""]*)""\s*\)"))
+                    keys.Add(m.Groups[1].Value);
             foreach (string file in Directory.GetFiles(src, "*.xaml", SearchOption.AllDirectories))
                 foreach (Match m in Regex.Matches(File.ReadAllText(file), @"ResxResource\.GroupName\}\s*,\s*Path=(\w+)"))
                 {
                     keys.Add(m.Groups[1].Value);
-                    Assert.NotNull(typeof(ResxResource).GetProperty(m.Groups[1].Value));
+                    Assert.Equal(ResxResource.GetString(m.Groups[1].Value), typeof(ResxResource).GetProperty(m.Groups[1].Value).GetValue(ResxResource.GroupName));
                 }
 
             Assert.True(keys.Count > 200);
-            Assert.Empty(keys.Where(k => !table.ContainsKey(k)));
-            Assert.Contains("X", string.Format((string)table["Exit"], "X"));
-            Assert.Contains("{0}", (string)table["SearchGroupRibbon"]);
-            Assert.IsType<byte[]>(table["DykTemplate"]);
+            Assert.Empty(keys.Where(k => string.IsNullOrEmpty(ResxResource.GetString(k))));
+            Assert.Contains("X", string.Format(ResxResource.GetString("Exit"), "X"));
+            Assert.Contains("{0}", ResxResource.GetString("SearchGroupRibbon"));
+            Assert.IsType<byte[]>(ResxResource.GetObject("DykTemplate"));
+            Assert.IsType<byte[]>(ResxResource.GetObject("DykTemplateNoImage"));
+        }
+
+        [Fact]
+        public void SyncCommandFollowsTheUsersChoice()
+        {
+            DataSyncManager manager = DataSyncManager.GetManager();
+            var asked = new List<string>();
+            manager.LoggedInState = true;
+            manager.Calls.Clear();
+            try
+            {
+                // Sync on: the disable dialog; "disable" (1002) turns it off.
+                TaskDialog.Answer = dialog => { asked.Add(dialog.Id); return (int)SyncService.CustomizationSyncChoice.DisableSync; };
+                Application.SetSystemVariable(SyncService.SYSVAR_ONLINESETTINGSSYNC, (short)1);
+                SyncService.SyncMySettings();
+                Assert.Equal(new[] { AcadTaskDialogs.AutoCADDisableCustomizationSync }, asked);
+                Assert.Equal(new[] { "DisableSync" }, manager.Calls);
+                Assert.Equal((short)0, SyncService.OnlineSettingsSync);
+
+                // Sync off with local settings that changed: "enable" (1001) turns it on and shows the conflict.
+                manager.Calls.Clear();
+                asked.Clear();
+                manager.DataInSyncFolder = true;
+                manager.DataUpdated = true;
+                TaskDialog.Answer = dialog => { asked.Add(dialog.Id); return (int)SyncService.CustomizationSyncChoice.EnableSync; };
+                SyncService.SyncMySettings();
+                Assert.Equal(new[] { AcadTaskDialogs.AutoCADEnableCustomizationSync }, asked);
+                Assert.Equal(new[] { "EnableSync" }, manager.Calls);
+                Assert.Contains("ConflictingSettings", Utils.Dialogs);
+
+                // A new computer: nothing local, settings in the cloud; yes enables sync and syncs at once.
+                Application.SetSystemVariable(SyncService.SYSVAR_ONLINESETTINGSSYNC, (short)0);
+                manager.Calls.Clear();
+                manager.DataInSyncFolder = false;
+                manager.DataInCloud = true;
+                Utils.NewComputerAnswer = true;
+                SyncService.SyncMySettings();
+                Assert.Equal(new[] { "EnableSync", "SyncSettingsFirstTime" }, manager.Calls);
+            }
+            finally
+            {
+                TaskDialog.Answer = null;
+                manager.LoggedInState = false;
+                manager.DataInSyncFolder = manager.DataInCloud = manager.DataUpdated = false;
+                Utils.NewComputerAnswer = false;
+            }
         }
 
         [Fact]
