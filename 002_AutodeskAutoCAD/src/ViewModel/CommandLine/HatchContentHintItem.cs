@@ -17,8 +17,8 @@ using Autodesk.AutoCAD.Windows;
 using Autodesk.AutoCAD.Windows.Data;
 using Autodesk.AutoCAD.GraphicsSystem;
 using Autodesk.Windows.ToolBars;
-
 using Util = Autodesk.AutoCAD.Ribbon.Util;
+
 namespace Autodesk.AutoCAD.ViewModel.CommandLine
 {
   internal class HatchContentHintItem : DwgContentHintItem
