@@ -377,7 +377,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return id;
         }
 
-        public IEnumerator GetEnumerator() => Entities.GetEnumerator();
+        public BlockTableRecordEnumerator GetEnumerator() => new BlockTableRecordEnumerator(Entities.GetEnumerator());
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public partial class Entity : DBObject

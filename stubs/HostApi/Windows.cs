@@ -78,7 +78,8 @@ namespace Autodesk.AutoCAD.Windows
         public PaletteSetStyles Style { get; set; }
         public new DockSides Dock { get; set; }
         public bool RolledUp { get; set; }
-        public bool KeepFocus { get; set; }
+        public virtual bool KeepFocus { get; set; }
+        public new virtual bool Visible { get { return base.Visible; } set { base.Visible = value; } }
 
         public void Add(string name, Control control)
         {

@@ -104,9 +104,10 @@ namespace Autodesk.AutoCAD.Internal
 
         public static bool IsLoggedIn() => LoggedIn;
 
-        public static void Login()
+        public static bool Login()
         {
             Logins++;
+            return LoggedIn;
         }
 
         public static string GetUrl(WebServicesRequestUrlCode code)

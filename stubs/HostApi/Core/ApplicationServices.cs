@@ -18,6 +18,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             { "NOMUTT", (short)0 }, { "CLEANSCREENSTATE", (short)0 }, { "LAYERMANAGERSTATE", (short)0 },
             { "LAYERFILTERALERT", (short)2 }, { "LAYEREVAL", (short)0 }, { "LAYEREVALCTL", (short)1 },
             { "LAYERNOTIFY", (short)0 }, { "SHOWLAYERUSAGE", (short)0 }, { "LAYLOCKFADECTL", (short)50 },
+            { "*SDI", (short)0 }, { "FILETABSTATE", (short)0 },
         };
 
         public static DocumentCollection DocumentManager => documentManager_;

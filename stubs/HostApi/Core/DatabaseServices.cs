@@ -295,6 +295,7 @@ namespace Autodesk.AutoCAD.Runtime
         NotApplicable = 3,
         NullObjectPointer = 7,
         BufferTooSmall = 9,
+        NotOpenForRead = 81,
     }
 
     public partial class Exception : System.Exception

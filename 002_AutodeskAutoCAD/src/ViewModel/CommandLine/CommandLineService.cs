@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Ribbon;
 using Autodesk.AutoCAD.Windows;
+using Util = Autodesk.AutoCAD.Ribbon.Util;
 
 namespace Autodesk.AutoCAD.ViewModel.CommandLine
 {
