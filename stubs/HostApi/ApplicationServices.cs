@@ -276,6 +276,13 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
     }
 
+}
+
+// The host keeps a system variable's bindable item with its data bindings.
+namespace Autodesk.AutoCAD.Windows.Data
+{
+    using Autodesk.AutoCAD.ApplicationServices;
+
     public partial class SystemVariable : INotifyPropertyChanged
     {
         internal SystemVariable(string name) { Name = name; }
@@ -292,6 +299,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         internal void RaiseChanged() { PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Value")); }
     }
+}
+
+namespace Autodesk.AutoCAD.ApplicationServices
+{
 
     public partial class UIBindingsCollections
     {

@@ -112,7 +112,7 @@ namespace Autodesk.AutoCAD.Windows.Data
         }
     }
 
-    public partial class ActiveCommands
+    public partial class CommandStack
     {
         // The names of the commands in progress, or empty.
         public string AllCommands { get; set; } = "";
@@ -164,7 +164,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public partial class UIBindings
     {
-        public ActiveCommands ActiveCommands { get; } = new ActiveCommands();
+        public CommandStack ActiveCommands { get; } = new CommandStack();
         public CurrentViewport CurrentViewport { get; } = new CurrentViewport();
         public EffectivePropertySource EffectivePropertySource { get; } = new EffectivePropertySource();
         public HatchCommandsSource HatchCommands { get; } = new HatchCommandsSource();

@@ -178,7 +178,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public bool DocumentActivationEnabled { get; set; } = true;
     }
 
-    public partial class SystemVariables : System.ComponentModel.INotifyPropertyChanged
+    public partial class SystemVariables : System.ComponentModel.INotifyPropertyChanged, Autodesk.AutoCAD.Windows.Data.ILookup<Autodesk.AutoCAD.Windows.Data.SystemVariable>
     {
         // Every change of a system variable is told with the variable's name.
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;

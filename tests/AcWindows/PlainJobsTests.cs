@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Internal;
+using Autodesk.AutoCAD.Ribbon;
+using Autodesk.AutoCAD.ViewModel.CommandLine;
+using Autodesk.AutoCAD.Windows;
+using Autodesk.AutoCAD.Windows.Data;
+using Microsoft.Win32;
+using Xunit;
+using InfoCenterCommands = Autodesk.AutoCAD.AcInfoCenterConn.AcInfoCenterConn;
+
+namespace Tests.AcWindows
+{
+    // The plain jobs of 002 not covered elsewhere: the commands that hand an address to the OS (the
+    // stand-in opener stubs/Opener/opened shows it; the registry values sit in Mono's registry), the other
+    // sync commands, the contextual tab rules compiled at run time, the name matching of the command line
+    // and the value checkers of the ribbon bindings. (The content search makes hints that carry WPF
+    // images: Mono cannot load them, so it is followed through the code only.)
+    [Collection("AcWindows")]
+    public class PlainJobsTests
+    {
+        const string ProductKey = @"Software\Tests\AcWindowsProduct";
+
+        static string RepoRoot => Path.Combine(Path.GetDirectoryName(new Uri(typeof(PlainJobsTests).Assembly.CodeBase).LocalPath), "..", "..");
+
+        // Puts the stand-in opener on PATH for the given addresses, runs the action and gives the
+        // addresses the OS was asked to open, sorted (each opens in a process of its own).
+        static List<string> Opened(string[] addresses, Action action)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "opener-" + Guid.NewGuid().ToString("N"));
+            string log = Path.Combine(dir, "opened.log");
+            string path = Environment.GetEnvironmentVariable("PATH");
+            var links = new ProcessStartInfo("/bin/sh", "\"" + Path.Combine(RepoRoot, "stubs", "Opener", "links.sh") + "\" " + string.Join(" ", addresses.Select(a => "'" + a + "'"))) { UseShellExecute = false };
+            links.EnvironmentVariables["OPENER_DIR"] = dir;
+            Process.Start(links).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
+            Environment.SetEnvironmentVariable("OPENER_LOG", log);
+            try
+            {
+                action();
+                for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < addresses.Length); i++)
+                    Thread.Sleep(50);
+                Thread.Sleep(100);
+                return File.Exists(log) ? File.ReadAllLines(log).OrderBy(a => a).ToList() : new List<string>();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Environment.SetEnvironmentVariable("OPENER_LOG", null);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void InfoCenterCommandsOpenTheAddressesOfTheRegistry()
+        {
+            HostApplicationServices.Current.MachineRegistryProductRootKey = ProductKey;
+            try
+            {
+                using (RegistryKey product = Registry.LocalMachine.CreateSubKey(ProductKey))
+                using (RegistryKey infoCenter = product.CreateSubKey(@"CadManagerControl\Infocenter"))
+                {
+                    product.SetValue("HelpDownloadURL", "https://help.example.com/offline");
+                    product.SetValue("LanguagePacksDownloadURL", "https://download.example.com/languagepacks");
+                    infoCenter.SetValue("ProductOnFacebookURL", "https://social.example.com/facebook/product");
+                    infoCenter.SetValue("ProductOnTwitterURL", "https://social.example.com/twitter/product");
+                    infoCenter.SetValue("SubscriptionURL", "");
+                }
+                string feedback = ResxResource.GetString("FEEDBACK_URL");
+
+                // No subscription address and no language packs for the product: nothing opens for them.
+                Utils.LangPackSupported = false;
+                Assert.Equal(new[] { "https://help.example.com/offline", feedback, "https://social.example.com/facebook/product", "https://social.example.com/twitter/product" }.OrderBy(a => a),
+                    Opened(new[] { "https://help.example.com/offline", feedback, "https://social.example.com/facebook/product", "https://social.example.com/twitter/product" }, () =>
+                    {
+                        InfoCenterCommands.DownloadOfflineHelp();
+                        InfoCenterCommands.SendFeedback();
+                        InfoCenterCommands.DownloadLanguagePacks();
+                        InfoCenterCommands.OpenSubscription();
+                        InfoCenterCommands.OpenFacebookWithProduct();
+                        InfoCenterCommands.OpenTwitterWithProduct();
+                    }));
+
+                Utils.LangPackSupported = true;
+                Assert.Equal(new[] { "https://download.example.com/languagepacks" },
+                    Opened(new[] { "https://download.example.com/languagepacks" }, InfoCenterCommands.DownloadLanguagePacks));
+            }
+            finally
+            {
+                Utils.LangPackSupported = false;
+                Registry.LocalMachine.DeleteSubKeyTree(ProductKey, false);
+            }
+        }
+
+        [Fact]
+        public void OpenUrlOpensTheTypedAddressSignedWhenSignedIn()
+        {
+            Document doc = Application.DocumentManager.MdiActiveDocument ?? Application.DocumentManager.Add("acad.dwt");
+            try
+            {
+                // Signed in: the query string is encoded and the address signed.
+                Application.SetSystemVariable("ONLINEUSERNAME", "user");
+                WSUtils.SignPrefix = "https://sign.example.com/s?u=";
+                doc.Editor.TypedStrings.Enqueue("https://www.example.com/find?q=a&b=c");
+                Assert.Equal(new[] { "https://sign.example.com/s?u=https://www.example.com/find%3fq%3da%26b%3dc" },
+                    Opened(new[] { "https://sign.example.com/s?u=https://www.example.com/find%3fq%3da%26b%3dc" }, Autodesk.AutoCAD.ExchangeServices.Commands.OpenUrl));
+
+                // Signing gives nothing: the typed address as it was; a cancelled prompt opens nothing.
+                WSUtils.SignPrefix = null;
+                doc.Editor.TypedStrings.Enqueue("https://www.example.com/find?q=a");
+                Assert.Equal(new[] { "https://www.example.com/find?q=a" },
+                    Opened(new[] { "https://www.example.com/find?q=a" }, () =>
+                    {
+                        Autodesk.AutoCAD.ExchangeServices.Commands.OpenUrl();
+                        Autodesk.AutoCAD.ExchangeServices.Commands.OpenUrl();
+                    }));
+            }
+            finally
+            {
+                Application.SetSystemVariable("ONLINEUSERNAME", "");
+                WSUtils.SignPrefix = null;
+                doc.Editor.TypedStrings.Clear();
+            }
+        }
+
+        [Fact]
+        public void OtherSyncCommandsNeedSyncAndASignIn()
+        {
+            DataSyncManager manager = DataSyncManager.GetManager();
+            manager.Calls.Clear();
+            Utils.Dialogs.Clear();
+            int logins = WSUtils.Logins;
+            try
+            {
+                // Signed out and the sign-in fails: nothing opens.
+                manager.LoggedInState = false;
+                Commands.ViewOnlineAccount();
+                Commands.SyncOptions();
+                Commands.SyncSettings();
+                Assert.Equal(logins + 3, WSUtils.Logins);
+                Assert.Empty(manager.Calls);
+                Assert.Empty(Utils.Dialogs);
+
+                manager.LoggedInState = true;
+                Commands.ViewOnlineAccount();
+                Commands.SyncOptions();
+                Commands.SyncSettings();
+                Assert.Equal(new[] { "ViewOnlineAccount" }, manager.Calls);
+                Assert.Equal(new[] { "Options:10", "Settings" }, Utils.Dialogs);
+
+                // Customization sync off in the product: none of them does anything.
+                Utils.CustSyncEnabled = false;
+                Commands.ViewOnlineAccount();
+                Commands.SyncOptions();
+                Commands.SyncSettings();
+                Assert.Single(manager.Calls);
+                Assert.Equal(2, Utils.Dialogs.Count);
+            }
+            finally
+            {
+                Utils.CustSyncEnabled = true;
+                manager.LoggedInState = false;
+                Utils.Dialogs.Clear();
+            }
+        }
+
+        [Fact]
+        public void ContextualTabRulesAreCompiledAndEvaluated()
+        {
+            // Load reads the rule files with the WPF XamlReader, which Mono lacks: the rules go to Compile
+            // here, and the assembly it writes is loaded as Load does.
+            string dir = Path.Combine(Path.GetTempPath(), "rules-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            MethodInfo compile = typeof(TabEvaluatorFactory).GetMethod("Compile", BindingFlags.NonPublic | BindingFlags.Static);
+            Selection selection = Application.UIBindings.Collections.Selection;
+            try
+            {
+                // Two rule files: the later one (by Ordering) replaces the rule of the same Uid.
+                var early = new TabSelectorRules { Ordering = 2 };
+                var late = new TabSelectorRules { Ordering = 1 };
+                var hatch = new Rule { Uid = "HatchRule", DisplayName = "Hatch", Content = "Selection.ContainsOnly(new string[] { \"Hatch\" })", Activate = true };
+                var old = new Rule { Uid = "HatchRule", Content = "false" };
+                early.Rules.Add(hatch);
+                late.Rules.Add(old);
+                string path = Path.Combine(dir, "ContextualTabSelectorRules.dll");
+                compile.Invoke(null, new object[] { new List<TabSelectorRules> { early, late }, path });
+
+                var evaluator = (ITabEvaluator)Assembly.Load(File.ReadAllBytes(path)).CreateInstance("Autodesk.AutoCAD.Ribbon.TabEvaluator");
+                Rule rule = evaluator.Rules.Single();
+                Assert.Equal("Hatch", rule.DisplayName);
+                Assert.True(rule.Activate);
+                // The tabs of a rule come from the customization's tab selectors (RibbonPaletteSet.AddRulesTab).
+                rule.Tabs.Add("ACAD.ID_TabHatch");
+                selection.TypeNames.Add("Hatch");
+                Assert.Equal(new[] { "ACAD.ID_TabHatch" }, evaluator.Evaluate(Rule.TriggerCondition.Selection));
+                selection.TypeNames.Add("Line");
+                Assert.Empty(evaluator.Evaluate(Rule.TriggerCondition.Selection));
+
+                // A rule that does not compile is reported.
+                var bad = new TabSelectorRules();
+                bad.Rules.Add(new Rule { Uid = "Bad", Content = "NoSuchThing" });
+                var e = Assert.Throws<TargetInvocationException>(() => compile.Invoke(null, new object[] { new List<TabSelectorRules> { bad }, Path.Combine(dir, "Bad.dll") }));
+                Assert.StartsWith("Error Compiling Expression", e.InnerException.Message);
+            }
+            finally
+            {
+                selection.TypeNames.Clear();
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void TypedNamesMatchWholePrefixOrMiddle()
+        {
+            Assert.Equal(HintMatchType.HundredPercentMatch, HintNameComparer.Match("LINE", "_line", true));
+            Assert.Equal(HintMatchType.NoMatch, HintNameComparer.Match("LINE", "_line", false));
+            Assert.Equal(HintMatchType.PrefixMatch, HintNameComparer.Match("'LAYER", "la", true));
+            Assert.Equal(HintMatchType.MidStringMatch, HintNameComparer.Match("LAYER", "yer", false));
+            Assert.Equal(HintMatchType.NoMatch, HintNameComparer.Match("LAYER", "lax", true));
+        }
+
+        class Source : IValue
+        {
+            public object Value { get; set; }
+        }
+
+        [Fact]
+        public void CheckersCompareTheValueAsText()
+        {
+            var source = new Source { Value = 5 };
+            Assert.Same(source, new VerifyChecker(source, false)["5"]);
+            Assert.Null(new VerifyChecker(source, true)["5"]);
+            Assert.True(new EqualityChecker(new Source { Value = "Solid" }, false)["SOLID"]);
+            Assert.True(new EqualityChecker(new Source(), false)["Null"]);
+            Assert.True(new EqualityChecker(new Source { Value = "x" }, true)["y"]);
+        }
+    }
+}
