@@ -20,8 +20,9 @@ namespace Tests.AcWindows
 {
     // The plain jobs of 002 not covered elsewhere: the commands that hand an address to the OS (the
     // stand-in opener stubs/Opener/opened shows it; the registry values sit in Mono's registry), the other
-    // sync commands, the contextual tab rules compiled at run time, the name matching of the command line
-    // and the value checkers of the ribbon bindings. (The content search makes hints that carry WPF
+    // sync commands, the contextual tab rules compiled at run time and the surface rules they call, the
+    // name matching of the command line and of the menu search, and the value checkers of the ribbon
+    // bindings. (The content search makes hints that carry WPF
     // images: Mono cannot load them, so it is followed through the code only.)
     [Collection("AcWindows")]
     public class PlainJobsTests
@@ -240,6 +241,39 @@ namespace Tests.AcWindows
             Assert.True(new EqualityChecker(new Source { Value = "Solid" }, false)["SOLID"]);
             Assert.True(new EqualityChecker(new Source(), false)["Null"]);
             Assert.True(new EqualityChecker(new Source { Value = "x" }, true)["y"]);
+        }
+
+        [Fact]
+        public void SurfaceRulesHideTheGenericRuleAfterASpecificOne()
+        {
+            Selection selection = Application.UIBindings.Collections.Selection;
+            selection.TypeNames.Add("Surface");
+            selection.CommonProperties["CreationActionBodyType"] = new CommonProperty(3);
+            try
+            {
+                SurfaceRules rules = SurfaceRules.Instance;
+                Assert.False(rules.OffsetSurfaceSelected(selection));
+                Assert.True(rules.GenericSurfaceSelected(selection));
+                Assert.True(rules.PatchSurfaceSelected(selection));
+                Assert.False(rules.GenericSurfaceSelected(selection));
+                Assert.False(rules.ExtrudedSurfaceSelected(selection));
+                Assert.True(rules.GenericSurfaceSelected(selection));
+            }
+            finally
+            {
+                selection.TypeNames.Clear();
+                selection.CommonProperties.Clear();
+            }
+        }
+
+        [Fact]
+        public void SearchKeywordsMatchAtAWordStartUnlessWildcarded()
+        {
+            Assert.True(Autodesk.AutoCAD.Internal.Windows.SearchUtil.SearchKeywordExists("Multiline Text", "text"));
+            Assert.False(Autodesk.AutoCAD.Internal.Windows.SearchUtil.SearchKeywordExists("Multiline Text", "line"));
+            Assert.True(Autodesk.AutoCAD.Internal.Windows.SearchUtil.SearchKeywordExists("Multiline Text", "*line"));
+            Assert.True(Autodesk.AutoCAD.Internal.Windows.SearchUtil.SearchKeywordExists("Line", "li"));
+            Assert.False(Autodesk.AutoCAD.Internal.Windows.SearchUtil.SearchKeywordExists("", "li"));
         }
     }
 }
