@@ -267,6 +267,26 @@ namespace Tests.AcWindows
         }
 
         [Fact]
+        public void NewHatchesGoOnHplayerOrTheCurrentLayer()
+        {
+            Document doc = Application.DocumentManager.MdiActiveDocument ?? Application.DocumentManager.Add("acad.dwt");
+            Database db = HostApplicationServices.WorkingDatabase;
+            Application.SetSystemVariable("HPLAYER", "Hatching");
+            Assert.Equal(db.Clayer, HatchUtil.GetHPLayer());
+
+            ObjectId hatching;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var layers = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForWrite);
+                hatching = layers.Has("Hatching") ? layers["Hatching"] : layers.Add(new LayerTableRecord { Name = "Hatching" });
+                tr.Commit();
+            }
+            Assert.Equal(hatching, HatchUtil.GetHPLayer());
+            // No hatch selected: no hatch to take a layer from.
+            Assert.True(HatchUtil.GetHatchLayer().IsNull);
+        }
+
+        [Fact]
         public void SearchKeywordsMatchAtAWordStartUnlessWildcarded()
         {
             Assert.True(Autodesk.AutoCAD.Internal.Windows.SearchUtil.SearchKeywordExists("Multiline Text", "text"));
