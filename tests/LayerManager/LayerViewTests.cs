@@ -15,7 +15,7 @@ namespace Tests.LayerManager
     [Collection("LayerManager")]
     public class LayerViewTests
     {
-        static LayerViewManager Manager(out Database db)
+        internal static LayerViewManager Manager(out Database db, Action<Database> fill = null)
         {
             var doc = Application.DocumentManager.Add("");
             db = doc.Database;
@@ -28,6 +28,8 @@ namespace Tests.LayerManager
                 table.Add(new LayerTableRecord { Name = "Window", Color = Color.FromColorIndex(ColorMethod.ByAci, 1), LinetypeObjectId = continuous });
                 tr.Commit();
             }
+            if (fill != null)
+                fill(db);
             Commands.Current.SortProperty = null;
             var mgr = new LayerViewManager(db, null, true, null);
             // the modal session's transaction (Initialize also reads the palette's settings,
@@ -35,6 +37,9 @@ namespace Tests.LayerManager
             typeof(LayerViewManager).GetField("transaction_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .SetValue(mgr, db.TransactionManager.StartTransaction());
             mgr.ReloadLayers();
+            // and its current layer (the setter tells the palette control)
+            typeof(LayerViewManager).GetField("currentLayer_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(mgr, mgr.MapLayerIdToLayerRecord(db.Clayer));
             mgr.ReloadFilters2(null, true);
             return mgr;
         }
