@@ -108,7 +108,7 @@ namespace Tests.LayerManager
             Assert.False(walls.RealLayer.Transparency.IsByAlpha);
         }
 
-        [Fact(Skip = "LayerViewManager.ShowMessage asks user32 for GetActiveWindow, which the user32 stand-in (stubs/User32) does not export")]
+        [Fact(Skip = "LayerViewManager.ShowMessage asks user32.dll for GetActiveWindow: the user32 stand-in exports none (and under xunit's shadow copy its library is not found beside the test assembly)")]
         public void PlotOnDefpointsTurningOffTheCurrentLayerAndRenamingLayer0AreToldOrAsked()
         {
             Database db;
