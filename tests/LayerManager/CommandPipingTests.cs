@@ -132,5 +132,120 @@ namespace Tests.LayerManager
                 Application.SetSystemVariable("REGENMODE", (short)1);
             }
         }
+
+        static string[] Lines(Document doc, CommandPiper piper, params System.Action[] builders)
+        {
+            foreach (var build in builders)
+            {
+                build();
+                piper.Send();
+            }
+            return doc.PendingInput.ToArray();
+        }
+
+        [Fact]
+        public void EachPropertyOfAPaletteRowIsSentAsItsOwnLayerOption()
+        {
+            var doc = NewDocument();
+            var piper = new CommandPiper(1, false);
+            var names = new ArrayList { "A", "B" };
+
+            Assert.Equal(new[] {
+                "_-LAYER\n_Ltype\nDASHED\n=A,B\n\n",
+                "_-LAYER\n_LWeight\n0.35\n=A,B\n\n",
+                "_-LAYER\n_TRansparency\n50\n=A,B\n\n",
+                "_-LAYER\n_PStyle\nThin\n=A,B\n\n",
+                "_-LAYER\n_Plot\n_No\n=A,B\n\n",
+                "_-LAYER\n_Description\nouter walls\n=A,B\n_Yes\n\n",
+                "_-LAYER\n_Description\nouter walls\n=A\n\n",
+                "_-VPLAYER\n_Vpvisdflt\n=A,B\n_Frozen\n\n",
+                "_-LAYER\n_Rename\n=A\n=C\n\n" },
+                Lines(doc, piper,
+                    () => piper.LayerLinetype("DASHED", names),
+                    () => piper.LayerLineWeight(LineWeight.LineWeight035, names),
+                    () => piper.LayerTransparency("50", names),
+                    () => piper.LayerPlotStyle("Thin", names),
+                    () => piper.LayerPlot(false, names),
+                    () => piper.LayerDescription("outer walls", false, names),
+                    () => piper.LayerDescription("outer walls", true, "A"),
+                    () => piper.VplayerViewportVisibilityDefault(true, false, names),
+                    () => piper.LayerRename("C", "A")));
+        }
+
+        [Fact]
+        public void NewCurrentDeletedAndReconciledLayersAreSentAsLayerCommandLines()
+        {
+            var doc = NewDocument();
+            var piper = new CommandPiper(1, false);
+
+            Assert.Equal(new[] {
+                "_-LAYER\n_Template\n=A\n=Layer1\n_Used\n=Layer1\n\n",
+                "_-LAYER\n_Template\n=A\n=Layer2\n\n_-VPLAYER\n_Freeze\n=Layer2\n_All\n\n",
+                "_-LAYER\n_Set\n=B\n\n",
+                "_-LAYER\n_Off\n=B\n_Yes\n\n",
+                "_-LAYER\n_Delete\n=A,C\n\n",
+                "_-LAYER\n_REconcile\n=A\n\n" },
+                Lines(doc, piper,
+                    () => piper.LayerTemplate("A", "Layer1", true, false),
+                    () => piper.LayerTemplate("A", "Layer2", false, true),
+                    () => piper.LayerCurrent("B"),
+                    () => piper.LayerOffCurrent("B"),
+                    () => piper.LayerDelete(new ArrayList { "A", "C" }),
+                    () => piper.LayerReconcile(new ArrayList { "A" })));
+        }
+
+        [Fact]
+        public void ViewportOverridesAreSentForTheCurrentViewportOrForAll()
+        {
+            var doc = NewDocument();
+            var piper = new CommandPiper(1, false);
+            var names = new ArrayList { "A" };
+
+            Assert.Equal(new[] {
+                "_-VPLAYER\n_Color\n5\n=A\n_Current\n\n",
+                "_-VPLAYER\n_Ltype\nDASHED\n=A\n_Current\n\n",
+                "_-VPLAYER\n_LWeight\n0.5\n=A\n_All\n\n",
+                "_-VPLAYER\n_TRansparency\n20\n=A\n_Current\n\n",
+                "_-VPLAYER\n_PStyle\nThin\n=A\n_Current\n\n",
+                "_-VPLAYER\n_Remove\n_Color\n=A\n_Current\n\n",
+                "_-VPLAYER\n_Reset\n=A\n_All\n\n" },
+                Lines(doc, piper,
+                    () => piper.VplayerColor(Color.FromColorIndex(ColorMethod.ByAci, 5), false, names),
+                    () => piper.VplayerLinetype("DASHED", false, names),
+                    () => piper.VplayerLineWeight(LineWeight.LineWeight050, true, names),
+                    () => piper.VplayerTransparency("20", false, names),
+                    () => piper.VplayerPlotStyle("Thin", false, names),
+                    () => piper.VplayerRemoveOverrides("Color", false, names),
+                    () => piper.VplayerReset(true, "A", ObjectId.Null)));
+        }
+
+        [Fact]
+        public void FilterEditsAreSentAsTheLayerCommandsFilterOption()
+        {
+            var doc = NewDocument();
+            var piper = new CommandPiper(1, false);
+            var names = new ArrayList { "A", "B" };
+
+            Assert.Equal(new[] {
+                "_-LAYER\n_Filter\n_New\n_Group\n=All\n=G\n\n\n",
+                "_-LAYER\n_Filter\n_Edit\n=G\n_Add\n=A,B\n\n\n",
+                "_-LAYER\n_Filter\n_Edit\n=G\n_Remove\n=A,B\n\n\n",
+                "_-LAYER\n_Filter\n_Edit\n=All\n=G\n_Replace\n=A,B\n\n\n",
+                "_-LAYER\n_Filter\n_Rename\n=G\n=H\n\n\n",
+                "_-LAYER\n_Filter\n_Set\n=H\n\n\n",
+                "_-LAYER\n_Filter\n_Edit\n=F\nNAME==\"W*\"\n\n\n",
+                "_-LAYER\n_Filter\n_Convert\n=F\n\n\n",
+                "_-LAYER\n_Filter\n_Delete\n=H\n\n\n" },
+                Lines(doc, piper,
+                    () => piper.LayerFilterNewGroup("G", "All"),
+                    () => piper.LayerFilterEditGroup(true, "G", names),
+                    () => piper.LayerFilterEditGroup(false, "G", names),
+                    () => piper.LayerFilterEditGroupReplace("G", "All", names),
+                    () => piper.LayerFilterRename("H", "G"),
+                    () => piper.LayerFilterSet("H"),
+                    () => piper.LayerFilterEditPropertyDef("F", "NAME==\"W*\""),
+                    () => piper.LayerFilterEditPropertyConvert("F"),
+                    () => piper.LayerFilterDelete(new ArrayList { "H" })));
+        }
     }
 }
