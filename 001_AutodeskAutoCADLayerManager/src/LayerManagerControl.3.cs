@@ -829,7 +829,7 @@ namespace Autodesk.AutoCAD.LayerManager
         if (replace && bModal_)
         {
           LayerView view = mgr_.CurrentView;
-          for (int i = view.Count - 1; i >= view.IndexOfFirstLayer; i--)
+          for (int i = view.Count - 1; view.IndexOfFirstLayer >= 0 && i >= view.IndexOfFirstLayer; i--)
           {
             view.RemoveLayer(mgr_.CurrentFilterProxy, (LayerRecord)view[i], false);
           }
@@ -930,7 +930,7 @@ namespace Autodesk.AutoCAD.LayerManager
 
           LayerFilterCollection prevFilters = oldFilter.NestedFilters;
           LayerFilterCollection newFilters = group.NestedFilters;
-          foreach (LayerFilter item in prevFilters)
+          foreach (LayerFilter item in prevFilters.Cast<LayerFilter>().ToList())
           {
             prevFilters.Remove(item);
             newFilters.Add(item);
