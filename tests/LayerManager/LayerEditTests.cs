@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Colors;
@@ -319,6 +320,47 @@ namespace Tests.LayerManager
             }
             Assert.True(grid.Columns["Name"].Frozen);
             Assert.Equal(2, visibleChanges);
+        }
+            [Fact]
+        public void EachRowShowsItsLayersValuesAndInALayoutTheViewportColumns()
+        {
+            Database db;
+            var mgr = LayerViewTests.Manager(out db);
+            var walls = mgr.FindLayer("Walls").RealLayer;
+            walls.Transparency = new Transparency(127);
+            var grid = Grid(mgr);
+            int row = grid.ListManager.List.IndexOf(mgr.FindLayer("Walls"));
+            Func<string, string> text = column => ((LayerGridBaseColumn)grid.Columns[column]).GetText(grid.ListManager, row);
+
+            Assert.Equal("Walls", text("Name"));
+            Assert.Equal("red", text("Color"));
+            Assert.Equal("Continuous", text("LinetypeName"));
+            Assert.Equal("50", text("Transparency"));
+            Assert.False(grid.Columns.Contains("ViewportColor"));
+
+            mgr = LayerViewTests.Manager(out db, d => Layout(d, 1));
+            Assert.Equal(new[] { "ViewportVisibilityCurrent", "ViewportColor", "ViewportLinetypeName", "ViewportLineWeight", "ViewportTransparency", "ViewportPlotStyleName" },
+                Grid(mgr).Columns.Cast<DataGridViewColumn>().Select(c => c.DataPropertyName).Where(n => n.StartsWith("Viewport") && n != "ViewportVisibilityDefault"));
+        }
+
+        [Fact]
+        public void AnInvertedSelectionIsKeptAcrossAResort()
+        {
+            Database db;
+            var mgr = LayerViewTests.Manager(out db);
+            var grid = Grid(mgr);
+            var view = mgr.CurrentView;
+            grid.Rows[view.IndexOf(mgr.FindLayer("Walls"))].Selected = true;
+
+            grid.InvertSelection();
+            Func<string[]> selected = () => grid.SelectedRows.Cast<DataGridViewRow>().Select(r => (string)((AbstractRecord)view[r.Index]).Name).OrderBy(n => n).ToArray();
+            Assert.Equal(new[] { "0", "Doors", "Window" }, selected());
+
+            grid.SaveSelection();
+            view.ApplySort(grid.Props["Name"], System.ComponentModel.ListSortDirection.Descending);
+            grid.RestoreSelection();
+            Assert.Equal(new[] { "0", "Doors", "Window" }, selected());
+            Assert.Equal("Window", (string)((AbstractRecord)view[grid.SelectedRows.Cast<DataGridViewRow>().Min(r => r.Index)]).Name);
         }
     }
 }
