@@ -321,7 +321,29 @@ namespace Tests.LayerManager
             Assert.True(grid.Columns["Name"].Frozen);
             Assert.Equal(2, visibleChanges);
         }
-            [Fact]
+            [Fact(Skip = "CustomizeColumnsDialog.ListBox_OnItemCheck (CustomizeColumnsDialog.cs:208) finds the Name column by its display text, so a Name column shown under another text can be unchecked")]
+        public void TheCustomizeColumnsDialogKeepsTheNameColumnCheckedWhateverItsText()
+        {
+            using (var dlg = new CustomizeColumnsDialog())
+            {
+                var list = dlg.LayerColumnListView;
+                list.CheckBoxes = true;
+                list.Items.AddRange(new ListViewItem[] { new CustomizeColumnsItem("Name", "Layer name"), new CustomizeColumnsItem("IsOn", "On"), new CustomizeColumnsItem("Color", "Colour") });
+                foreach (ListViewItem item in list.Items)
+                    item.Checked = true;
+                var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+
+                var uncheck = new ItemCheckEventArgs(0, CheckState.Unchecked, CheckState.Checked);
+                typeof(CustomizeColumnsDialog).GetMethod("ListBox_OnItemCheck", flags).Invoke(dlg, new object[] { list, uncheck });
+                Assert.Equal(CheckState.Checked, uncheck.NewValue);
+
+                var other = new ItemCheckEventArgs(2, CheckState.Unchecked, CheckState.Checked);
+                typeof(CustomizeColumnsDialog).GetMethod("ListBox_OnItemCheck", flags).Invoke(dlg, new object[] { list, other });
+                Assert.Equal(CheckState.Unchecked, other.NewValue);
+            }
+        }
+
+        [Fact]
         public void EachRowShowsItsLayersValuesAndInALayoutTheViewportColumns()
         {
             Database db;
