@@ -321,7 +321,8 @@ namespace Tests.LayerManager
             Assert.True(grid.Columns["Name"].Frozen);
             Assert.Equal(2, visibleChanges);
         }
-            [Fact(Skip = "CustomizeColumnsDialog.ListBox_OnItemCheck (CustomizeColumnsDialog.cs:208) finds the Name column by its display text, so a Name column shown under another text can be unchecked")]
+
+        [Fact(Skip = "CustomizeColumnsDialog.ListBox_OnItemCheck (CustomizeColumnsDialog.cs:208) finds the Name column by its display text, so a Name column shown under another text can be unchecked")]
         public void TheCustomizeColumnsDialogKeepsTheNameColumnCheckedWhateverItsText()
         {
             using (var dlg = new CustomizeColumnsDialog())
