@@ -267,6 +267,29 @@ namespace Tests.LayerManager
         }
 
         [Fact]
+        public void ANewLayerInALayoutTakesThePropertiesAndViewportOverridesOfTheSelectedOne()
+        {
+            Database db;
+            ObjectId[] vps = null;
+            var mgr = LayerViewTests.Manager(out db, d => vps = Layout(d, 1));
+            var walls = mgr.FindLayer("Walls");
+            walls.RealLayer.LineWeight = LineWeight.LineWeight050;
+            walls.RealLayer.IsPlottable = false;
+            walls.ViewportColor = Color.FromColorIndex(ColorMethod.ByAci, 4);
+            walls.ViewportVisibilityCurrent = true;
+
+            var added = mgr.AddNewLayer(walls);
+
+            var ltr = added.RealLayer;
+            Assert.True(ltr.IsLocked && !ltr.IsPlottable);
+            Assert.Equal(LineWeight.LineWeight050, ltr.LineWeight);
+            Assert.Equal(walls.RealLayer.LinetypeObjectId, ltr.LinetypeObjectId);
+            Assert.Equal(4, ltr.GetViewportOverrides(vps[0]).Color.ColorIndex);
+            Assert.True(FrozenIn(vps[0], added));
+            Assert.Contains(added, mgr.CurrentView.Cast<AbstractRecord>());
+        }
+
+        [Fact]
         public void OpeningTheDialogRemovesADictionaryOfMoreLayerFiltersThanLayers()
         {
             var db = Application.DocumentManager.Add("").Database;
