@@ -28,7 +28,7 @@ namespace User32StandIn
         }
 
         const int FN_SENDMESSAGE = 1, FN_POSTMESSAGE = 2, FN_GETMESSAGEPOS = 3, FN_CHILDWINDOWFROMPOINT = 4,
-            FN_GETCLASSNAME = 5, FN_SCREENTOCLIENT = 6, FN_GETKEYSTATE = 7, FN_GETWINDOWLONG = 8;
+            FN_GETCLASSNAME = 5, FN_SCREENTOCLIENT = 6, FN_GETKEYSTATE = 7, FN_GETWINDOWLONG = 8, FN_GETACTIVEWINDOW = 9;
 
         static IntPtr Call(int fn, IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam)
         {
@@ -48,6 +48,7 @@ namespace User32StandIn
                     case FN_SCREENTOCLIENT: return ScreenToClient(Control.FromHandle(hwnd), wParam) ? (IntPtr)1 : IntPtr.Zero;
                     case FN_GETKEYSTATE: return (IntPtr)GetKeyState(msg);
                     case FN_GETWINDOWLONG: return (IntPtr)GetWindowLong(Control.FromHandle(hwnd), msg);
+                    case FN_GETACTIVEWINDOW: return Form.ActiveForm != null ? Form.ActiveForm.Handle : IntPtr.Zero;
                 }
             }
             catch (Exception e)

@@ -1,6 +1,6 @@
 /*
- * Stand-in for the Windows user32 entry points that the WinForms controls of 004 call
- * (DllImport "user32.dll"). Mono finds this library by its file name, libuser32.so, beside the
+ * Stand-in for the Windows user32 entry points that the WinForms controls of 004 and the layer
+ * manager of 001 call (DllImport "user32.dll"). Mono finds this library by its file name, libuser32.so, beside the
  * calling assembly. It is not Windows: RegisterWindowMessage is answered here; the calls that
  * need a window's state are handed to the managed half (User32StandIn.dll, beside this file),
  * which answers from Mono's own WinForms windows.
@@ -19,7 +19,7 @@ typedef struct { int32_t x; int32_t y; } POINT;
 typedef intptr_t (*handler_t)(int fn, intptr_t hwnd, int msg, intptr_t wParam, intptr_t lParam);
 
 enum { FN_SENDMESSAGE = 1, FN_POSTMESSAGE, FN_GETMESSAGEPOS, FN_CHILDWINDOWFROMPOINT,
-       FN_GETCLASSNAME, FN_SCREENTOCLIENT, FN_GETKEYSTATE, FN_GETWINDOWLONG };
+       FN_GETCLASSNAME, FN_SCREENTOCLIENT, FN_GETKEYSTATE, FN_GETWINDOWLONG, FN_GETACTIVEWINDOW };
 
 static void *handler_domain;
 static handler_t handler;
@@ -109,6 +109,11 @@ int32_t GetKeyState(int32_t nVirtKey)
 int64_t GetWindowLong(intptr_t hWnd, int32_t nIndex)
 {
     return (int64_t)call(FN_GETWINDOWLONG, hWnd, nIndex, 0, 0);
+}
+
+intptr_t GetActiveWindow(void)
+{
+    return call(FN_GETACTIVEWINDOW, 0, 0, 0, 0);
 }
 
 /* Registered message ids: the same name (any case) always gives the same id, from 0xC000 up. */

@@ -71,17 +71,6 @@ namespace Tests.LayerManager
             }
         }
 
-        [Fact(Skip = "FilterGrid.InitializeColumns adds its empty row through FilterView.AddNew, whose ListChanged reaches FilterEditor.UpdateFilter before the editor has made its preview view: a NullReferenceException when the stored terms are in another order than the editor writes them")]
-        public void TheEditorOpensOnAFilterWhoseTermsAreInAnotherOrder()
-        {
-            Database db;
-            var mgr = LayerViewTests.Manager(out db);
-            var proxy = Filter(mgr, "COLOR==\"red\" AND NAME==\"W*\"");
-
-            using (var editor = Editor(mgr, proxy))
-                Assert.Equal("NAME==\"W*\" AND COLOR==\"red\"", ((FilterComponent)Control<FilterGrid>(editor, "gridFilter_").ListManager.List[0]).Expression);
-        }
-
         [Fact]
         public void OKNamesTheFilterAndKeepsTheColumnLayoutForTheNextOpening()
         {

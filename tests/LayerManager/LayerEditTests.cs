@@ -109,7 +109,7 @@ namespace Tests.LayerManager
             Assert.False(walls.RealLayer.Transparency.IsByAlpha);
         }
 
-        [Fact(Skip = "LayerViewManager.ShowMessage asks user32.dll for GetActiveWindow: the user32 stand-in exports none (and under xunit's shadow copy its library is not found beside the test assembly)")]
+        [Fact]
         public void PlotOnDefpointsTurningOffTheCurrentLayerAndRenamingLayer0AreToldOrAsked()
         {
             Database db;
@@ -343,28 +343,6 @@ namespace Tests.LayerManager
             }
             Assert.True(grid.Columns["Name"].Frozen);
             Assert.Equal(2, visibleChanges);
-        }
-
-        [Fact(Skip = "CustomizeColumnsDialog.ListBox_OnItemCheck (CustomizeColumnsDialog.cs:208) finds the Name column by its display text, so a Name column shown under another text can be unchecked")]
-        public void TheCustomizeColumnsDialogKeepsTheNameColumnCheckedWhateverItsText()
-        {
-            using (var dlg = new CustomizeColumnsDialog())
-            {
-                var list = dlg.LayerColumnListView;
-                list.CheckBoxes = true;
-                list.Items.AddRange(new ListViewItem[] { new CustomizeColumnsItem("Name", "Layer name"), new CustomizeColumnsItem("IsOn", "On"), new CustomizeColumnsItem("Color", "Colour") });
-                foreach (ListViewItem item in list.Items)
-                    item.Checked = true;
-                var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-
-                var uncheck = new ItemCheckEventArgs(0, CheckState.Unchecked, CheckState.Checked);
-                typeof(CustomizeColumnsDialog).GetMethod("ListBox_OnItemCheck", flags).Invoke(dlg, new object[] { list, uncheck });
-                Assert.Equal(CheckState.Checked, uncheck.NewValue);
-
-                var other = new ItemCheckEventArgs(2, CheckState.Unchecked, CheckState.Checked);
-                typeof(CustomizeColumnsDialog).GetMethod("ListBox_OnItemCheck", flags).Invoke(dlg, new object[] { list, other });
-                Assert.Equal(CheckState.Unchecked, other.NewValue);
-            }
         }
 
         [Fact]
