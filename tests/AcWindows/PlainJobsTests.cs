@@ -132,6 +132,45 @@ namespace Tests.AcWindows
         }
 
         [Fact]
+        public void ProductProfileIsReadFromTheProductKey()
+        {
+            const string key = @"Software\Tests\Host\R19.1\PROD-D013:409";
+            HostApplicationServices services = HostApplicationServices.Current;
+            string machineKey = services.MachineRegistryProductRootKey, userKey = services.UserRegistryProductRootKey;
+            services.MachineRegistryProductRootKey = services.UserRegistryProductRootKey = key;
+            services.Program = "prog";
+            try
+            {
+                using (RegistryKey product = Registry.LocalMachine.CreateSubKey(key))
+                {
+                    product.SetValue("Release", "19.1");
+                    product.SetValue("SerialNumber", "000-00000000");
+                }
+                // The product line and release come from the host's UPI data (read once, as in ExchangeTests).
+                Application.InfoCenter.UPIXMLData = "<upivalue><upi name=\"productline\" id=\"ACD\"><upi name=\"release\" id=\"2013\"/></upi></upivalue>";
+                var connector = new Autodesk.AutoCAD.AcInfoCenterConn.CommCntrAcCon();
+
+                var profile = connector.GetProductProfile();
+                Assert.Equal("409", profile.Locale);
+                Assert.EndsWith(":prog:D013:R19.1", profile.ProductNameVersion);
+                Assert.Equal("000-00000000", profile.SerialNumber);
+                Assert.Equal("2013", profile.Release);
+
+                // Version 13 keeps a profile per user profile; 1 does not.
+                Application.SetSystemVariable("CPROFILE", "<<Unnamed Profile>>");
+                Assert.Equal(key + @"\Profiles\<<Unnamed Profile>>", connector.CurrentProfileKey);
+                services.UserRegistryProductRootKey = @"Software\Tests\Host\R19.1\PROD-B001:409";
+                Assert.Equal("", connector.CurrentProfileKey);
+            }
+            finally
+            {
+                services.MachineRegistryProductRootKey = machineKey;
+                services.UserRegistryProductRootKey = userKey;
+                Registry.LocalMachine.DeleteSubKeyTree(@"Software\Tests\Host", false);
+            }
+        }
+
+        [Fact]
         public void OtherSyncCommandsNeedSyncAndASignIn()
         {
             DataSyncManager manager = DataSyncManager.GetManager();
@@ -198,9 +237,9 @@ namespace Tests.AcWindows
                 Assert.Equal("Hatch", rule.DisplayName);
                 Assert.True(rule.Activate);
                 // The tabs of a rule come from the customization's tab selectors (RibbonPaletteSet.AddRulesTab).
-                rule.Tabs.Add("ACAD.ID_TabHatch");
+                rule.Tabs.Add("MAIN.ID_TabHatch");
                 selection.TypeNames.Add("Hatch");
-                Assert.Equal(new[] { "ACAD.ID_TabHatch" }, evaluator.Evaluate(Rule.TriggerCondition.Selection));
+                Assert.Equal(new[] { "MAIN.ID_TabHatch" }, evaluator.Evaluate(Rule.TriggerCondition.Selection));
                 selection.TypeNames.Add("Line");
                 Assert.Empty(evaluator.Evaluate(Rule.TriggerCondition.Selection));
 
