@@ -212,6 +212,35 @@ namespace Tests.AcWindows
         }
 
         [Fact]
+        public void OutOfSyncIsToldAfterTheSecondSyncError()
+        {
+            Document doc = Application.DocumentManager.MdiActiveDocument ?? Application.DocumentManager.Add("acad.dwt");
+            DataSyncManager manager = DataSyncManager.GetManager();
+            if (Autodesk.Windows.ComponentManager.InfoCenterPaletteManager == null)
+                Autodesk.Windows.ComponentManager.InfoCenterPaletteManager = new Autodesk.Internal.InfoCenter.PaletteMgr();
+            var balloons = Autodesk.Windows.ComponentManager.InfoCenterPaletteManager.ShownBalloons;
+            balloons.Clear();
+            Application.SetSystemVariable(Autodesk.AutoCAD.Windows.Sync.SyncService.SYSVAR_ONLINESETTINGSSYNC, (short)1);
+            var notification = new Autodesk.AutoCAD.Windows.Sync.SyncBalloonNotification();
+            try
+            {
+                manager.RaiseSyncStatus(SyncStatus.SyncError);
+                Assert.Empty(balloons);
+                manager.RaiseSyncStatus(SyncStatus.SyncError);
+                Assert.Equal(new[] { "CustSyncOutOfSyncErrorBalloon" }, balloons);
+                Assert.True(Autodesk.AutoCAD.Windows.Sync.SyncService.IsOutOfSync);
+
+                manager.RaiseSyncStatus(SyncStatus.SyncSuccess);
+                Assert.False(Autodesk.AutoCAD.Windows.Sync.SyncService.IsOutOfSync);
+            }
+            finally
+            {
+                Application.SetSystemVariable(Autodesk.AutoCAD.Windows.Sync.SyncService.SYSVAR_ONLINESETTINGSSYNC, (short)0);
+                balloons.Clear();
+            }
+        }
+
+        [Fact]
         public void ContextualTabRulesAreCompiledAndEvaluated()
         {
             // Load reads the rule files with the WPF XamlReader, which Mono lacks: the rules go to Compile
