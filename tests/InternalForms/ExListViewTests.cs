@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -13,16 +12,6 @@ namespace Tests.InternalForms
     // The list view's calls into user32 go to the stand-in stubs/User32 (libuser32.so beside the assembly).
     public class ExListViewTests : IDisposable
     {
-        // xunit runs the tests from shadow copies, and Mono looks for libuser32.so beside the copy of
-        // InternalForms.dll. Once loaded from the build folder, Mono's lookup by name finds it.
-        [DllImport("libdl.so.2")]
-        static extern IntPtr dlopen(string file, int mode);
-
-        static ExListViewTests()
-        {
-            dlopen(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libuser32.so"), 0x102);
-        }
-
         const int WM_NOTIFY = 0x004E, WM_KEYDOWN = 0x0100, NM_RCLICK = -5, HDN_DIVIDERDBLCLICKW = -325;
 
         // Opens the routes that a header click and the operating system's messages take.

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.Internal.Forms;
@@ -5,8 +6,12 @@ using Xunit;
 
 namespace Tests.InternalForms
 {
-    public class InPlaceEditControlTests
+    public class InPlaceEditControlTests : IDisposable
     {
+        readonly Form form = new Form();
+
+        public void Dispose() => form.Dispose();
+
         class Updater : IInPlaceEditUpdater
         {
             public bool Accept = true;
@@ -15,12 +20,11 @@ namespace Tests.InternalForms
             public void IpeUpdateText(InPlaceEditControl edit, string text) => Updated = text;
         }
 
-        static InPlaceEditControl Edit(Updater updater)
+        InPlaceEditControl Edit(Updater updater)
         {
-            var parent = new Form();
             var edit = new InPlaceEditControl(updater);
-            parent.Controls.Add(edit);
-            parent.Show();
+            form.Controls.Add(edit);
+            form.Show();
             edit.BeginEdit(new Rectangle(0, 0, 80, 16), "Layer1");
             return edit;
         }

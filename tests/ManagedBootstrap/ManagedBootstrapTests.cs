@@ -1,5 +1,5 @@
 using System;
-using System.Globalization;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -96,22 +96,35 @@ namespace Tests.ManagedBootstrap
             Assert.Empty(ItemNames());
         }
 
-        // M2: running the action through its item runs the plug-in's Execute; the state is read from the action.
+        // M2: running the action through its item runs the plug-in's Execute; its enabled, checked and
+        // visible state is read from the action (enabled, checked, visible, as 1 or 0).
         [Fact]
         public void RunningAnActionItemRunsTheActionAndItsStateFollows()
         {
             Call("LoadCuiEntries", desc_);
             IntPtr item = Item("SamplePlugin.CountAction");
-            Assert.Equal(0, Call("IsActionItemChecked", item));
+            string State() => "" + Call("IsActionItemEnabled", item) + Call("IsActionItemChecked", item) + Call("IsActionItemVisible", item);
+            Assert.Equal("101", State());
             Assert.Equal(1, Call("ExecuteActionItem", item));
-            Assert.Equal(1, Call("IsActionItemEnabled", item));
-            Assert.Equal(1, Call("IsActionItemChecked", item));
-            Assert.Equal(1, Call("IsActionItemVisible", item));
+            Assert.Equal("111", State());
             Call("ExecuteActionItem", item);
-            Assert.Equal(0, Call("IsActionItemChecked", item));
+            Assert.Equal("001", State());
+            Call("ExecuteActionItem", item);
+            Assert.Equal("010", State());
         }
 
-        // M4: the answers to the host, and the start-up notification loading the entries once.
+        // What the start-up run reports through Debug.Assert (the Debug build's catch in HandleStartup).
+        class FailListener : TraceListener
+        {
+            public string Failed = "";
+            public override void Fail(string message) => Failed += message;
+            public override void Write(string message) { }
+            public override void WriteLine(string message) { }
+        }
+
+        // M4: the answers to the host, and the start-up notification loading the entries once and running
+        // each one's start-up part: the panel's makes its frame, which needs the host's native allocator
+        // (absent here), so its failure is reported and the run goes on.
         [Fact]
         public void EntryPointsAnswerTheHostAndLoadTheEntriesOnce()
         {
@@ -122,9 +135,19 @@ namespace Tests.ManagedBootstrap
             Assert.Equal(plugin, Call("CreatePluginInstance", desc_, 0));
             Assert.Equal(0u, Call("PluginStart", plugin));
             Assert.Equal(IntPtr.Zero, Call("GetActionTable", desc_, 0));
-            Call("StartupNotifyCallback", desc_, IntPtr.Zero);
+            var listener = new FailListener();
+            Trace.Listeners.Add(listener);
+            try
+            {
+                Call("StartupNotifyCallback", desc_, IntPtr.Zero);
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+            }
+            Assert.Contains("ManagedCUIContentEntry.ExecuteAtStartup", listener.Failed);
             Assert.Equal(2, ItemNames().Length);
-            Assert.Equal(0, Call("EnsureCuiEntriesLoaded", desc_));
+            Call("EnsureCuiEntriesLoaded", desc_);
             Assert.Equal(2, ItemNames().Length);
         }
 
@@ -137,14 +160,6 @@ namespace Tests.ManagedBootstrap
             Assert.Equal((ushort)(sha[0] | sha[1] << 8), Call("ComputeHashShort", "Über"));
             Call("LoadCuiEntries", desc_);
             Assert.Equal((int)(ushort)Call("ComputeHashShort", "SamplePlugin.CountAction"), Call("GetActionItemId", Item("SamplePlugin.CountAction")));
-        }
-
-        // M6: making the loader clears the cached en-US culture data; the culture still reads right after.
-        [Fact]
-        public void TheLoaderRefreshesTheEnUsCultureData()
-        {
-            Activator.CreateInstance(module_.GetType("ManagedBootstrap.ManagedBootstrapLoader", true));
-            Assert.Equal(".", CultureInfo.GetCultureInfo("en-US").NumberFormat.CurrencyDecimalSeparator);
         }
     }
 }

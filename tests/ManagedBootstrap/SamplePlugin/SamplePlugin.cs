@@ -4,7 +4,8 @@ using MaxCustomControls;
 
 namespace SamplePlugin
 {
-    // An action that counts its runs; it shows checked after an odd number of runs.
+    // An action that counts its runs: it can run twice, shows checked after an odd number of runs and
+    // hides after a third run.
     public class CountAction : ICuiActionExecuteNotifier
     {
         public int Runs;
@@ -17,7 +18,7 @@ namespace SamplePlugin
 
         public bool CanExecute(object parameter)
         {
-            return true;
+            return Runs < 2;
         }
 
         public bool IsChecked
@@ -27,7 +28,7 @@ namespace SamplePlugin
 
         public bool IsVisible
         {
-            get { return true; }
+            get { return Runs < 3; }
         }
     }
 
