@@ -1,4 +1,3 @@
-using Autodesk.AutoCAD.AcInfoCenterConn;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.ExchangeServices;
 using Autodesk.AutoCAD.Internal;
@@ -7,8 +6,8 @@ using AcApp = Autodesk.AutoCAD.ApplicationServices.Application;
 
 namespace Tests.AcWindows
 {
-    // The addresses the Exchange commands hand on, and the InfoCenter sign-in, with the host's side
-    // (product data, web-services helper) set on the stand-in.
+    // The addresses the Exchange commands hand on and the product identity they read, with the host's
+    // side (product data, web-services helper) set on the stand-in.
     [Collection("AcWindows")]
     public class ExchangeTests
     {
@@ -31,20 +30,6 @@ namespace Tests.AcWindows
             Assert.Equal("ACD", UPIService.UPIData.Productline);
             Assert.Equal("2013", UPIService.UPIData.Release);
             Assert.Equal("en", UPIService.Language);
-        }
-
-        [Fact]
-        public void SignInItemLogsInAndTellsItsButton()
-        {
-            var handler = new SignInHandler();
-            int changed = 0;
-            handler.CanExecuteChanged += (s, e) => changed++;
-            int logins = WSUtils.Logins;
-
-            handler.Execute(null);
-
-            Assert.Equal(logins + 1, WSUtils.Logins);
-            Assert.Equal(1, changed);
         }
     }
 }

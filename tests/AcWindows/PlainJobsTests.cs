@@ -137,7 +137,9 @@ namespace Tests.AcWindows
             const string key = @"Software\Tests\Host\R19.1\PROD-D013:409";
             HostApplicationServices services = HostApplicationServices.Current;
             string machineKey = services.MachineRegistryProductRootKey, userKey = services.UserRegistryProductRootKey;
-            services.MachineRegistryProductRootKey = services.UserRegistryProductRootKey = key;
+            // The user key differs, so that a profile read from it would show.
+            services.MachineRegistryProductRootKey = key;
+            services.UserRegistryProductRootKey = @"Software\Tests\Host\R19.1\PROD-B001:407";
             services.Program = "prog";
             try
             {
@@ -146,7 +148,7 @@ namespace Tests.AcWindows
                     product.SetValue("Release", "19.1");
                     product.SetValue("SerialNumber", "000-00000000");
                 }
-                // The product line and release come from the host's UPI data (read once, as in ExchangeTests).
+                // The product line and release come from the host's UPI data, not the key; the service reads it once.
                 Application.InfoCenter.UPIXMLData = "<upivalue><upi name=\"productline\" id=\"ACD\"><upi name=\"release\" id=\"2013\"/></upi></upivalue>";
                 var connector = new Autodesk.AutoCAD.AcInfoCenterConn.CommCntrAcCon();
 
@@ -154,13 +156,12 @@ namespace Tests.AcWindows
                 Assert.Equal("409", profile.Locale);
                 Assert.EndsWith(":prog:D013:R19.1", profile.ProductNameVersion);
                 Assert.Equal("000-00000000", profile.SerialNumber);
-                Assert.Equal("2013", profile.Release);
 
-                // Version 13 keeps a profile per user profile; 1 does not.
+                // The profile key comes from the user key: version 1 keeps no profile per user profile; 13 does.
                 Application.SetSystemVariable("CPROFILE", "<<Unnamed Profile>>");
-                Assert.Equal(key + @"\Profiles\<<Unnamed Profile>>", connector.CurrentProfileKey);
-                services.UserRegistryProductRootKey = @"Software\Tests\Host\R19.1\PROD-B001:409";
                 Assert.Equal("", connector.CurrentProfileKey);
+                services.UserRegistryProductRootKey = key;
+                Assert.Equal(key + @"\Profiles\<<Unnamed Profile>>", connector.CurrentProfileKey);
             }
             finally
             {

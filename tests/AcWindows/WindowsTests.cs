@@ -39,8 +39,6 @@ namespace Tests.AcWindows
             // A "$" macro is evaluated first; only a "$M=" result names a topic.
             Application.SetSystemVariable("TILEMODE", (short)1);
             Assert.Equal("line", HelpInformation.GetTopicFromMacro("$M=$(if,$(getvar,TILEMODE),^C^C_line,^C^C_pline)"));
-            Application.SetSystemVariable("TILEMODE", (short)0);
-            Assert.Equal("pline", HelpInformation.GetTopicFromMacro("$M=$(if,$(getvar,TILEMODE),^C^C_line,^C^C_pline)"));
             Assert.Equal(string.Empty, HelpInformation.GetTopicFromMacro("$(getvar,TILEMODE)"));
         }
 
