@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.ViewModel.CommandLine;
@@ -6,8 +8,8 @@ using Xunit;
 
 namespace Tests.AcWindows
 {
-    // The command-line input search: the host lists come from the stand-in; the searchers, the settings
-    // and the choice of a hint are the project's own. (Content hints carry WPF images and are followed
+    // The command-line input search: the host lists come from the stand-in (its commands, among them LINE,
+    // and system variables); the searchers, the settings and the choice of a hint are the project's own. (Content hints carry WPF images and are followed
     // through the code only.)
     [Collection("AcWindows")]
     public class InputSearchTests
@@ -16,8 +18,8 @@ namespace Tests.AcWindows
 
         static InputSearchTests()
         {
-            AutoCompleteList.Results["li"] = new[] { Command("LINE"), Command("LIMITS"), new CommandLineItem("LA", CommandLineItemType.Alias, "LAYER"), Command("OSNAPLIST") };
-            AutoCompleteList.Results["la"] = new[] { new CommandLineItem("LA", CommandLineItemType.Alias, "LAYER"), Command("LAYOUT") };
+            AutoCompleteList.Commands.Add(new CommandLineItem("LA", CommandLineItemType.Alias, "LAYER"));
+            AutoCompleteList.Commands.Add(Command("OSNAPLIST"));
             AutoCorrectList.Results["lnie"] = new[] { Command("LINE"), Command("LINETYPE") };
             HatchPatterns.Instance.AllPatterns.AddRange(new[] { "ANSI31", "ANSI32" });
         }
@@ -27,7 +29,9 @@ namespace Tests.AcWindows
         {
             var context = CommandLineService.Search("li", false);
 
-            Assert.Equal(new[] { "LINE", "LIMITS", "LA", "OSNAPLIST" }, context.AutoCompleteSearchResult.Hints.Select(h => h.Value));
+            var hints = context.AutoCompleteSearchResult.Hints.Select(h => h.Value).ToList();
+            Assert.Equal("LINE", hints[0]);
+            Assert.Contains("OSNAPLIST", hints);
             Assert.Equal("LINE", context.FirstStartWithItemInAutoComplete.Value);
             Assert.Equal(HintCategoryType.Command, context.FirstStartWithItemInAutoComplete.Type);
             // No layer or pattern holds "li": the content search ran and found nothing.
@@ -40,7 +44,7 @@ namespace Tests.AcWindows
         }
 
         [Fact]
-        public void ChoosingAHintSendsItsCommandString()
+        public void ChoosingAHintSendsItsCommandStringAndEnter()
         {
             var doc = Application.DocumentManager.MdiActiveDocument ?? Application.DocumentManager.Add("acad.dwt");
             doc.PendingInput.Clear();
@@ -48,7 +52,31 @@ namespace Tests.AcWindows
 
             line.Command.Execute(line);
 
-            Assert.Equal("LINE", doc.PendingInput.Dequeue());
+            Assert.Equal("LINE\n", doc.PendingInput.Dequeue());
+        }
+
+        [Fact]
+        public void HostAppHandsAWordThatIsNoCommandToTheInputSearch()
+        {
+            TextWriter console = Console.Out;
+            var written = new StringWriter();
+            Console.SetOut(written);
+            try
+            {
+                HostApp.Program.Load(typeof(CommandLineService).Assembly.Location);
+                HostApp.Program.Run("li");
+                HostApp.Program.Run("NOPE");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            // The host's LINE, and a command of the plug-in just loaded that holds the text further on.
+            string[] lines = written.ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Contains("Hint \"LINE\" sends LINE", lines);
+            Assert.Contains("Hint \"ONLINESYNC\" sends ONLINESYNC", lines);
+            Assert.Equal("Unknown command \"NOPE\".", lines.Last());
         }
 
         [Fact]

@@ -1,9 +1,11 @@
 // Stand-in for the CAD host's command-line data (Autodesk.AutoCAD.Windows.Data): the completion lists
 // that the command-line input search of 002 (AcWindows) reads, the named values of the drawing's
-// collections and the hatch pattern names. Plain: each list gives back what a test set for the typed
-// text; the host's matching, usage order and typo data are not re-created.
+// collections and the hatch pattern names. Plain: auto-complete matches the typed text against the
+// host's commands and system variables; the corrections give back what a test set for the typed text;
+// the host's usage order and typo data are not re-created.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.Windows.Data
@@ -44,17 +46,24 @@ namespace Autodesk.AutoCAD.Windows.Data
         InternalCommands,
     }
 
-    // The host's auto-complete list for the typed text: the entries set in Results for that text.
+    // The host's auto-complete list for the typed text: of its commands and system variables, those whose
+    // names start with the text, then those that hold it further on, each in name order.
     public partial class AutoCompleteList : IDisposable
     {
-        public static readonly Dictionary<string, CommandLineItem[]> Results = new Dictionary<string, CommandLineItem[]>(StringComparer.OrdinalIgnoreCase);
+        // The host's commands: its own that the plug-ins name (LINE, and those the input search's hints
+        // send), and the plug-ins' commands, which HostApp adds as it loads them.
+        public static readonly List<CommandLineItem> Commands = new[] { "LINE", "-INSERT", "-DIMSTYLE", "HATCH", "GRADIENT", "-LAYER", "VSCURRENT" }
+            .Select(name => new CommandLineItem(name, CommandLineItemType.Command, null)).ToList();
 
         readonly CommandLineItem[] items_;
 
         public AutoCompleteList(string input, CommandCompletionType type)
         {
-            CommandLineItem[] items;
-            items_ = input != null && Results.TryGetValue(input, out items) ? items : new CommandLineItem[0];
+            var sysvars = ApplicationServices.Application.SystemVariables.Keys.Select(name => new CommandLineItem(name, CommandLineItemType.SystemVariable, null));
+            items_ = input == null ? new CommandLineItem[0] : Commands.Concat(sysvars)
+                .Where(item => item.Value.IndexOf(input, StringComparison.OrdinalIgnoreCase) >= 0)
+                .OrderBy(item => !item.Value.StartsWith(input, StringComparison.OrdinalIgnoreCase))
+                .ThenBy(item => item.Value, StringComparer.OrdinalIgnoreCase).ToArray();
         }
 
         public int Length => items_.Length;

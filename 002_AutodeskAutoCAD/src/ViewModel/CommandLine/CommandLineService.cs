@@ -1,8 +1,8 @@
 /*
  * The command line's service. It runs the hint searchers on the text typed at the command line:
  * the command and system variable search first, then the drawing-content search, which reads the
- * auto-complete result of the same context; choosing a hint sends its command string to the active
- * drawing. It also keeps the command line's profile data and makes the palette set that holds the
+ * auto-complete result of the same context; choosing a hint sends its command string, with the Enter
+ * that runs it, to the active drawing. It also keeps the command line's profile data and makes the palette set that holds the
  * command line when it is docked in the main frame.
  */
 using System;
@@ -48,8 +48,8 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
         }
 
         /// <summary>
-        /// Sends the command string of the chosen hint to the active drawing; an empty string
-        /// (for example a frozen layer) sends nothing.
+        /// Sends the command string of the chosen hint to the active drawing, ended by the Enter
+        /// that the command line waits for; an empty string (for example a frozen layer) sends nothing.
         /// </summary>
         public static void ExecuteHintItem(object parameter)
         {
@@ -60,7 +60,7 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
             Document doc = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             if (string.IsNullOrEmpty(command) || doc == null)
                 return;
-            doc.SendStringToExecute(command, true, false, true);
+            doc.SendStringToExecute(command + "\n", true, false, true);
         }
 
         /// <summary>
