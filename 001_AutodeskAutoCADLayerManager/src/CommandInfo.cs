@@ -118,7 +118,7 @@ namespace Autodesk.AutoCAD.LayerManager
                 notStarted_.RemoveAt(notStarted_.Count - 1);
         }
 
-        // a -LAYER or -VPLAYER command starts: true when it is the next one this control sent
+        // a -LAYER or VPLAYER command starts: true when it is the next one this control sent
         public static bool CommandWillStart(int layerMgrCtrlId)
         {
             started_ = null;

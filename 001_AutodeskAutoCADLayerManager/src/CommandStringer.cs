@@ -1,11 +1,12 @@
 using System;
+using System.Collections;
 using Autodesk.AutoCAD.Colors;
 
 namespace Autodesk.AutoCAD.LayerManager
 {
     /// <summary>
     /// Builds the command lines by which the modeless palette changes layers and layer
-    /// filters: -LAYER (with its Filter option for the layer filters) and -VPLAYER, each
+    /// filters: -LAYER (with its Filter option for the layer filters) and VPLAYER, each
     /// input ending with "\n". A command that takes a list of names is given in pieces:
     /// CmdPrefix + Prefix + "=name1,name2\n" + Suffix + CmdSuffix (CommandPiper.BuildCommands
     /// puts the names in); a command with its names known is given whole in Command.
@@ -15,7 +16,7 @@ namespace Autodesk.AutoCAD.LayerManager
         #region Command pieces
 
         private const string layerCmd_ = "_-LAYER\n";
-        private const string vplayerCmd_ = "_-VPLAYER\n";
+        private const string vplayerCmd_ = "_VPLAYER\n";
         private const string filterOption_ = "_Filter\n";
         private const string end_ = "\n";
 
@@ -229,10 +230,13 @@ namespace Autodesk.AutoCAD.LayerManager
             Layer("_REconcile\n", "");
         }
 
-        // the listed layers' objects go to targetName and the listed layers are removed
-        public void LayerMerge(string targetName)
+        // the layer-merge command takes each layer by name; the target layer is left to its prompt
+        public void LayerMerge(ArrayList layerNames)
         {
-            Layer("_Merge\n", Item(targetName));
+            command_ = "_-LAYMRG\n";
+            foreach (string name in layerNames)
+                command_ += "_Name\n" + Item(name);
+            command_ += end_;
         }
 
         #endregion
@@ -287,7 +291,7 @@ namespace Autodesk.AutoCAD.LayerManager
 
         #endregion
 
-        #region -VPLAYER
+        #region VPLAYER
 
         public void VplayerFrozen(bool value, CommandPiper.VPType type)
         {

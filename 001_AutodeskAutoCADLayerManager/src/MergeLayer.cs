@@ -1,14 +1,14 @@
 using System;
 using System.Collections;
+using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.LayerManager
 {
     /// <summary>
-    /// Merges the selected layers of the palette into one: the objects of the others move to
-    /// it and the others are removed. The layer kept is the first selected one that cannot
-    /// be removed (layer 0, Defpoints, the current layer, a dependent layer), else the first
-    /// selected one.
+    /// Merges the selected layers of the palette: their names go to the host's layer-merge
+    /// command, whose own prompt asks the user for the target layer. Layers that cannot be
+    /// removed (layer 0, Defpoints, the current layer, a dependent layer) are left out.
     /// </summary>
     internal class MergeLayer
     {
@@ -16,7 +16,6 @@ namespace Autodesk.AutoCAD.LayerManager
         private Boolean bInRibbon_;
         private Boolean bTilemode_;
         private ArrayList layers_;
-        private String targetLayer_;
 
         public MergeLayer(int layerMgrCtrlId, Boolean bInRibbon, Boolean bTilemode)
         {
@@ -39,30 +38,19 @@ namespace Autodesk.AutoCAD.LayerManager
                 || SymbolUtilityServices.GetLayerDefpointsId(lr.Database) == lr.ObjectId;
 
             if (bKeep)
-            {
-                if (targetLayer_ == null)
-                    targetLayer_ = name;
                 return;
-            }
-            layers_.Add(new CommandPiper.ItemNameId(name, lr.ObjectId));
+            layers_.Add(name);
         }
 
+        // sent as it is, not through CommandPiper: its command reactors follow only -LAYER and VPLAYER
         public void Send()
         {
-            if (targetLayer_ == null && layers_.Count > 0)
-            {
-                targetLayer_ = ((CommandPiper.ItemNameId)layers_[0]).name_;
-                layers_.RemoveAt(0);
-            }
-            if (targetLayer_ == null || layers_.Count == 0)
+            if (layers_.Count == 0)
                 return;
 
             CommandStringer cmdStrer = new CommandStringer();
-            cmdStrer.LayerMerge(targetLayer_);
-
-            CommandPiper cp = new CommandPiper(layerMgrCtrlId_, bInRibbon_);
-            cp.BuildCommands(cmdStrer.CmdPrefix, cmdStrer.Prefix, cmdStrer.Suffix, cmdStrer.CmdSuffix, ref layers_, true, 0);
-            cp.Send();
+            cmdStrer.LayerMerge(layers_);
+            Application.DocumentManager.MdiActiveDocument.SendStringToExecute(cmdStrer.Command, true, false, false);
         }
     }
 }

@@ -208,7 +208,7 @@ namespace Autodesk.AutoCAD.LayerManager
         {
         }
 
-        // the viewports a -VPLAYER freeze or thaw applies to: the current one, all but the current one, all
+        // the viewports a VPLAYER freeze or thaw applies to: the current one, all but the current one, all
         public enum VPType { kCUR, FrozenVP, FrozenAll }
 
         public static int QueueCount { get { return CommandInfo.QueueCount; } }

@@ -4,6 +4,7 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.LayerManager;
 using Autodesk.AutoCAD.Runtime;
+using Autodesk.AutoCAD.Windows.Data;
 using Xunit;
 
 namespace Tests.LayerManager
@@ -60,9 +61,9 @@ namespace Tests.LayerManager
             piper.Send();
 
             Assert.Equal(new[] {
-                "_-VPLAYER\n_Freeze\n=A\n_Current\n\n",
-                "_-VPLAYER\n_Freeze\n=A\n_Except\n\n",
-                "_-VPLAYER\n_Thaw\n=A\n_All\n\n" }, doc.PendingInput.ToArray());
+                "_VPLAYER\n_Freeze\n=A\n_Current\n\n",
+                "_VPLAYER\n_Freeze\n=A\n_Except\n\n",
+                "_VPLAYER\n_Thaw\n=A\n_All\n\n" }, doc.PendingInput.ToArray());
         }
 
         [Fact]
@@ -108,29 +109,35 @@ namespace Tests.LayerManager
         }
 
         [Fact]
-        public void TheStartedCommandTellsWhoSentItAndWhichLayersToRegenerate()
+        public void TheViewportCommandItSentIsRecognisedAsItsOwnWhenTheHostStartsIt()
         {
             var doc = NewDocument();
-            var wallsId = AddLayer(doc.Database, "Walls");
-            Application.SetSystemVariable("REGENMODE", (short)0);
-            try
-            {
-                var piper = new CommandPiper(7, false);
-                piper.LayerFrozen(false, new ArrayList { "Walls" }, new ObjectIdCollection(new[] { wallsId }));
-                piper.Send();
+            Application.SetSystemVariable("NOMUTT", (short)0);
+            var piper = new CommandPiper(7, false);
+            piper.VplayerFrozen(true, CommandPiper.VPType.kCUR, new ArrayList { "Walls" }, new ObjectIdCollection());
+            piper.Send();
+            var catcher = new CommandCatcher(7);
 
-                Assert.True(CommandPiper.SkipUpdate());
-                Assert.False(CommandPiper.CommandWillStart(8));
-                var regen = new ObjectIdCollection();
-                Assert.Equal(1, CommandPiper.GetRegenLayers(regen));
-                Assert.Equal(wallsId, regen[0]);
-                CommandPiper.CommandsSentButNotStartedClear();
-                Assert.False(CommandPiper.SkipUpdate());
-            }
-            finally
-            {
-                Application.SetSystemVariable("REGENMODE", (short)1);
-            }
+            // the host's global name: the line's first word without the "_" that marks it English
+            var e = new CommandEventArgs(doc.PendingInput.Peek().Split('\n')[0].TrimStart('_'));
+            catcher.OnCommandWillStart(e);
+            Assert.Equal(1, System.Convert.ToInt32(Application.GetSystemVariable("NOMUTT")));
+            catcher.OnCommandEnded(e);
+            Assert.False(CommandPiper.SkipUpdate());
+        }
+
+        [Fact]
+        public void MergeSendsTheMergeableSelectedLayersByNameAndLeavesTheTargetToTheCommandsPrompt()
+        {
+            Database db;
+            var mgr = LayerViewTests.Manager(out db);
+            var merge = new MergeLayer(1, false, true);
+
+            foreach (var name in new[] { "0", "Doors" })
+                merge.Collect(new LayerRecordImmediate(new DataItem(mgr.FindLayer(name).RealLayer), mgr), true);
+            merge.Send();
+
+            Assert.Equal(new[] { "_-LAYMRG\n_Name\n=Doors\n\n" }, Application.DocumentManager.GetDocument(db).PendingInput.ToArray());
         }
 
         static string[] Lines(Document doc, CommandPiper piper, params System.Action[] builders)
@@ -158,7 +165,7 @@ namespace Tests.LayerManager
                 "_-LAYER\n_Plot\n_No\n=A,B\n\n",
                 "_-LAYER\n_Description\nouter walls\n=A,B\n_Yes\n\n",
                 "_-LAYER\n_Description\nouter walls\n=A\n\n",
-                "_-VPLAYER\n_Vpvisdflt\n=A,B\n_Frozen\n\n",
+                "_VPLAYER\n_Vpvisdflt\n=A,B\n_Frozen\n\n",
                 "_-LAYER\n_Rename\n=A\n=C\n\n" },
                 Lines(doc, piper,
                     () => piper.LayerLinetype("DASHED", names),
@@ -180,7 +187,7 @@ namespace Tests.LayerManager
 
             Assert.Equal(new[] {
                 "_-LAYER\n_Template\n=A\n=Layer1\n_Used\n=Layer1\n\n",
-                "_-LAYER\n_Template\n=A\n=Layer2\n\n_-VPLAYER\n_Freeze\n=Layer2\n_All\n\n",
+                "_-LAYER\n_Template\n=A\n=Layer2\n\n_VPLAYER\n_Freeze\n=Layer2\n_All\n\n",
                 "_-LAYER\n_Set\n=B\n\n",
                 "_-LAYER\n_Off\n=B\n_Yes\n\n",
                 "_-LAYER\n_Delete\n=A,C\n\n",
@@ -202,13 +209,13 @@ namespace Tests.LayerManager
             var names = new ArrayList { "A" };
 
             Assert.Equal(new[] {
-                "_-VPLAYER\n_Color\n5\n=A\n_Current\n\n",
-                "_-VPLAYER\n_Ltype\nDASHED\n=A\n_Current\n\n",
-                "_-VPLAYER\n_LWeight\n0.5\n=A\n_All\n\n",
-                "_-VPLAYER\n_TRansparency\n20\n=A\n_Current\n\n",
-                "_-VPLAYER\n_PStyle\nThin\n=A\n_Current\n\n",
-                "_-VPLAYER\n_Remove\n_Color\n=A\n_Current\n\n",
-                "_-VPLAYER\n_Reset\n=A\n_All\n\n" },
+                "_VPLAYER\n_Color\n5\n=A\n_Current\n\n",
+                "_VPLAYER\n_Ltype\nDASHED\n=A\n_Current\n\n",
+                "_VPLAYER\n_LWeight\n0.5\n=A\n_All\n\n",
+                "_VPLAYER\n_TRansparency\n20\n=A\n_Current\n\n",
+                "_VPLAYER\n_PStyle\nThin\n=A\n_Current\n\n",
+                "_VPLAYER\n_Remove\n_Color\n=A\n_Current\n\n",
+                "_VPLAYER\n_Reset\n=A\n_All\n\n" },
                 Lines(doc, piper,
                     () => piper.VplayerColor(Color.FromColorIndex(ColorMethod.ByAci, 5), false, names),
                     () => piper.VplayerLinetype("DASHED", false, names),
