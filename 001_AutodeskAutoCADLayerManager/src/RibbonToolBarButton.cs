@@ -7,7 +7,7 @@ namespace Autodesk.AutoCAD.LayerManager
 {
     /// <summary>
     /// A palette toolbar button shown on the ribbon's layer panel (WPF): it carries the
-    /// button's menu item in Tag and follows the button's Update state.
+    /// button's menu item in Tag and, as the button's Update handler, takes the item's state.
     /// </summary>
     internal class RibbonToolBarButton : Button
     {
@@ -38,9 +38,17 @@ namespace Autodesk.AutoCAD.LayerManager
                 Click(this, EventArgs.Empty);
         }
 
-        // the palette button was updated: take its state
+        // the palette button is updated: its menu item gives the state, for both buttons
         public void RibbonButton_Update(object sender, UpdateUIEventArgs e)
         {
+            MenuItem item = Tag as MenuItem;
+            if (item != null)
+            {
+                item.UpdateItem(true);
+                e.Enabled = item.Enabled;
+                e.Visible = item.Visible;
+                e.Checked = item.Checked;
+            }
             IsEnabled = e.Enabled;
             Visibility = e.Visible ? Visibility.Visible : Visibility.Collapsed;
         }
