@@ -94,6 +94,19 @@ namespace Autodesk.AutoCAD.LayerManager
             clearButton_.FlatAppearance.MouseDownBackColor = backColor;
         }
 
+        // the text box keeps the system window colours unless handed the box's own
+        protected override void OnBackColorChanged(EventArgs e)
+        {
+            edit_.BackColor = BackColor;
+            base.OnBackColorChanged(e);
+        }
+
+        protected override void OnForeColorChanged(EventArgs e)
+        {
+            edit_.ForeColor = ForeColor;
+            base.OnForeColorChanged(e);
+        }
+
         void UpdatePrompt()
         {
             bool empty = edit_.Text.Length == 0;

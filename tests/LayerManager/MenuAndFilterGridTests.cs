@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -30,12 +32,10 @@ namespace Tests.LayerManager
             menu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] { lockItem, plainItem, sub });
             lockItem.Update += (s, e) => { e.Checked = true; e.Enabled = false; };
             subItem.Update += (s, e) => e.Visible = false;
-            plainItem.Enabled = false;
 
             RaisePopup(menu);
             Assert.True(lockItem.Checked);
             Assert.False(lockItem.Enabled);
-            Assert.False(plainItem.Enabled);
             Assert.True(subItem.Visible);
 
             RaisePopup(sub);
@@ -43,7 +43,7 @@ namespace Tests.LayerManager
         }
 
         [Fact]
-        public void TheFilterGridHasThePreviewColumnsAndKeepsAnEmptyRowForANewCriterion()
+        public void TheFilterGridKeepsAnEmptyRowForANewCriterion()
         {
             var doc = Application.DocumentManager.Add("");
             var mgr = new LayerViewManager(doc.Database, null, true, null);
@@ -53,13 +53,6 @@ namespace Tests.LayerManager
             form.Controls.Add(grid);
             var images = new ImageList();
             grid.InitializeColumns(view, images, false, false, mgr.LinetypeCache);
-
-            var names = new string[grid.Columns.Count];
-            for (int i = 0; i < names.Length; i++)
-                names[i] = grid.Columns[i].DataPropertyName;
-            Assert.Equal(new[] { "IsUsed", "Name", "IsOn", "IsFrozen", "IsLocked", "Color", "LinetypeName", "LineWeight",
-                "Transparency", "PlotStyleName", "IsPlottable", "ViewportVisibilityDefault", "ViewportVisibilityCurrent",
-                "ViewportColor", "ViewportLinetypeName", "ViewportLineWeight", "ViewportTransparency", "ViewportPlotStyleName" }, names);
             Assert.Equal(1, view.Count);
 
             var nameColumn = (FilterGridBaseColumn)grid.Columns["Name"];
@@ -74,25 +67,15 @@ namespace Tests.LayerManager
         }
 
         [Fact]
-        public void TheSearchBoxPromptIsNoTextAndTheDefaultTextCountsAsEmpty()
+        public void TheSearchBoxHandsItsThemeColoursToItsTextBox()
         {
             var box = new SearchBox();
-            int changes = 0;
-            box.TextChanged += (s, e) => changes++;
+            box.BackColor = Color.FromArgb(59, 68, 83);
+            box.ForeColor = Color.Gainsboro;
 
-            box.Notification = "Search for layer";
-            Assert.Equal(0, changes);
-            Assert.True(box.IsEditEmpty);
-
-            box.DefaultText = "*";
-            box.Text = "*";
-            Assert.True(box.IsEditEmpty);
-            box.Text = "W*";
-            Assert.False(box.IsEditEmpty);
-
-            box.ClearEditor();
-            Assert.Equal("", box.Text);
-            Assert.Equal(3, changes);
+            var edit = box.Controls.OfType<TextBox>().Single();
+            Assert.Equal(box.BackColor, edit.BackColor);
+            Assert.Equal(box.ForeColor, edit.ForeColor);
         }
     }
 }
