@@ -149,7 +149,7 @@ namespace Autodesk.AutoCAD.LayerManager
 		void layers_ItemsChanged(object sender, NotifyCollectionItemsChangedEventArgs e)
 		{
 			bool bSelectNew = !CurrentFilterProxy.Name.Equals("All Used Layers");
-			bSelectNew &= !string.IsNullOrEmpty(CurrentFilterProxy.RealFilter.FilterExpression);
+			bSelectNew &= (CurrentFilterProxy.RealFilter.FilterExpression.Length > 0);
 
 			if (bSelectNew || CurrentView.NeedSort)
 				SyncCurrentView();

@@ -49,7 +49,7 @@ namespace Autodesk.AutoCAD.LayerManager
 
         static readonly Regex relation_ = new Regex("^\\s*([A-Za-z]+)\\s*==\\s*\"([^\"]*)\"\\s*$");
 
-        string filterExpression_;
+        string filterExpression_ = "";
         AndExpression[] expressionTree_ = new AndExpression[0];
 
         public LayerFilter()
