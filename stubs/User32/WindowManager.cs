@@ -20,15 +20,17 @@ namespace User32StandIn
         // Kept in a field so the function pointer given to the native half stays valid.
         static Handler handler_;
 
-        /// <summary>Called by libuser32.so through Mono's embedding API.</summary>
+        /// <summary>Called by libuser32.so through Mono's embedding API (once by each copy of it).</summary>
         public static IntPtr Install()
         {
-            handler_ = Call;
+            if (handler_ == null)
+                handler_ = Call;
             return Marshal.GetFunctionPointerForDelegate(handler_);
         }
 
         const int FN_SENDMESSAGE = 1, FN_POSTMESSAGE = 2, FN_GETMESSAGEPOS = 3, FN_CHILDWINDOWFROMPOINT = 4,
-            FN_GETCLASSNAME = 5, FN_SCREENTOCLIENT = 6, FN_GETKEYSTATE = 7, FN_GETWINDOWLONG = 8, FN_GETACTIVEWINDOW = 9;
+            FN_GETCLASSNAME = 5, FN_SCREENTOCLIENT = 6, FN_GETKEYSTATE = 7, FN_GETWINDOWLONG = 8, FN_GETACTIVEWINDOW = 9,
+            FN_GETDOUBLECLICKTIME = 10;
 
         static IntPtr Call(int fn, IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam)
         {
@@ -49,6 +51,7 @@ namespace User32StandIn
                     case FN_GETKEYSTATE: return (IntPtr)GetKeyState(msg);
                     case FN_GETWINDOWLONG: return (IntPtr)GetWindowLong(Control.FromHandle(hwnd), msg);
                     case FN_GETACTIVEWINDOW: return Form.ActiveForm != null ? Form.ActiveForm.Handle : IntPtr.Zero;
+                    case FN_GETDOUBLECLICKTIME: return (IntPtr)SystemInformation.DoubleClickTime;
                 }
             }
             catch (Exception e)

@@ -1,9 +1,9 @@
 /*
  * Stand-in for the Windows user32 entry points that the WinForms controls of 004 and the layer
  * manager of 001 call (DllImport "user32.dll"). Mono finds this library by its file name, libuser32.so, beside the
- * calling assembly. It is not Windows: RegisterWindowMessage is answered here; the calls that
- * need a window's state are handed to the managed half (User32StandIn.dll, beside this file),
- * which answers from Mono's own WinForms windows.
+ * calling assembly (and as its copy libUser32.so where an import spells it "User32.dll"). It is not Windows:
+ * RegisterWindowMessage is answered here; the calls that need a window's state (and the double-click time)
+ * are handed to the managed half (User32StandIn.dll, beside this file), which answers from Mono's own WinForms windows.
  */
 #define _GNU_SOURCE
 #include <dlfcn.h>
@@ -19,7 +19,8 @@ typedef struct { int32_t x; int32_t y; } POINT;
 typedef intptr_t (*handler_t)(int fn, intptr_t hwnd, int msg, intptr_t wParam, intptr_t lParam);
 
 enum { FN_SENDMESSAGE = 1, FN_POSTMESSAGE, FN_GETMESSAGEPOS, FN_CHILDWINDOWFROMPOINT,
-       FN_GETCLASSNAME, FN_SCREENTOCLIENT, FN_GETKEYSTATE, FN_GETWINDOWLONG, FN_GETACTIVEWINDOW };
+       FN_GETCLASSNAME, FN_SCREENTOCLIENT, FN_GETKEYSTATE, FN_GETWINDOWLONG, FN_GETACTIVEWINDOW,
+       FN_GETDOUBLECLICKTIME };
 
 static void *handler_domain;
 static handler_t handler;
@@ -114,6 +115,11 @@ int64_t GetWindowLong(intptr_t hWnd, int32_t nIndex)
 intptr_t GetActiveWindow(void)
 {
     return call(FN_GETACTIVEWINDOW, 0, 0, 0, 0);
+}
+
+uint32_t GetDoubleClickTime(void)
+{
+    return (uint32_t)call(FN_GETDOUBLECLICKTIME, 0, 0, 0, 0);
 }
 
 /* Registered message ids: the same name (any case) always gives the same id, from 0xC000 up. */

@@ -92,6 +92,26 @@ namespace Tests.LayerManager
         }
 
         [Fact]
+        public void ASecondClickOnTheSelectedNameWaitsTheDoubleClickTimeBeforeRenaming()
+        {
+            Database db;
+            var mgr = LayerViewTests.Manager(out db);
+            var grid = Grid(mgr);
+            var name = (LayerGridTextColumn)grid.Columns["Name"];
+            int row = grid.ListManager.List.IndexOf(mgr.FindLayer("Doors"));
+            grid.CurrentCell = grid[name.Index, row];
+            var click = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
+
+            Assert.True(name.OnMouseDown(click, grid.ListManager, row));
+            Assert.True(name.OnMouseUp(click, grid.ListManager, row));
+            var timer = (Timer)typeof(LayerGridTextColumn).GetField("renameTimer_", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(name);
+            Assert.True(timer.Enabled);
+            Assert.Equal(SystemInformation.DoubleClickTime, timer.Interval);
+            // (the rename's editor has WPF colours, so it is not opened here)
+            timer.Stop();
+        }
+
+        [Fact]
         public void TheCurrentLayerCannotBeFrozenNorATransparencyAbove90Set()
         {
             Database db;
