@@ -57,6 +57,7 @@ namespace Tests.LayerManager
                 Assert.Equal("NAME==\"W*\" AND LOCKED==\"True\" AND COLOR==\"red\"", ((FilterComponent)view[0]).Expression);
                 Assert.Equal("USED==\"FALSE\" AND VPOVERRIDES==\"FALSE\" AND OFF==\"True\" AND LINEWEIGHT==\"LineWeight035\"", ((FilterComponent)view[1]).Expression);
                 Assert.Equal(original, Control<TextBox>(editor, "textBoxFilterExpression").Text);
+                Assert.Equal(1, Control<LayerGrid>(editor, "gridPreview_").RowCount);
 
                 var frozen = (FilterGridBaseColumn)grid.Columns["IsFrozen"];
                 frozen.Edit(grid.ListManager, 2);

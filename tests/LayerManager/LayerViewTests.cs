@@ -135,23 +135,5 @@ namespace Tests.LayerManager
             map.Remove("F", b);
             Assert.False(map.ContainsKey("F"));
         }
-
-        [Fact]
-        public void TheFilterEditorShowsTheCriteriaAndThePreviewOfItsFilter()
-        {
-            Database db;
-            var mgr = Manager(out db);
-            var proxy = NameFilter(mgr, "W", "NAME==\"W*\"");
-            var images = new System.Windows.Forms.ImageList();
-
-            using (var editor = new FilterEditor(null, mgr, proxy, images, new System.Windows.Forms.ContextMenu(), true))
-            {
-                var grid = (FilterGrid)editor.Controls.Find("gridFilter_", true)[0];
-                var preview = (LayerGrid)editor.Controls.Find("gridPreview_", true)[0];
-                Assert.Equal("W*", grid.Rows[0].Cells["Name"].Value);
-                Assert.Equal(2, grid.RowCount);
-                Assert.Equal(2, preview.RowCount);
-            }
-        }
     }
 }
