@@ -136,17 +136,6 @@ namespace Autodesk.AutoCAD.Windows
         public Window Window { get; } = new Window();
     }
 
-    // The dock sides of a palette set's position ("Direction" of the caller's own ParseDirection).
-    [Flags]
-    public enum Direction
-    {
-        None = 0,
-        Top = 1,
-        Left = 2,
-        Bottom = 4,
-        Right = 8,
-    }
-
     public enum PaletteSetTitleBarLocation { Left, Right }
 
     // A menu item of a palette set's context menu.
