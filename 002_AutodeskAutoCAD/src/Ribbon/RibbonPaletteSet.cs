@@ -171,7 +171,7 @@ namespace Autodesk.AutoCAD.Ribbon
         private IntPtr mOldWndProc = IntPtr.Zero;
         private Win32.WndProc mNewWndProc;
         private bool mbInPlotPreview = false;
-        private int WndProc(IntPtr hWnd, int Msg, IntPtr wParam, IntPtr lParam)
+        private IntPtr WndProc(IntPtr hWnd, int Msg, IntPtr wParam, IntPtr lParam)
         {
             switch (Msg)
             {
