@@ -1,9 +1,9 @@
 /*
  * The name label under a quick-view thumbnail. It shows the name read-only; Activate() turns it
- * into an edit box with the whole name selected. Enter or loss of focus ends the edit and raises
- * Renamed with the old and new names; Esc ends it without a rename. Each change between showing
- * and editing raises EditStateChanged. The name itself (ActualText) changes only when the owner
- * sets it, so a refused rename leaves the old name in place.
+ * into an edit box with the whole name selected. Enter or loss of focus ends the edit and, when the
+ * name changed, raises Renamed with the old and new names; Esc ends it without a rename. Each change
+ * between showing and editing raises EditStateChanged. The name itself (ActualText) changes only
+ * when the owner sets it, so a refused rename leaves the old name in place.
  */
 using System;
 using System.Windows;
@@ -116,7 +116,7 @@ namespace Autodesk.AutoCAD.Windows
             IsReadOnly = true;
             SetState(EditState.Read);
             Update();
-            if (bRename && Renamed != null)
+            if (bRename && newName != oldName && Renamed != null)
             {
                 RenamedEventArgs args = new RenamedEventArgs();
                 args.OldName = oldName;
