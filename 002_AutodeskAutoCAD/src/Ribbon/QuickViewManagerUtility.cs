@@ -41,7 +41,7 @@ namespace Autodesk.AutoCAD.Ribbon
             string fileName = fi.Name;
             string ext = fi.Extension;
 
-            int index = fileName.IndexOf(ext);
+            int index = fileName.LastIndexOf(ext);
             if (index != -1 && ext.Length > 0)
                 sDoc = fileName.Remove(index);
             else

@@ -960,7 +960,7 @@ namespace Autodesk.AutoCAD.Ribbon
                 else
                 {
                     int extensionInTheStringPosition = tmpFileName.LastIndexOf(fiExt);
-                    if ((extensionInTheStringPosition != -1) && (fiExt.Length >= 0))
+                    if ((extensionInTheStringPosition != -1) && (fiExt.Length > 0))
                         result = tmpFileName.Remove(extensionInTheStringPosition);
                     else
                         result = tmpFileName;

@@ -44,8 +44,6 @@ using System.Windows;
       get { return groupName; }
     }
 
-    public string AppLoader_AppLoad_Failed_Action { get { return GetString("AppLoader_AppLoad_Failed_Action"); } }
-    public string AppLoader_AppLoad_Failed_Message { get { return GetString("AppLoader_AppLoad_Failed_Message"); } }
     public string AppLoader_AppLoaded_Link { get { return GetString("AppLoader_AppLoaded_Link"); } }
     public string MLibDownload_StartBalloon_Link { get { return GetString("MLibDownload_StartBalloon_Link"); } }
     public string MigrateRibbon_Balloon_Link { get { return GetString("MigrateRibbon_Balloon_Link"); } }
