@@ -79,10 +79,19 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
     }
 
     /// <summary>
-    /// What the profile keeps of the command line: its size when docked.
+    /// What the profile keeps of the command line: its size when docked, read from the current
+    /// profile's CommandLine section (DockedWidth, DockedHeight); a plain size when it has none.
     /// </summary>
     internal class CommandLineProfileData
     {
+        public CommandLineProfileData()
+        {
+            DockedSize = new Size(800, 100);
+            IConfigurationSection section = Autodesk.AutoCAD.ApplicationServices.Application.UserConfigurationManager.OpenCurrentProfile().OpenSubsection("CommandLine");
+            if (section != null)
+                DockedSize = new Size(Convert.ToDouble(section.ReadProperty("DockedWidth", DockedSize.Width)), Convert.ToDouble(section.ReadProperty("DockedHeight", DockedSize.Height)));
+        }
+
         public Size DockedSize { get; set; }
     }
 }
