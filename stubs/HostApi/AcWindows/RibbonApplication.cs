@@ -70,9 +70,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public partial class Document
     {
-        Autodesk.AutoCAD.Windows.Window window_;
+        Autodesk.AutoCAD.Windows.DocumentWindow window_;
 
-        public Autodesk.AutoCAD.Windows.Window Window => window_ ?? (window_ = new Autodesk.AutoCAD.Windows.Window());
+        public Autodesk.AutoCAD.Windows.DocumentWindow Window => window_ ?? (window_ = new Autodesk.AutoCAD.Windows.DocumentWindow { Document = this });
         public bool IsActive => Application.DocumentManager.MdiActiveDocument == this;
         public bool IsReadOnly { get; set; }
     }

@@ -1,8 +1,9 @@
 /*
  * The data of one file tab: the host window it shows, how its title and tooltip read, and what the
  * tab may do with it. Activating or asking whether it is active goes to the window; a drawing tab
- * also names a layout. The tab is as wide as its title, between the tab width limits (less room
- * when the lock icon of a read-only file is shown), and can be dragged to another place.
+ * also names a layout. Selecting the tab activates its window. The tab is as wide as its title,
+ * between the tab width limits (less room when the lock icon of a read-only file is shown), and can
+ * be dragged to another place.
  */
 using System;
 using Autodesk.AutoCAD.Windows;
@@ -51,6 +52,15 @@ namespace Autodesk.AutoCAD.ViewModel.DocumentSwitch
         }
 
         public abstract bool IsActive(string layoutName);
+
+        /// <summary>
+        /// A tab that becomes selected activates its window, unless it is the active one.
+        /// </summary>
+        protected override void SetSelected(bool value)
+        {
+            if (value && !IsActive(null))
+                Activate(null, false);
+        }
 
         public override double GetTabItemWidth()
         {

@@ -6,13 +6,14 @@ namespace Autodesk.AutoCAD.Windows.Features
 {
   /// <summary>
   /// The view model of a strip of tabs: the tabs' data in display order. The tab drag of
-  /// DragDropManager tells it when a drag starts, asks it whether a drop is allowed and hands it
-  /// the dragged tabs and the slot where the first of them lands.
+  /// DragDropManager tells it when a drag starts, asks it whether the clicked tab may be dropped
+  /// and hands it the dragged tabs and the slot where the clicked one lands.
   /// </summary>
   internal class
     TabsData
   {
     private readonly ObservableCollection<TabItemData> mTabs = new ObservableCollection<TabItemData>();
+    private TabItemData mDragged;
 
     public ObservableCollection<TabItemData> Tabs
     {
@@ -28,7 +29,7 @@ namespace Autodesk.AutoCAD.Windows.Features
       UIElement dragged,
       UIElement target)
     {
-      TabItemData draggedData = GetTabItemData(dragged);
+      TabItemData draggedData = mDragged = GetTabItemData(dragged);
       if (draggedData == null || !draggedData.IsDraggable())
         return false;
       if (target == null)
@@ -38,12 +39,14 @@ namespace Autodesk.AutoCAD.Windows.Features
     }
 
     /// <summary>
-    /// Moves the dropped tabs, kept in their order, so that the first of them is at index.
+    /// Moves the dropped tabs, kept in their order, so that the clicked one (the one last asked
+    /// about in IsDropAllowed, else the first) is at index.
     /// </summary>
     public virtual void DropTab(
       List<TabItemData> tabs,
       int index)
     {
+      index -= System.Math.Max(0, tabs.IndexOf(mDragged));
       foreach (TabItemData tab in tabs)
         mTabs.Remove(tab);
       if (index < 0)
