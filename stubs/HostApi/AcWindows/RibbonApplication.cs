@@ -70,9 +70,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public partial class Document
     {
-        Autodesk.AutoCAD.Windows.Window window_;
+        Autodesk.AutoCAD.Windows.DocumentWindow window_;
 
-        public Autodesk.AutoCAD.Windows.Window Window => window_ ?? (window_ = new Autodesk.AutoCAD.Windows.Window());
+        public Autodesk.AutoCAD.Windows.DocumentWindow Window => window_ ?? (window_ = new Autodesk.AutoCAD.Windows.DocumentWindow { Document = this });
         public bool IsActive => Application.DocumentManager.MdiActiveDocument == this;
         public bool IsReadOnly { get; set; }
     }
@@ -134,17 +134,6 @@ namespace Autodesk.AutoCAD.Windows
         internal StatusBar() { }
 
         public Window Window { get; } = new Window();
-    }
-
-    // The dock sides of a palette set's position ("Direction" of the caller's own ParseDirection).
-    [Flags]
-    public enum Direction
-    {
-        None = 0,
-        Top = 1,
-        Left = 2,
-        Bottom = 4,
-        Right = 8,
     }
 
     public enum PaletteSetTitleBarLocation { Left, Right }
