@@ -677,6 +677,7 @@ namespace Autodesk.AutoCAD.LayerManager
                 Point pt2 = new Point(rc.Left - 1, rc.Bottom - 1);
                 g.DrawLine(pen, pt1, pt2);
             }
+            pen.Dispose();
         }
 
         protected virtual Brush GetColumnDividerBrush()
@@ -770,6 +771,7 @@ namespace Autodesk.AutoCAD.LayerManager
                 nHeight = 16;
             }
             RowTemplate.Height = nHeight;
+            e.Height = nHeight;
         }
 
         EventHandler columnVisibleChanged_;
