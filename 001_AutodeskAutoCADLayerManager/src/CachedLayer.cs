@@ -154,7 +154,9 @@ namespace Autodesk.AutoCAD.LayerManager
         {
             get
             {
-                return viewportPlotStyleName_;
+                if (viewportPlotStyleNameIsOverride_)
+                    return viewportPlotStyleName_;
+                return plotStyleName_;
             }
             set
             {
