@@ -180,7 +180,11 @@ namespace Autodesk.AutoCAD.LayerManager
                 {
                     case "-LAYER":
                     case "VPLAYER":
-                        OnCommandEnded();
+                        if (OnCommandEnded())
+                            update_.UpdateLayerManagerRequest(
+                                LayerManagerControl.RestoreType.kTransient,
+                                false
+                            );
                         break;
 
                     default:

@@ -72,5 +72,27 @@ namespace Tests.LayerManager
                 Application.SetSystemVariable("REGENMODE", (short)1);
             }
         }
+
+        [Fact]
+        public void ALayerCommandThatLeavesLayersToRegenerateAsksThePaletteToRefresh()
+        {
+            var doc = Application.DocumentManager.Add("");
+            CommandPiper.QueueClear();
+            Application.SetSystemVariable("REGENMODE", (short)1);
+            ObjectId wallsId;
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+            {
+                wallsId = ((LayerTable)tr.GetObject(doc.Database.LayerTableId, OpenMode.ForWrite)).Add(new LayerTableRecord { Name = "Walls" });
+                tr.Commit();
+            }
+            var piper = new CommandPiper(7, false);
+            piper.LayerFrozen(false, new ArrayList { "Walls" }, new ObjectIdCollection(new[] { wallsId }));
+            piper.Send();
+            var catcher = new CommandCatcher(7);
+
+            catcher.OnCommandWillStart(new CommandEventArgs("-LAYER"));
+            catcher.OnCommandEnded(new CommandEventArgs("-LAYER"));
+            Assert.True(catcher.IsUpdatingOnIdle);
+        }
     }
 }
