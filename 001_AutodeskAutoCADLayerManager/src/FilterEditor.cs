@@ -676,7 +676,7 @@ namespace Autodesk.AutoCAD.LayerManager
 		protected override void OnClosed(EventArgs e)
 		{
 			// Cancel or any other close leaves the saved layout untouched.
-			if (!okClosed_) return;
+			if (!okClosed_) { base.OnClosed(e); return; }
 			using (IConfigurationSection configuration = Autodesk.AutoCAD.ApplicationServices.Core.Application.UserConfigurationManager.OpenDialogSection(this))
 			{
 				configuration.WriteProperty("SplitPosition", splitter_.SplitPosition);
@@ -735,12 +735,11 @@ namespace Autodesk.AutoCAD.LayerManager
 
 		private void ID_FILTERCTX_DELETEROW_Click(object sender, System.EventArgs e)
 		{
-			// The last remaining row is never removed. This handler removes the list manager's
-			// Current item, not the row stored in clickRow_.
-			if (gridFilter_.ListManager.List.Count > 1)
+			// The last remaining row is never removed. This handler removes the row stored in
+			// clickRow_.
+			if (gridFilter_.ListManager.List.Count > 1 && clickRow_ < gridFilter_.ListManager.List.Count)
 			{
-				gridFilter_.ListManager.List.Remove(
-					gridFilter_.ListManager.Current);
+				gridFilter_.ListManager.List.RemoveAt(clickRow_);
 			}
 		}
 

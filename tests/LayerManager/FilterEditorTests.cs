@@ -73,6 +73,23 @@ namespace Tests.LayerManager
         }
 
         [Fact]
+        public void DeleteRowRemovesTheRightClickedRowNotTheCurrentOne()
+        {
+            Database db;
+            var mgr = LayerViewTests.Manager(out db);
+            var proxy = Filter(mgr, "NAME==\"A*\" OR NAME==\"B*\"");
+
+            using (var editor = Editor(mgr, proxy))
+            {
+                var grid = Control<FilterGrid>(editor, "gridFilter_");
+                grid.ListManager.Position = 1;
+                typeof(FilterEditor).GetField("clickRow_", Private).SetValue(editor, 0);
+                Call(editor, "ID_FILTERCTX_DELETEROW_Click");
+                Assert.Equal("NAME==\"B*\"", proxy.RealFilter.FilterExpression);
+            }
+        }
+
+        [Fact]
         public void OKNamesTheFilterAndKeepsTheColumnLayoutForTheNextOpening()
         {
             Database db;
