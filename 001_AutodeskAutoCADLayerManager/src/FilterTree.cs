@@ -257,7 +257,7 @@ namespace Autodesk.AutoCAD.LayerManager
                 // and let normal windows message processing take over.
                 // this will, by default, fire off the ContextMenu event 
                 // with the exact params passed into WM_CONTEXTMENU.
-                SendMessage(this.Handle, WM_CONTEXTMENU, this.Handle, (IntPtr)((pt.X + (pt.Y << 16))));
+                SendMessage(this.Handle, WM_CONTEXTMENU, this.Handle, (IntPtr)(((pt.X & 0xFFFF) | (pt.Y << 16))));
             }
             else
             {
@@ -495,6 +495,8 @@ namespace Autodesk.AutoCAD.LayerManager
         private void OnFilterAdded(object sender, LayerViewManager.FilterOperationEventArgs e)
         {
             TreeNode newNode = AddSubtree(e.Parent, e.Child, null);
+            if (newNode == null)
+                return;
             if (newNode.Parent != null)
                 newNode.Parent.Expand();
             else
@@ -504,6 +506,8 @@ namespace Autodesk.AutoCAD.LayerManager
         private void OnFilterRemoved(object sender, LayerViewManager.FilterOperationEventArgs e)
         {
             TreeNode tn = FindNode(null, e.Child);
+            if (tn == null)
+                return;
             TreeNode tp = tn.Parent;
 
             // Since we remove the root filter during invalidation
@@ -615,6 +619,7 @@ namespace Autodesk.AutoCAD.LayerManager
                     if (!f.FilterRecord.ValidateName(e.Label, true))
                     {
                         e.CancelEdit = true;
+                        inLabelEdit_ = false;
                         return;
                     }
                     if (!mgr_.Modal)
