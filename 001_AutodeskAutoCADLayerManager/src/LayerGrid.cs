@@ -187,6 +187,9 @@ namespace Autodesk.AutoCAD.LayerManager
                     Columns["ViewportPlotStyleName"].HeaderCell.ToolTipText = LocalResources.GetString("VPPlotStyle") + ":\n" + LocalResources.GetString("VPPlotStyleTooltip");
                     Columns["ViewportPlotStyleName"].SortMode = DataGridViewColumnSortMode.Programmatic;
                 }
+
+                if (Columns.Contains("FillColumn"))
+                    Columns["FillColumn"].DisplayIndex = ColumnCount - 1;
             }
             else
             {
@@ -843,6 +846,7 @@ namespace Autodesk.AutoCAD.LayerManager
                 charTimer_.Stop();
                 charTimer_.Start();
                 charTimer_.Interval = 1000;
+                charTimer_.Tick -= new System.EventHandler(charTimer__Tick);
                 charTimer_.Tick += new System.EventHandler(charTimer__Tick);
 
                 IList dataEntries = ListManager.List;
@@ -1160,7 +1164,7 @@ namespace Autodesk.AutoCAD.LayerManager
             prevCurrentItemIndex_ = -1;
             prevCurrentColumnIndex_ = -1;
 
-            if ((prevFirstDisplayedRowIndex_ >= 0) && (prevColumnIndex < RowCount) && (prevFirstDisplayedRowIndex_ < RowCount))
+            if ((prevFirstDisplayedRowIndex_ >= 0) && (prevFirstDisplayedRowIndex_ < RowCount))
                 this.FirstDisplayedScrollingRowIndex = prevFirstDisplayedRowIndex_;
 
             prevFirstDisplayedRowIndex_ = -1;
