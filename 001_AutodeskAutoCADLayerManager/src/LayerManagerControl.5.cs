@@ -452,7 +452,7 @@ namespace Autodesk.AutoCAD.LayerManager
             {
                 TreeNode node = activeFiltersTree_.Nodes[activeFiltersTree_.Nodes.Count - 1];
                 activeFiltersTree_.Nodes.Remove(node);
-                newFilterTree.Nodes.Add(node);
+                newFilterTree.Nodes.Insert(0, node);
             }
             activeFiltersTree_.UnwireEvents();
             activeFiltersTree_.SuppressSetCurrentFilter = false;
