@@ -442,9 +442,11 @@ namespace Autodesk.AutoCAD.LayerManager
       {
         var lineTop = btnFilterHeader_.Height + btnFilterHeader_.Top;
         var lineBottom = checkBoxInvert_.Top - (panelFilter_.Bottom - checkBoxInvert_.Bottom);
-        Pen p = new Pen(clr, 1);
-        e.Graphics.DrawLine(p, panelBounds.Left, panelBounds.Top + lineTop, panelBounds.Right, panelBounds.Top + lineTop);
-        e.Graphics.DrawLine(p, panelBounds.Left, lineBottom, panelBounds.Right, lineBottom);
+        using (Pen p = new Pen(clr, 1))
+        {
+          e.Graphics.DrawLine(p, panelBounds.Left, panelBounds.Top + lineTop, panelBounds.Right, panelBounds.Top + lineTop);
+          e.Graphics.DrawLine(p, panelBounds.Left, lineBottom, panelBounds.Right, lineBottom);
+        }
       }
     }
 
