@@ -47,16 +47,17 @@ namespace Autodesk.AutoCAD.LayerManager
         {
             SizeF sz1 = new SizeF(float.MaxValue, float.MaxValue);
 
-            StringFormat format = this.GetStringFormat(g);
-            SizeF sz2 = g.MeasureString(text, font, sz1, format);
+            SizeF sz2;
+            using (StringFormat format = this.GetStringFormat(g))
+                sz2 = g.MeasureString(text, font, sz1, format);
 
             return new Size ((int)sz2.Width, (int) sz2.Height);
         }
 
         public void DrawString(Graphics g, String text, Rectangle bounds, Font font, Brush brush)
         {
-            StringFormat format = this.GetStringFormat(g);
-            g.DrawString (text, 
+            using (StringFormat format = this.GetStringFormat(g))
+                g.DrawString (text, 
                 font, 
                 brush, 
                 bounds,
@@ -567,7 +568,7 @@ namespace Autodesk.AutoCAD.LayerManager
             if (useImageList == false)
                 return new Point (2, (bounds.Height - kIconSide) / 2);
 
-            return new Point(0, bounds.Height - this.icons_.ImageSize.Height);
+            return new Point(0, (bounds.Height - this.icons_.ImageSize.Height) / 2);
         }
     }
 
