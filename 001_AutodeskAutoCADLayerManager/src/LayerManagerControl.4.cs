@@ -100,6 +100,7 @@ namespace Autodesk.AutoCAD.LayerManager
       System.EventArgs e
     )
     {
+      mgr_.ClearErrors();
       LayerFilterProxy realFilter = mgr_.CurrentFilterProxy;
       foreach (LayerRecord tr in mgr_.AllLayers)
       {
@@ -129,6 +130,7 @@ namespace Autodesk.AutoCAD.LayerManager
       System.EventArgs e
     )
     {
+      mgr_.ClearErrors();
       LayerFilterProxy realFilter = mgr_.CurrentFilterProxy;
       foreach (LayerRecord tr in mgr_.AllLayers)
       {

@@ -631,8 +631,10 @@ namespace Autodesk.AutoCAD.LayerManager
 					// start a modal transaction only
 					bool prompt = (iAlert == 2);
 					int layerCount = EraseExcessiveFilters(t, layerTable, -1, extDict, "ACAD_LAYERFILTERS", prompt);
-					if (layerCount >= 0)
+					if (layerCount > 0)
 						EraseExcessiveFilters(t, layerTable, layerCount, extDict, "ACLYDICTIONARY", false);
+					else
+						EraseExcessiveFilters(t, layerTable, -1, extDict, "ACLYDICTIONARY", prompt);
 
 					if (null == t)
 						extDict.Close();
@@ -1658,9 +1660,11 @@ namespace Autodesk.AutoCAD.LayerManager
 				Type errorType = e.GetType();
 
 				if (!reportedErrorTypes_.Contains(errorType))
+				{
 					reportedErrorTypes_.Add(errorType);
 
-				ShowMessage(LayerMessageType.kLayerCannotFreeze);
+					ShowMessage(LayerMessageType.kLayerCannotFreeze);
+				}
 			}
 		}
 
@@ -1694,6 +1698,9 @@ namespace Autodesk.AutoCAD.LayerManager
 		[DllImport("comctl32")]
 		extern static IntPtr ImageList_GetIcon(IntPtr himl, int i, int flags);
 
+		[DllImport("user32.dll")]
+		extern static bool DestroyIcon(IntPtr hIcon);
+
 		ImageMapEntry GetMappedImage(IntPtr handle, int index)
 		{
 			for (int i = 0; i < imageMap_.Count; i++)
@@ -1726,8 +1733,10 @@ namespace Autodesk.AutoCAD.LayerManager
 						entry = new ImageMapEntry();
 						entry.handle = images.ImageListHandle;
 						entry.originalIndex = originalIndex;
-						using (Icon icon = Icon.FromHandle(ImageList_GetIcon(images.ImageListHandle, originalIndex, ILD_NORMAL)))
+						IntPtr hIcon = ImageList_GetIcon(images.ImageListHandle, originalIndex, ILD_NORMAL);
+						using (Icon icon = Icon.FromHandle(hIcon))
 							imageList.Images.Add(icon);
+						DestroyIcon(hIcon);
 						entry.newIndex = imageList.Images.Count - 1;
 						imageMap_.Add(entry);
 					}

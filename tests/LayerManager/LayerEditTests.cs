@@ -338,6 +338,44 @@ namespace Tests.LayerManager
         }
 
         [Fact]
+        public void WhenTheUserDeclinesNeitherExcessiveFilterDictionaryIsErased()
+        {
+            var db = Application.DocumentManager.Add("").Database;
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                var table = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForWrite);
+                table.CreateExtensionDictionary();
+                var ext = (DBDictionary)tr.GetObject(table.ExtensionDictionary, OpenMode.ForWrite);
+                foreach (var name in new[] { "ACAD_LAYERFILTERS", "ACLYDICTIONARY" })
+                {
+                    var filters = new DBDictionary();
+                    ext.SetAt(name, filters);
+                    for (int i = 0; i < 101; i++)
+                        filters.SetAt("F" + i, new DBDictionary());
+                }
+                tr.Commit();
+            }
+
+            TaskDialog.Answer = d => 1002;
+            try
+            {
+                new LayerViewManager(db, null, true, null).CheckExecessiveFilterUsage(db, 2, true);
+            }
+            finally
+            {
+                TaskDialog.Answer = null;
+            }
+
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                var table = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForRead);
+                var ext = (DBDictionary)tr.GetObject(table.ExtensionDictionary, OpenMode.ForRead);
+                Assert.True(ext.Contains("ACAD_LAYERFILTERS"));
+                Assert.True(ext.Contains("ACLYDICTIONARY"));
+            }
+        }
+
+        [Fact]
         public void ResettingTheColumnsTakesWidthOrderAndVisibilityFromTheResources()
         {
             Database db;
