@@ -133,7 +133,7 @@ namespace Autodesk.AutoCAD.LayerManager
         {
           x = vsRect.Location.X;
         }
-        else if (storedLocation.X > vsRect.Location.X + vsRect.Width)
+        else if (storedLocation.X + this.Size.Width > vsRect.Location.X + vsRect.Width)
         {
           // move it left until there is room
           x = vsRect.Location.X + vsRect.Width - this.Size.Width;
@@ -142,7 +142,7 @@ namespace Autodesk.AutoCAD.LayerManager
         {
           y = vsRect.Location.Y;
         }
-        else if (y > vsRect.Location.Y + vsRect.Height)
+        else if (y + this.Size.Height > vsRect.Location.Y + vsRect.Height)
         {
           // move it up until there is room
           y = vsRect.Location.Y + vsRect.Height - this.Size.Height;
