@@ -36,7 +36,7 @@ namespace Autodesk.AutoCAD.LayerManager
       Autodesk.AutoCAD.ApplicationServices.Core.Application.QuitWillStart +=
         new System.EventHandler(quitWillStart);
       Document docTmp = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-      if (PersistenceStart(false))
+      if (PersistenceStart(false) && docTmp != null)
       {
         docTmp.SendStringToExecute("layer\n", true, false, true);
       }
@@ -75,6 +75,7 @@ namespace Autodesk.AutoCAD.LayerManager
             {
               configLM = dialogRoot.CreateSubsection(sLayerManager_);
             }
+            using (configLM)
             if (bWrite)
             {
               bool bShowModeless = false;
