@@ -263,6 +263,15 @@ namespace Autodesk.AutoCAD.LayerManager
                         ReportException(ipve);
                         fix = true;
                     }
+                    finally
+                    {
+                        LayerRecordImmediate lriReset = lr as LayerRecordImmediate;
+                        if (lriReset != null)
+                        {
+                            lriReset.SkipSend = false;
+                            lriReset.SyncToFilterRecord = false;
+                        }
+                    }
                     if (!skipLayer)
                     {
                         if (((object)lr) == ((object)mgr_.CurrentLayer))
