@@ -37,6 +37,7 @@ namespace Autodesk.AutoCAD.LayerManager
         {
             if (PendingItem == impl_[index])
                 PendingItem = null;
+            ((FilterComponent)impl_[index]).PropertyChanged -= new PropertyChangedEventHandler(FilterView_PropertyChanged);
             impl_.RemoveAt(index);
             FireListChanged(ListChangedType.ItemDeleted, index, -1);
         }
@@ -57,6 +58,7 @@ namespace Autodesk.AutoCAD.LayerManager
 
         public void Insert(int index, object value)
         {
+            ((FilterComponent)value).PropertyChanged += new PropertyChangedEventHandler(FilterView_PropertyChanged);
             impl_.Insert(index, value);
             FireListChanged(ListChangedType.ItemAdded, index, -1);
         }
@@ -64,7 +66,8 @@ namespace Autodesk.AutoCAD.LayerManager
         public void Remove(object value)
         {
             Int32 index = IndexOf(value);
-            RemoveAt(index);
+            if (index >= 0)
+                RemoveAt(index);
         }
 
         public bool Contains(object value)
