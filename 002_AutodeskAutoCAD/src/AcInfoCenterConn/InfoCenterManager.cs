@@ -572,7 +572,7 @@ namespace Autodesk.AutoCAD.AcInfoCenterConn
                     // The first message whose Name contains "Shoreline" and that has a TargetURL
                     // is shown, with its name as the window title and its URL as the page to
                     // display.
-                    if (nameAttrib.Value.Contains("Shoreline") && urlAttrib != null)
+                    if (nameAttrib != null && nameAttrib.Value.Contains("Shoreline") && urlAttrib != null)
                     {
                         ShorelineNotificationDialog dlg = new ShorelineNotificationDialog()
                         {
