@@ -111,9 +111,11 @@ namespace Autodesk.AutoCAD.Internal.Windows
           if (source.IsAbsoluteUri && source.IsFile)
           {
             // use non-cached loading for the xaml content file to allow content to be updatable.
-            System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(source.AbsoluteUri);
-            reader.XmlResolver = null;
-            xamlObject = System.Windows.Markup.XamlReader.Load(reader);
+            using (System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(source.AbsoluteUri))
+            {
+              reader.XmlResolver = null;
+              xamlObject = System.Windows.Markup.XamlReader.Load(reader);
+            }
           }
           else
           {
