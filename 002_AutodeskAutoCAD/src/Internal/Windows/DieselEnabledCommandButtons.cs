@@ -20,7 +20,7 @@ namespace Autodesk.AutoCAD.Internal.Windows
 
         static DieselEnabledCommandButtons()
         {
-            mButtons = new Dictionary<string, Collection<RibbonCommandButton>>();
+            mButtons = new Dictionary<string, Collection<RibbonCommandButton>>(StringComparer.OrdinalIgnoreCase);
         }
 
         internal static bool IsDieselExpression(string text)
