@@ -215,7 +215,8 @@ namespace Autodesk.AutoCAD.Internal.Windows
             //Add local recent documents
             foreach (RecentDocument recDoc in currRecentDocuments)
             {
-                using (recDoc)
+                bool bRemote = false;
+                try
                 {
                     //Stop after adding maxCount number of docs
                     if (++idx > maxCount)  //Check avoids extra local file check before stopping the loop 
@@ -255,6 +256,7 @@ namespace Autodesk.AutoCAD.Internal.Windows
                             else
                             {
                                 remoteRecentDocuments.Add(recDoc);
+                                bRemote = true;
                             }
                         }
                         catch (System.Exception)
@@ -265,6 +267,12 @@ namespace Autodesk.AutoCAD.Internal.Windows
                     }
 
                     recentDocs.Add(di);
+                }
+                finally
+                {
+                    //Remote documents are disposed by the background thread
+                    if (!bRemote && recDoc != null)
+                        recDoc.Dispose();
                 }
             }
 
