@@ -156,7 +156,7 @@ namespace Autodesk.AutoCAD.Internal.Windows
         public PropertyType PropertyType
         {
             get { return mnPropertyType; }
-            set { mnPropertyType = value; }
+            set { mnPropertyType = value; msFormattedValue = null; }
         }
 
         /// <summary>
