@@ -936,7 +936,10 @@ namespace Autodesk.AutoCAD.Internal.Windows
                     return;
                 custSection = (Autodesk.AutoCAD.Customization.CustomizationSection)customizationSectionHandle.Target;
                 if (custSection == null)
+                {
+                    CuiEventManager.Instance().FreeCustomizationSectionHandle(customizationSectionHandle);
                     return;
+                }
             }
             else
             {
@@ -946,6 +949,8 @@ namespace Autodesk.AutoCAD.Internal.Windows
 
             if (custSection.ReadOnly || data.MenuGroupType == MenuGroupTypeEnum.Enterprise)
             {
+                if (Autodesk.AutoCAD.Internal.Utils.IsInCustomizeMode())
+                    CuiEventManager.Instance().FreeCustomizationSectionHandle(customizationSectionHandle);
                 // The customization can't be saved; tell the user
                 DisplayTaskDialogs(newItem, oldItem, action);
                 return;
@@ -963,7 +968,11 @@ namespace Autodesk.AutoCAD.Internal.Windows
             }
 
             if (toolbarElement == null)
+            {
+                if (Autodesk.AutoCAD.Internal.Utils.IsInCustomizeMode())
+                    CuiEventManager.Instance().FreeCustomizationSectionHandle(customizationSectionHandle);
                 return;
+            }
 
             // Save the toolbar item to the right element
             SaveQuickAccessToolbarElement(custSection, toolbarElement, newItem, oldItem, newIndex, oldIndex, action);
