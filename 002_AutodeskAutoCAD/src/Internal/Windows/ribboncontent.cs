@@ -422,8 +422,11 @@ namespace Autodesk.AutoCAD.Internal.Windows
 			List<RibbonItem> supportedButtonIds = new List<RibbonItem>();
 			List<Uri> visited = new List<Uri>();
 
-			GetAllRibbonControlsWorker(mRibbonControls.MergedDictionaries,
-				supportedButtonIds, visited);
+			if (mRibbonControls != null)
+			{
+				GetAllRibbonControlsWorker(mRibbonControls.MergedDictionaries,
+					supportedButtonIds, visited);
+			}
 
 			return supportedButtonIds;
 		}
