@@ -112,10 +112,10 @@ namespace Autodesk.AutoCAD.Ribbon
             if (m_converter.TargetType != null)
                 targetType = m_converter.TargetType;
 
-            // GetType is called on both value and the result, so both must be non-null here.
+            // GetType is called on both value and the result, so a null in either is passed on.
             // Example: a string comes in, the expected type is double, and the wrapped converter
             // returns a string, so DoNothing is returned and the target is left as it was.
-            if ( value.GetType() != targetType && value.GetType() == conversionTarget.GetType() )
+            if ( value != null && conversionTarget != null && value.GetType() != targetType && value.GetType() == conversionTarget.GetType() )
                 return Binding.DoNothing;
             else
                 return conversionTarget;
@@ -140,7 +140,7 @@ namespace Autodesk.AutoCAD.Ribbon
             if (m_converter.SourceType != null)
                 targetType = m_converter.SourceType;
 
-            if (value.GetType() != targetType && value.GetType() == conversionTarget.GetType())
+            if (value != null && conversionTarget != null && value.GetType() != targetType && value.GetType() == conversionTarget.GetType())
                 return Binding.DoNothing;
             else
                 return conversionTarget;
