@@ -32,7 +32,7 @@ namespace Autodesk.AutoCAD.Ribbon
                     value = ((double)value) * 180.0 / Math.PI;
                 }
 
-                string strCmd = String.Format(mCommandFormat, value.ToString() );
+                string strCmd = String.Format(System.Globalization.CultureInfo.InvariantCulture, mCommandFormat, value);
                 try
                 {
                     RibbonUtil.SendStringToExecute(strCmd, true, false, true, true);
