@@ -39,7 +39,7 @@ namespace Autodesk.AutoCAD.Ribbon
         public static void OnCurrentDrawingCommand(object sender, ExecutedRoutedEventArgs args)
         {
             Document acDoc = AcApp.DocumentManager.MdiActiveDocument;
-            if (acDoc == null || acDoc.Name.Equals(args.Parameter))
+            if (acDoc == null || acDoc.Name.Equals(((RibbonMenuItem)args.Parameter).Tag))
                 return;
 
             var docs = AcApp.DocumentManager;
