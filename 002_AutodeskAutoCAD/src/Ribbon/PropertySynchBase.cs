@@ -72,21 +72,21 @@ namespace Autodesk.AutoCAD.Ribbon
          /// <param name="args">Arguments for the callback</param>
         protected void TraverseHookedObjects<TArgs>(OnTraversingActive<TArgs> onTraversingCallBack, TArgs args)
         {
-            HashSet<int> existingObjSet = new HashSet<int>();
+            List<object> existingObjSet = new List<object>();
             int nCount = mHookedObjects.Count;
             for (int index = nCount - 1; index >= 0; index--)
             {
                 WeakReference wr = mHookedObjects[index];
-                if (wr.IsAlive)
+                object target = wr.Target;
+                if (null != target)
                 {
-                    int nHashCode = wr.Target.GetHashCode();
-                    if (!existingObjSet.Contains(nHashCode))
+                    if (!existingObjSet.Exists(o => ReferenceEquals(o, target)))
                     {
-                        existingObjSet.Add(nHashCode);
+                        existingObjSet.Add(target);
 
                         // Users decide what values assigned to the objects, 
                         // global or beside, where all the objects are chained.
-                        onTraversingCallBack(wr.Target, args);
+                        onTraversingCallBack(target, args);
                         continue;
                     }
                 }
