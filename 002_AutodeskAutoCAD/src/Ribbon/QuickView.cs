@@ -567,6 +567,7 @@ namespace Autodesk.AutoCAD.Ribbon
                 System.Drawing.Bitmap bitmap = icon.ToBitmap();
                 System.IO.MemoryStream ms = new System.IO.MemoryStream();
                 bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                bitmap.Dispose();
 
                 bimg = new BitmapImage();
                 bimg.BeginInit();
@@ -577,6 +578,7 @@ namespace Autodesk.AutoCAD.Ribbon
 
                 qvDataList.Add(qvData);
                 DestroyIcon(icon_h);
+                icon.Dispose();
 
         }
 
