@@ -31,7 +31,7 @@ namespace Autodesk.AutoCAD.Ribbon
             if (Converter == null)
                 return value;
 
-            return Converter.ConvertBack(value, targetType, null, culture);
+            return Converter.ConvertBack(value, targetType, parameter, culture);
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace Autodesk.AutoCAD.Ribbon
             if (Converter == null)
                 return value;
 
-            return Converter.Convert(value, targetType, null, culture);
+            return Converter.Convert(value, targetType, parameter, culture);
         }
 
         #endregion
