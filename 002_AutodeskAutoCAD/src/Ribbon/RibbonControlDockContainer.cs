@@ -43,6 +43,29 @@ namespace Autodesk.AutoCAD.Ribbon
             {
                 activeTheme.ColorThemeChanged += ColorThemeChanged;
             }
+
+            this.Loaded += DockContainer_Loaded;
+            this.Unloaded += DockContainer_Unloaded;
+        }
+
+        private void DockContainer_Loaded(object sender, RoutedEventArgs e)
+        {
+            ActiveThemeColor activeTheme = ActiveThemeColor.Instance();
+            if (activeTheme != null)
+            {
+                activeTheme.ColorThemeChanged -= ColorThemeChanged;
+                activeTheme.ColorThemeChanged += ColorThemeChanged;
+            }
+            ColorThemeChanged(this, System.EventArgs.Empty);
+        }
+
+        private void DockContainer_Unloaded(object sender, RoutedEventArgs e)
+        {
+            ActiveThemeColor activeTheme = ActiveThemeColor.Instance();
+            if (activeTheme != null)
+            {
+                activeTheme.ColorThemeChanged -= ColorThemeChanged;
+            }
         }
 
         private static Color SysColorToWPFColor(System.Drawing.Color sysColor)
