@@ -742,9 +742,12 @@ namespace Autodesk.AutoCAD.Ribbon
                 }
             }
 
-            RibbonControl.ShowPanelTitleInHorizontalRibbon = ribbonWorkspace.WorkspaceRibbonRoot.ShowPanelTitleInHorizontalOrientation;
-            RibbonControl.ShowPanelTitleInVerticalRibbon = ribbonWorkspace.WorkspaceRibbonRoot.ShowPanelTitleInVerticalOrientation;
-            RibbonControl.AutoHideMode = RibbonUtil.ConvertRibbonAutoHideMode(ribbonWorkspace.WorkspaceRibbonRoot.AutoHideMode);
+            if (ribbonWorkspace.WorkspaceRibbonRoot != null)
+            {
+                RibbonControl.ShowPanelTitleInHorizontalRibbon = ribbonWorkspace.WorkspaceRibbonRoot.ShowPanelTitleInHorizontalOrientation;
+                RibbonControl.ShowPanelTitleInVerticalRibbon = ribbonWorkspace.WorkspaceRibbonRoot.ShowPanelTitleInVerticalOrientation;
+                RibbonControl.AutoHideMode = RibbonUtil.ConvertRibbonAutoHideMode(ribbonWorkspace.WorkspaceRibbonRoot.AutoHideMode);
+            }
 
             if (RibbonControl.AutoHideMode != RibbonAutoHideMode.None ||
                 Dock == DockSides.Top ||
@@ -760,7 +763,8 @@ namespace Autodesk.AutoCAD.Ribbon
 
             Style = RibbonControl.AutoHideMode != RibbonAutoHideMode.None ? (PaletteSetStyles)((int)Style | kNameEditableStyle) :
                                                                             (PaletteSetStyles)((int)Style & ~kNameEditableStyle);
-            RibbonControl.LockMode = RibbonUtil.ConvertRibbonLockModes(ribbonWorkspace.WorkspaceRibbonRoot.LockMode);
+            if (ribbonWorkspace.WorkspaceRibbonRoot != null)
+                RibbonControl.LockMode = RibbonUtil.ConvertRibbonLockModes(ribbonWorkspace.WorkspaceRibbonRoot.LockMode);
 
             if (activeTab != null)
             {
@@ -1179,7 +1183,7 @@ namespace Autodesk.AutoCAD.Ribbon
                 }
             }
 
-            if (mCurrWorkspace == null || ribbonTab.IsContextualTab)
+            if (mCurrWorkspace == null || mCurrWorkspace.WorkspaceRibbonRoot == null || ribbonTab.IsContextualTab)
             {
                 foreach (Autodesk.Windows.RibbonPanel addPanel in contextual)
                 {
@@ -1940,6 +1944,10 @@ namespace Autodesk.AutoCAD.Ribbon
             Acade.Application.EnterModal -= new EventHandler(AcadApplication_EnterModal);
             Acade.Application.LeaveModal -= new EventHandler(AcadApplication_LeaveModal);
             ActiveThemeColor.Instance().ColorThemeChanged -= new ColorThemeChangedEventHandler(ActiveThemeColor_ColorThemeChanged);
+
+            Autodesk.AutoCAD.ApplicationServices.Application.UIBindings.Collections.Selection.CollectionChanged -= new NotifyCollectionChangedEventHandler(OnSelectionChanged);
+            Acade.Application.BeginDoubleClick -= new BeginDoubleClickEventHandler(OnBeginDoubleClick);
+            Autodesk.AutoCAD.ApplicationServices.Application.UIBindings.SystemVariables.PropertyChanged -= new PropertyChangedEventHandler(OnSystemVariableChanged);
 
             mSelectionManager.Uninitialize();
         }
