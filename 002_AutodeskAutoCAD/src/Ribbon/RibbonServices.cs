@@ -312,7 +312,10 @@ namespace Autodesk.AutoCAD.Ribbon
             // as a separating space, so the suffix is not doubled. With a 10-character text ending
             // in a 4-character suffix, the call removes characters 5 through 9.
             if (dropDown.EndsWith(msDropDown, true, CultureInfo.CurrentUICulture))
-                dropDown = dropDown.Remove(dropDown.Length - 1 - msDropDown.Length, msDropDown.Length + 1);
+            {
+                int start = Math.Max(0, dropDown.Length - 1 - msDropDown.Length);
+                dropDown = dropDown.Remove(start, dropDown.Length - start);
+            }
 
             dropDown = dropDown + " " + msDropDown;
             // Slide-out entries get an extra expander segment. For tab Home, panel Draw, drop-down
