@@ -230,8 +230,10 @@ namespace Autodesk.AutoCAD.Ribbon
 		/// <returns></returns>
 		public static BitmapSource GetBitmapSourceFromHBitmap(IntPtr hBitmap)
 		{
-			Drawing.Bitmap bitmap = Drawing.Image.FromHbitmap(hBitmap);
-			return CreateBitmapSourceFromBitmap(bitmap); ;
+			using (Drawing.Bitmap bitmap = Drawing.Image.FromHbitmap(hBitmap))
+			{
+				return CreateBitmapSourceFromBitmap(bitmap); ;
+			}
 		}
 
 		/// <summary>
