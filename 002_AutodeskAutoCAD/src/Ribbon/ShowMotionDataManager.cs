@@ -205,6 +205,8 @@ namespace Autodesk.AutoCAD.Ribbon
                                 graphics.DrawImage( smc.GetPlayMaskImage(), 0, 0, width, height );
 
                                 qvd.Image = QuickViewManagerUtility.CreateBitmapSourceFromBitmap( bmp );
+                                graphics.Dispose( );
+                                bmp.Dispose( );
 
                                 BitmapImage bi = new BitmapImage( );
                                 bi.BeginInit( );
