@@ -336,6 +336,27 @@ namespace Tests.AcWindows
         }
 
         [Fact]
+        public void ABlockOfTwoSurfacesIsNotABlockWithOneSolidOrSurface()
+        {
+            Document doc = Application.DocumentManager.MdiActiveDocument ?? Application.DocumentManager.Add("acad.dwt");
+            Database db = doc.Database;
+            ObjectId blockRef;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var blocks = (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForWrite);
+                var block = new BlockTableRecord { Name = "TwoSurfaces" };
+                ObjectId blockId = blocks.Add(block);
+                block.AppendEntity(new Surface());
+                block.AppendEntity(new Surface());
+                var model = (BlockTableRecord)tr.GetObject(blocks[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
+                blockRef = model.AppendEntity(new BlockReference { BlockTableRecord = blockId });
+                tr.Commit();
+            }
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+                Assert.False(SurfaceRules.Instance.BlockWithSolidOrSurfaceSelected(new DataItem(tr.GetObject(blockRef, OpenMode.ForRead))));
+        }
+
+        [Fact]
         public void NewHatchesGoOnHplayerOrTheCurrentLayer()
         {
             Document doc = Application.DocumentManager.MdiActiveDocument ?? Application.DocumentManager.Add("acad.dwt");

@@ -164,7 +164,7 @@ namespace Autodesk.AutoCAD.Ribbon
                                     DBObject obj = transMgr.GetObject(enumer.Current, OpenMode.ForRead, false);
                                     using (obj)
                                     {
-                                        if (obj is Solid3d)
+                                        if (obj is Solid3d || obj is Surface)
                                         {
                                             if (nSolidCount >= 1)
                                             {
