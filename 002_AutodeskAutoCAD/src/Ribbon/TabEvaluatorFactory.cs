@@ -64,6 +64,7 @@ namespace Autodesk.AutoCAD.Ribbon
             // Files for the installed UI language:
             var productKey = Registry.LocalMachine.OpenSubKey(HostApplicationServices.Current.MachineRegistryProductRootKey + "\\" + "InstalledUILanguages");
             var prodCultCode = (String)productKey.GetValue("");
+            productKey.Close();
             var installedFiles = Directory.GetFiles(String.Concat(new Object[] { AppDomain.CurrentDomain.BaseDirectory + prodCultCode }), "*ContextualTabSelectorRules.xaml", SearchOption.TopDirectoryOnly);
 
             // Building a list of installed UI language files that we want to evaluate.
@@ -75,6 +76,7 @@ namespace Autodesk.AutoCAD.Ribbon
             if (verticalLanguageInfo != null)
             {
                 var value = (String)verticalLanguageInfo.GetValue("");
+                verticalLanguageInfo.Close();
                 if (value != null)
                 {
                     foreach (String LocalizedString in value.Split(';'))
