@@ -22,7 +22,7 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
             {
                 var hi = new CommandSysvarHintItem(item);
                 hints.Add(hi);
-                if (i == 0)
+                if (i++ == 0)
                 {
                     // Leading quote and underscore prefixes are ignored, so input "_LINE" counts
                     // as an exact match for LINE.
