@@ -80,7 +80,7 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
         tb2.Margin = new Thickness(0.0, 4.0, 0.0, -4.0);
         tb2.FontWeight = FontWeights.Bold;
         tb2.TextWrapping = TextWrapping.Wrap;
-        tb1.VerticalAlignment = VerticalAlignment.Bottom;
+        tb2.VerticalAlignment = VerticalAlignment.Bottom;
         sp.Children.Add((UIElement) tb2);
       }
       rtp.CustomContent = (object) sp;
