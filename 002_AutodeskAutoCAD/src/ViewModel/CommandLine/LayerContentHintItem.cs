@@ -53,6 +53,8 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
 
             TransactionManager tm = db.TransactionManager;
             Autodesk.AutoCAD.DatabaseServices.Transaction tr = tm.StartTransaction();
+            try
+            {
             ObjectId vpId = ObjectId.Null;
 
             if (db.TileMode == false)
@@ -84,7 +86,12 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
                 }
             }
 
-            tr.Abort();
+            }
+            finally
+            {
+                tr.Abort();
+                tr.Dispose();
+            }
 
             return imgSource;
         }
