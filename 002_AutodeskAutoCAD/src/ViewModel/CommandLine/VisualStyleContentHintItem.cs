@@ -79,7 +79,7 @@ namespace Autodesk.AutoCAD.ViewModel.CommandLine
 
             bool isDefaultVisualStyle = false;
 
-            if (ContentData is IDataItem pRecord)
+            if (ContentData.Value is IDataItem pRecord)
             {
                 isDefaultVisualStyle = Utils.IsVisualStyleDefault(pRecord.ObjectId);
             }
