@@ -176,7 +176,10 @@ namespace Autodesk.AutoCAD.ViewModel.DocumentSwitch
                             threadData.Action = ThumbnailActionData.ActionType.PreviewActivateLayout;
                             threadData.ActionTargetName = mPendingPreview.Name;
 
-                            mPendingPreview.PerformThumbnailAction(threadData);
+                            if (mPendingPreview.PerformThumbnailAction != null)
+                            {
+                                mPendingPreview.PerformThumbnailAction(threadData);
+                            }
                             // Clearing the slot means a pending preview is activated at most once
                             // per hover.
                             mPendingPreview = null;
