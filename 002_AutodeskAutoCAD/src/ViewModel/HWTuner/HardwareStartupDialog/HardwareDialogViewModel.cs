@@ -78,8 +78,8 @@ namespace Autodesk.AutoCAD.ViewModel.HWTuner.HardwareStartupDialog
 				// Any failure here is swallowed by the empty catch, including a missing key, and
 				// the setting is then not stored. The value is written as a DWORD named
 				// DisableHWOffDialogs.
-				RegistryKey regKey = Registry.CurrentUser.OpenSubKey(key, true);
-				regKey.SetValue("DisableHWOffDialogs", args.NewValue, RegistryValueKind.DWord);
+				using (RegistryKey regKey = Registry.CurrentUser.OpenSubKey(key, true))
+					regKey.SetValue("DisableHWOffDialogs", args.NewValue, RegistryValueKind.DWord);
 			}
 			catch (System.Exception)
 			{
