@@ -332,6 +332,7 @@ namespace Autodesk.AutoCAD.Windows
             ScrollViewer scrollViewer = Autodesk.AutoCAD.Ribbon.Util.FindVisualChild<ScrollViewer>(this);
             if (scrollViewer != null)
             {
+                scrollViewer.ScrollChanged -= new ScrollChangedEventHandler(AutoScrollListBox_ScrollChanged);
                 scrollViewer.ScrollChanged += new ScrollChangedEventHandler(AutoScrollListBox_ScrollChanged);
             }
             UpdateScrollStatus();
