@@ -97,7 +97,24 @@ namespace Autodesk.AutoCAD.Windows
             AcApp.DocumentManager.DocumentCreated += new DocumentCollectionEventHandler(DocumentCreated);
             AcApp.DocumentManager.DocumentActivated += new DocumentCollectionEventHandler(DocumentActivated);
             AcApp.DocumentManager.DocumentBecameCurrent += new DocumentCollectionEventHandler(DocumentBecameCurrent);
+            this.Loaded += new RoutedEventHandler(ColorControl_Loaded);
+            this.Unloaded += new RoutedEventHandler(ColorControl_Unloaded);
             
+        }
+
+        private void ColorControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            ColorControl_Unloaded(sender, e);
+            AcApp.DocumentManager.DocumentCreated += new DocumentCollectionEventHandler(DocumentCreated);
+            AcApp.DocumentManager.DocumentActivated += new DocumentCollectionEventHandler(DocumentActivated);
+            AcApp.DocumentManager.DocumentBecameCurrent += new DocumentCollectionEventHandler(DocumentBecameCurrent);
+        }
+
+        private void ColorControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            AcApp.DocumentManager.DocumentCreated -= new DocumentCollectionEventHandler(DocumentCreated);
+            AcApp.DocumentManager.DocumentActivated -= new DocumentCollectionEventHandler(DocumentActivated);
+            AcApp.DocumentManager.DocumentBecameCurrent -= new DocumentCollectionEventHandler(DocumentBecameCurrent);
         }
 
         public void AddMRUColor(string displayName,Autodesk.AutoCAD.Colors.Color acadColor)
