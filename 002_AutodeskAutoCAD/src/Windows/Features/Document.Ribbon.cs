@@ -273,7 +273,7 @@ namespace Autodesk.AutoCAD.Windows
             if (draggedElement == null || mDraggedElements.Count == 0) return;
 
             Point curPoint = e.GetPosition(CurrentDragSourceAdvisor.GetTopContainer());
-            DragDropData mainDraggedTabData = mCurrentOrderTabCollection[mMainDraggedElementIndex];
+            DragDropData mainDraggedTabData = mCurrentOrderTabCollectionMap[draggedElement];
 
             // Total horizontal pointer movement since the press; the dragged block is translated
             // by this amount, after clamping.
@@ -916,12 +916,22 @@ namespace Autodesk.AutoCAD.Windows
                     mDraggedElementsMap = null;
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.TraceError(ex.ToString());
+                if (mRenderTransformedElements != null)
+                    ResetRenderTransform();
+                mCurrentOrderTabCollection = null;
+                mCurrentOrderTabCollectionMap = null;
+                mRenderTransformedElements = null;
+                mDraggedElements = null;
+                mDraggedElementsMap = null;
+            }
 
             // Clean up
             Mouse.Capture(null);
             // Mouse capture is released and mDraggedElt is cleared even if the drag threw, because
-            // the exception is caught and discarded.
+            // the exception is caught, traced and the drag state cleared.
             mDraggedElt = null;
         }
 
