@@ -24,9 +24,9 @@ namespace Autodesk.AutoCAD.Windows
                 new FrameworkPropertyMetadata(typeof(Spinner)));
 
             MaximumProperty = DependencyProperty.Register("Maximum", typeof(double), typeof(Spinner),
-                new PropertyMetadata(0d));
+                new PropertyMetadata(0d, OnLimitChanged));
             MinimumProperty = DependencyProperty.Register("Minimum", typeof(double), typeof(Spinner),
-                new PropertyMetadata(0d));
+                new PropertyMetadata(0d, OnLimitChanged));
             // Every write to Value passes through OnCoerceValue. Because Minimum and Maximum both
             // default to 0, Value stays 0 until the limits are set.
             ValueProperty = DependencyProperty.Register("Value", typeof(double), typeof(Spinner),
@@ -49,6 +49,11 @@ namespace Autodesk.AutoCAD.Windows
             // Before a template is applied there is no text box, so SetText does nothing.
             if ((sender as Spinner) is Spinner spinner && e.NewValue is string text)
                 spinner.SetText(text);
+        }
+
+        static void OnLimitChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        {
+            (sender as Spinner)?.CoerceValue(ValueProperty);
         }
 
         static object OnCoerceValue(DependencyObject sender, object value)
