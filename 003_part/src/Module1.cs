@@ -1016,6 +1016,13 @@ internal unsafe partial class Module1
 
     internal static void freeHandle(AdApplicationMenuImp* pHostObject)
     {
+        ComponentManager.ApplicationMenu.Opening -= new EventHandler<EventArgs>(initializeXP);
+
+        ComponentManager.ApplicationMenu.Closing -= new EventHandler<EventArgs>(uninitializeXP);
+
+        ComponentManager.KeyTipsOpening -= new EventHandler(initializeVista);
+
+        ComponentManager.Settings.ApplicationButtonKeyTipPopup.Opened -= new EventHandler(cleanXP);
     }
 
     /// <summary>
