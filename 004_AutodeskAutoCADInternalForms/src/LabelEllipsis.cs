@@ -15,6 +15,8 @@ namespace Autodesk.AutoCAD.Internal.Forms
             format1.Trimming = StringTrimming.EllipsisCharacter;
             Brush brush1 = new SolidBrush(this.ForeColor);
             e.Graphics.DrawString(this.Text, this.Font, brush1, this.ClientRectangle, format1);
+            brush1.Dispose();
+            format1.Dispose();
         }
     }
 }
