@@ -218,10 +218,10 @@ namespace Autodesk.AutoCAD.Windows
         // Run a command (including runMacro)
         public static void RunCommand(Autodesk.AutoCAD.ApplicationServices.Document doc, string command, string cipvalue, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
         {
-            string str1 = "";
+            string cancel = "";
             if (doc.Editor != null && !doc.Editor.IsQuiescent)
-                str1 = "\x0003\x0003";
-            string text = str1 + command + "\n";
+                cancel = "\x0003\x0003";
+            string text = cancel + command + "\n";
             try
             {
                 doc.SendStringToExecute(text, activate, wrapUpInactiveDoc, echoCommand);
@@ -237,8 +237,8 @@ namespace Autodesk.AutoCAD.Windows
         // Run a command (including runMacro)
         public static void RunCommand(Autodesk.AutoCAD.ApplicationServices.Document doc, string command, string cipvalue, bool echoCommand)
         {
-            string str1 = "\x0003\x0003";
-            string text = str1 + command + "\n";
+            string cancel = "\x0003\x0003";
+            string text = cancel + command + "\n";
             try
             {
                 // Send the command only if the Editor is Ready
