@@ -8,15 +8,15 @@ namespace Autodesk.AutoCAD.Internal.Forms
     {
         protected override void OnPaint(PaintEventArgs e)
         {
-            StringFormat format1 = new StringFormat();
-            format1.Alignment = StringAlignment.Near;
-            format1.LineAlignment = StringAlignment.Near;
-            format1.FormatFlags = StringFormatFlags.NoWrap;
-            format1.Trimming = StringTrimming.EllipsisCharacter;
-            Brush brush1 = new SolidBrush(this.ForeColor);
-            e.Graphics.DrawString(this.Text, this.Font, brush1, this.ClientRectangle, format1);
-            brush1.Dispose();
-            format1.Dispose();
+            StringFormat format = new StringFormat();
+            format.Alignment = StringAlignment.Near;
+            format.LineAlignment = StringAlignment.Near;
+            format.FormatFlags = StringFormatFlags.NoWrap;
+            format.Trimming = StringTrimming.EllipsisCharacter;
+            Brush brush = new SolidBrush(this.ForeColor);
+            e.Graphics.DrawString(this.Text, this.Font, brush, this.ClientRectangle, format);
+            brush.Dispose();
+            format.Dispose();
         }
     }
 }
