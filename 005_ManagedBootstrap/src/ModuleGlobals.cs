@@ -1270,23 +1270,21 @@ internal partial class ModuleGlobals
     [DebuggerStepThrough()]
     internal static unsafe int _initatexit_m()
     {
-        bool flag6 = ((TryInitialize() == true));
-        int num1 = 0;
-        if (flag6)
+        int result = 0;
+        if (TryInitialize())
         {
             IntPtr addr = Marshal.AllocHGlobal(256);
             OnExitBegin = (delegate*<void>*)_encode_pointer(addr.ToPointer());
             OnExitEnd = OnExitBegin;
             ExitListSize = 32UL;
-            num1 = 1;
+            result = 1;
         }
-        return num1;
+        return result;
     }
     [DebuggerStepThrough()]
     internal static unsafe int _initatexit_app_domain()
     {
-        bool flag7 = ((TryInitialize() == true));
-        if (flag7)
+        if (TryInitialize())
         {
             IntPtr addr = Marshal.AllocHGlobal(256);
             __onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(addr.ToPointer());
@@ -1318,26 +1316,26 @@ internal partial class ModuleGlobals
     }
     internal static ushort ComputeHashShort(string stringToHash)
     {
-        short val1;
-        ushort num1;
-        byte[] array1;
-        byte[] array2 = Encoding.UTF8.GetBytes(stringToHash);
+        short hash16;
+        ushort result;
+        byte[] hash;
+        byte[] bytes = Encoding.UTF8.GetBytes(stringToHash);
         HashAlgorithm algo = HashAlgorithm.Create();
         try
         {
-            array1 = algo.ComputeHash(array2);
-            val1 = array1[1];
-            val1 = (short)(val1 << 8);
-            val1 = (short)(array1[0] | val1);
-            num1 = (ushort)val1;
+            hash = algo.ComputeHash(bytes);
+            hash16 = hash[1];
+            hash16 = (short)(hash16 << 8);
+            hash16 = (short)(hash[0] | hash16);
+            result = (ushort)hash16;
         }
         
         finally
         {
             if (algo != null)
-                ((IDisposable)algo).Dispose();
+                algo.Dispose();
         }
-        return num1;
+        return result;
     }
     internal static unsafe void StartupNotifyCallback(void* param, NotifyInfo* info)
     {
