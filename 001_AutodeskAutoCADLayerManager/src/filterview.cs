@@ -149,8 +149,8 @@ namespace Autodesk.AutoCAD.LayerManager
         public bool SupportsSearching { get { return false; } }
         public ListSortDirection SortDirection { get { return ListSortDirection.Ascending; } }
         public bool SupportsSorting { get { return false; } }
-        private ListChangedEventHandler u;
-        public event ListChangedEventHandler ListChanged { add { u += value; } remove { u -= value; } }
+        private ListChangedEventHandler listChanged_;
+        public event ListChangedEventHandler ListChanged { add { listChanged_ += value; } remove { listChanged_ -= value; } }
         public bool SupportsChangeNotification { get { return true; } }
         public void RemoveSort() { }
 
@@ -187,8 +187,8 @@ namespace Autodesk.AutoCAD.LayerManager
 
         private void FireListChanged(ListChangedType type, int newIndex, int oldIndex)
         {
-            if (u != null)
-                u(this, new ListChangedEventArgs(type, newIndex, oldIndex));
+            if (listChanged_ != null)
+                listChanged_(this, new ListChangedEventArgs(type, newIndex, oldIndex));
         }
 
         private void FilterView_PropertyChanged(object sender, PropertyChangedEventArgs e)
