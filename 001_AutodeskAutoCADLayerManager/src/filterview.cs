@@ -37,6 +37,7 @@ namespace Autodesk.AutoCAD.LayerManager
         {
             if (PendingItem == impl_[index])
                 PendingItem = null;
+            ((FilterComponent)impl_[index]).PropertyChanged -= new PropertyChangedEventHandler(FilterView_PropertyChanged);
             impl_.RemoveAt(index);
             FireListChanged(ListChangedType.ItemDeleted, index, -1);
         }
@@ -57,6 +58,7 @@ namespace Autodesk.AutoCAD.LayerManager
 
         public void Insert(int index, object value)
         {
+            ((FilterComponent)value).PropertyChanged += new PropertyChangedEventHandler(FilterView_PropertyChanged);
             impl_.Insert(index, value);
             FireListChanged(ListChangedType.ItemAdded, index, -1);
         }
@@ -64,7 +66,8 @@ namespace Autodesk.AutoCAD.LayerManager
         public void Remove(object value)
         {
             Int32 index = IndexOf(value);
-            RemoveAt(index);
+            if (index >= 0)
+                RemoveAt(index);
         }
 
         public bool Contains(object value)
@@ -146,8 +149,8 @@ namespace Autodesk.AutoCAD.LayerManager
         public bool SupportsSearching { get { return false; } }
         public ListSortDirection SortDirection { get { return ListSortDirection.Ascending; } }
         public bool SupportsSorting { get { return false; } }
-        private ListChangedEventHandler u;
-        public event ListChangedEventHandler ListChanged { add { u += value; } remove { u -= value; } }
+        private ListChangedEventHandler listChanged_;
+        public event ListChangedEventHandler ListChanged { add { listChanged_ += value; } remove { listChanged_ -= value; } }
         public bool SupportsChangeNotification { get { return true; } }
         public void RemoveSort() { }
 
@@ -184,8 +187,8 @@ namespace Autodesk.AutoCAD.LayerManager
 
         private void FireListChanged(ListChangedType type, int newIndex, int oldIndex)
         {
-            if (u != null)
-                u(this, new ListChangedEventArgs(type, newIndex, oldIndex));
+            if (listChanged_ != null)
+                listChanged_(this, new ListChangedEventArgs(type, newIndex, oldIndex));
         }
 
         private void FilterView_PropertyChanged(object sender, PropertyChangedEventArgs e)
