@@ -220,9 +220,9 @@ namespace Autodesk.AutoCAD.LayerManager
                     lastContextMenuPos_ = PointToClient(new Point(x, y));
                     if (contextMenuPopping_ != null)
                     {
-                        ContextMenuPoppingEventArgs args = new ContextMenuPoppingEventArgs((ContextMenu)base.ContextMenu, HitTest(lastContextMenuPos_), lastContextMenuPos_);
+                        ContextMenuPoppingEventArgs args = new ContextMenuPoppingEventArgs(base.ContextMenu, HitTest(lastContextMenuPos_), lastContextMenuPos_);
                         contextMenuPopping_(this, args);
-                        ContextMenu = (System.Windows.Forms.ContextMenu) args.Menu;
+                        ContextMenu = args.Menu;
                     }
                 }
             }
