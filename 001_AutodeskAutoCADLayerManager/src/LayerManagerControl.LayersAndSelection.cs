@@ -110,14 +110,14 @@ namespace Autodesk.AutoCAD.LayerManager
         set { bUpdateLayerManager_ = value; }
       }
     }
-    private EventHandler<DbObjectUpdatedEventArgs> ab;
+    private EventHandler<DbObjectUpdatedEventArgs> dbObjectUpdated_;
 
     public event EventHandler<DbObjectUpdatedEventArgs>
       DbObjectUpdated
     {
       add
       {
-        EventHandler<DbObjectUpdatedEventArgs> handler = ab;
+        EventHandler<DbObjectUpdatedEventArgs> handler = dbObjectUpdated_;
         EventHandler<DbObjectUpdatedEventArgs> handler2;
         do
         {
@@ -125,13 +125,13 @@ namespace Autodesk.AutoCAD.LayerManager
           EventHandler<DbObjectUpdatedEventArgs> tmp =
             (EventHandler<DbObjectUpdatedEventArgs>)Delegate.Combine(handler2, value);
           handler =
-            Interlocked.CompareExchange(ref ab, tmp, handler2);
+            Interlocked.CompareExchange(ref dbObjectUpdated_, tmp, handler2);
         }
         while (handler != handler2);
       }
       remove
       {
-        EventHandler<DbObjectUpdatedEventArgs> handler = ab;
+        EventHandler<DbObjectUpdatedEventArgs> handler = dbObjectUpdated_;
         EventHandler<DbObjectUpdatedEventArgs> handler2;
         do
         {
@@ -139,7 +139,7 @@ namespace Autodesk.AutoCAD.LayerManager
           EventHandler<DbObjectUpdatedEventArgs> tmp =
             (EventHandler<DbObjectUpdatedEventArgs>)Delegate.Remove(handler2, value);
           handler =
-            Interlocked.CompareExchange(ref ab, tmp, handler2);
+            Interlocked.CompareExchange(ref dbObjectUpdated_, tmp, handler2);
         }
         while (handler != handler2);
       }
@@ -426,13 +426,13 @@ namespace Autodesk.AutoCAD.LayerManager
       gridLayers_.RestoreSelection();
     }
 
-    private LayerDescriptionMissingHandler ac;
+    private LayerDescriptionMissingHandler layerDescriptionMissing_;
 
     public event LayerDescriptionMissingHandler LayerDescriptionMissing
     {
       add
       {
-        LayerDescriptionMissingHandler handler = ac;
+        LayerDescriptionMissingHandler handler = layerDescriptionMissing_;
         LayerDescriptionMissingHandler handler2;
         do
         {
@@ -441,13 +441,13 @@ namespace Autodesk.AutoCAD.LayerManager
             (LayerDescriptionMissingHandler)
               Delegate.Combine(handler2, value);
           handler =
-            Interlocked.CompareExchange(ref ac, tmp, handler2);
+            Interlocked.CompareExchange(ref layerDescriptionMissing_, tmp, handler2);
         }
         while (handler != handler2);
       }
       remove
       {
-        LayerDescriptionMissingHandler handler = ac;
+        LayerDescriptionMissingHandler handler = layerDescriptionMissing_;
         LayerDescriptionMissingHandler handler2;
         do
         {
@@ -456,7 +456,7 @@ namespace Autodesk.AutoCAD.LayerManager
             (LayerDescriptionMissingHandler)
               Delegate.Remove(handler2, value);
           handler =
-            Interlocked.CompareExchange(ref ac, tmp, handler2);
+            Interlocked.CompareExchange(ref layerDescriptionMissing_, tmp, handler2);
         }
         while (handler != handler2);
       }
@@ -472,7 +472,7 @@ namespace Autodesk.AutoCAD.LayerManager
     /// something the user typed in, or a name from a library of names.</returns>
     internal string GetAlternativeDescription(LayerRecord lr)
     {
-      if (ac == null)
+      if (layerDescriptionMissing_ == null)
         return null;
 
       LayerDescriptionMissingEventArgs ldmea =
@@ -494,7 +494,7 @@ namespace Autodesk.AutoCAD.LayerManager
       if (ltr == null)
         return null;
 
-      ac(ltr, ldmea);
+      layerDescriptionMissing_(ltr, ldmea);
 
       if (lr.RealLayer == null)
         ltr.Close();

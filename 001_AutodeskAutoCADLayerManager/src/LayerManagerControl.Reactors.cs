@@ -422,9 +422,9 @@ namespace Autodesk.AutoCAD.LayerManager
 
     void Database_Object_Common( DBObject obj )
     {
-      if (CanUpdate && !CommandPiper.SkipUpdate() && ab != null)
+      if (CanUpdate && !CommandPiper.SkipUpdate() && dbObjectUpdated_ != null)
       { 
-        Delegate[] delegs = ab.GetInvocationList();
+        Delegate[] delegs = dbObjectUpdated_.GetInvocationList();
         if ( delegs != null ) 
         { 
           DbObjectUpdatedEventArgs args = new DbObjectUpdatedEventArgs( obj );

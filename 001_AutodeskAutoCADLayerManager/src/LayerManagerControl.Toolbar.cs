@@ -311,12 +311,12 @@ namespace Autodesk.AutoCAD.LayerManager
       }
     }
 
-    private EventHandler<EventArgs> aa;
+    private EventHandler<EventArgs> layerSettingsApplied_;
 
     public event EventHandler<EventArgs> LayerSettingsApplied
     {
-      add { aa += value; }
-      remove { aa -= value; }
+      add { layerSettingsApplied_ += value; }
+      remove { layerSettingsApplied_ -= value; }
     }
 
     /// <summary>
@@ -362,9 +362,9 @@ namespace Autodesk.AutoCAD.LayerManager
         bIsSettingsChanged_ = false;
 
         // They were persisted, so let's go notify our host
-        if (aa != null)
+        if (layerSettingsApplied_ != null)
         {
-          aa(this, new EventArgs());
+          layerSettingsApplied_(this, new EventArgs());
         }
       }
       finally
