@@ -6,21 +6,21 @@ namespace Autodesk.AutoCAD.AcInfoCenterConn
 {
     public class SignInHandler : ICommand
     {
-        private EventHandler cc;
+        private EventHandler mCanExecuteChanged;
         public bool CanExecute(object parameter)
         {
             return true;
         }
 
-        public event EventHandler CanExecuteChanged { add { cc += value; } remove { cc -= value; } }
+        public event EventHandler CanExecuteChanged { add { mCanExecuteChanged += value; } remove { mCanExecuteChanged -= value; } }
 
         public void Execute(object parameter)
         {
             WSUtils.Login();
             // Raise the event
-            if (cc != null)
+            if (mCanExecuteChanged != null)
             {
-                cc.Invoke(this, new EventArgs());
+                mCanExecuteChanged.Invoke(this, new EventArgs());
             }
         }
     }
