@@ -77,7 +77,7 @@ namespace Tests.ManagedBootstrap
             throw new InvalidOperationException(name + " not registered");
         }
 
-        // M1: the loader finds the action and the dockable content and skips the file that is not an assembly.
+        // the loader finds the action and the dockable content and skips the file that is not an assembly.
         [Fact]
         public void LoadingTheFolderRegistersOneEntryPerCuiClass()
         {
@@ -96,7 +96,7 @@ namespace Tests.ManagedBootstrap
             Assert.Empty(ItemNames());
         }
 
-        // M2: running the action through its item runs the plug-in's Execute; its enabled, checked and
+        // running the action through its item runs the plug-in's Execute; its enabled, checked and
         // visible state is read from the action (enabled, checked, visible, as 1 or 0).
         [Fact]
         public void RunningAnActionItemRunsTheActionAndItsStateFollows()
@@ -122,7 +122,7 @@ namespace Tests.ManagedBootstrap
             public override void WriteLine(string message) { }
         }
 
-        // M4: the answers to the host, and the start-up notification loading the entries once and running
+        // the answers to the host, and the start-up notification loading the entries once and running
         // each one's start-up part: the panel's makes its frame, which needs the host's native allocator
         // (absent here), so its failure is reported and the run goes on.
         [Fact]
@@ -151,7 +151,7 @@ namespace Tests.ManagedBootstrap
             Assert.Equal(2, ItemNames().Length);
         }
 
-        // M5: the short hash is the first two bytes of the SHA-1 of the UTF-8 text, little-endian; it is an item's id.
+        // the short hash is the first two bytes of the SHA-1 of the UTF-8 text, little-endian; it is an item's id.
         [Fact]
         public void ComputeHashShortTakesTheLowTwoBytesOfTheSha1()
         {

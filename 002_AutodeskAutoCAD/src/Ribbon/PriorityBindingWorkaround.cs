@@ -12,7 +12,6 @@ using System.Windows;
 namespace Autodesk.AutoCAD.Ribbon
 {
     /// <summary>
-    /// Implements Bug 332504
     /// A workaround to support PriorityBinding
     /// We are using Source/Target instead of Expression as a Priority list
     /// Like this:

@@ -528,7 +528,7 @@ namespace Autodesk.AutoCAD.Internal.Windows
             if (btnObj == null)
                 return null;
 
-            // 20747662 - always keep ids from the custom UI
+            // always keep ids from the custom UI
             btnObj.Id = element.Id;
 
             btnObj.Text = element.Text;
