@@ -17,7 +17,7 @@ namespace ManagedBootstrap
 
         public ManagedBootstrapLoader()
         {
-             DID1228485Workaround w = new DID1228485Workaround();
+             new CultureDataWorkaround();
 
             InitAssemblyDirectory();
         }

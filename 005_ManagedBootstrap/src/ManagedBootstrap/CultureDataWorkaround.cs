@@ -3,9 +3,9 @@ using System.Globalization;
 
 namespace ManagedBootstrap
 {
-    class DID1228485Workaround
+    class CultureDataWorkaround
     {
-        public DID1228485Workaround()
+        public CultureDataWorkaround()
         {
             CultureInfo cinfo = CultureInfo.GetCultureInfo("en-us");
             cinfo.ClearCachedData();
