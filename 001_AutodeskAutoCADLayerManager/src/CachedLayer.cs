@@ -34,7 +34,7 @@ namespace Autodesk.AutoCAD.LayerManager
 
         public CachedLayer(LayerRecord lr)
         {
-            name_ = System.DBNull.Value;
+            name_ = lr.Name;
             isOn_ = lr.IsOn;
             isFrozen_ = lr.IsFrozen;
             isLocked_ = lr.IsLocked;
