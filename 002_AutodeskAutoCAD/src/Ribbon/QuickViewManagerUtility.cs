@@ -820,6 +820,7 @@ namespace Autodesk.AutoCAD.Ribbon
                                 if (entry.Key.CompareTo(myItem.ImageName) == 0)
                                 {
                                     // then just making it active
+                                    layout.UpgradeOpen();
                                     if (myItem.Active)
                                     {
                                         layout.TabSelected = true;
@@ -832,6 +833,7 @@ namespace Autodesk.AutoCAD.Ribbon
                                 }
                             }
                         }
+                        trans.Commit();
                     }
                 }
             }
