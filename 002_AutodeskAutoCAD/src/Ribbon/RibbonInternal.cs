@@ -127,8 +127,7 @@ namespace Autodesk.AutoCAD.Ribbon
         protected override double ConvertFromText(String sText)
         {
             double dVal;
-            TryParse(sText, out dVal);
-            return dVal;
+            return TryParse(sText, out dVal) ? dVal : double.NaN;
         }
         protected override double ConvertToSliderValue(double fVal)
         {
@@ -244,8 +243,7 @@ namespace Autodesk.AutoCAD.Ribbon
         protected override double ConvertFromText(string sText)
         {
             double dDistance;
-            TryParse(sText, out dDistance);
-            return dDistance;
+            return TryParse(sText, out dDistance) ? dDistance : double.NaN;
         }
     }
     internal class Nav3DStepSizeConverter : SliderItemToSliderControlConverter
@@ -271,8 +269,7 @@ namespace Autodesk.AutoCAD.Ribbon
         protected override double ConvertFromText(String sText)
         {
             double dVal;
-            TryParse(sText, out dVal);
-            return dVal;
+            return TryParse(sText, out dVal) ? dVal : double.NaN;
         }
         protected override double ConvertToSliderValue(double fVal)
         {
@@ -309,7 +306,7 @@ namespace Autodesk.AutoCAD.Ribbon
 
             if (fVal <= 150)
             {
-                stepsize = fVal * 0.01;
+                stepsize = (fVal - 1) / 150.0;
             }
             else if (fVal > 150 && fVal <= 880)
             {
