@@ -216,9 +216,16 @@ namespace Autodesk.AutoCAD.Windows
 
         private void ReloadColors()
         {
+            Color selected = SelectedColor;
+            var added = new System.Collections.Generic.List<object>(mColorItems).GetRange(mPreloadedColors, mColorItems.Count - mPreloadedColors - 1);
             mColorItems.Clear();
             mPreloadedColors = -1;
             LoadPredefinedColors();
+            for (int i = 0; i < added.Count; i++)
+            {
+                mColorItems.Insert(mPreloadedColors + i, added[i]);
+            }
+            SelectedIndex = FindColor(selected);
         }
         /// <summary>
         /// Select current item in the index of position
