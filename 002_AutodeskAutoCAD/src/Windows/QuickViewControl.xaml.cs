@@ -329,6 +329,10 @@ namespace Autodesk.AutoCAD.Windows
             {
                 newLevel = CreateLevel();
                 List<QuickViewData> qvList = mGetListBoxData((int)iLevel + 1, index);
+                if (qvList == null)
+                {
+                    return null;
+                }
                 foreach (QuickViewData r in qvList)
                 {
                     r.ImageWidth = GetImageBigSize(false);
@@ -468,6 +472,7 @@ namespace Autodesk.AutoCAD.Windows
                         // Free resources:
                         mLevelArray[mnLevelTotal - 1].GetListBox().ItemsSource = null;
                         mLevelArray[mnLevelTotal - 1].ActiveIndex = -1;
+                        mRootPanel.Children.Remove(mLevelArray[mnLevelTotal - 1]);
                         mLevelArray[mnLevelTotal - 1] = null;
 
                         mnLevelTotal--;
@@ -853,11 +858,11 @@ namespace Autodesk.AutoCAD.Windows
 
             if (right >= (mXScreenRight - mXScreenLeft))
             {
-                newLeft = (mXScreenRight - mControlPanelHolder.ActualWidth);
+                newLeft = (mXScreenRight - mXScreenLeft - mControlPanelHolder.ActualWidth);
             }
-            if (newLeft <= mXScreenLeft)
+            if (newLeft <= 0)
             {
-                newLeft = mXScreenLeft;
+                newLeft = 0;
             }
             return newLeft;
         }
