@@ -314,7 +314,7 @@ namespace Autodesk.AutoCAD.Internal.Forms
         protected static Point GetMessagePos()
         {
             uint pos = api_GetMessagePos();
-            Point pnt = new Point(LOWORD(pos), HIWORD(pos));
+            Point pnt = new Point((short)LOWORD(pos), (short)HIWORD(pos));
             return pnt;
         }
         /// <summary>
